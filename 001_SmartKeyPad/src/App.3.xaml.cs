@@ -1,12 +1,8 @@
 using SmartKeyPad.ViewModel;
 using SmartKeyPad.Model;
-using static SmartKeyPad.ViewModel.UtilityViewModel;
 using SmartKeyPad.UI;
-using SmartKeyPad.Services;
-using SmartKeyPad.Interface;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SmartKeyPad.Resource;
 
 namespace SmartKeyPad
 {
@@ -24,6 +20,11 @@ namespace SmartKeyPad
         /// Lock objects shared across the app; they guard nothing until a caller takes them.
         /// </summary>
         private static object obj = new object();
+
+        /// <summary>
+        /// The resource dictionary InitializeComponent builds.
+        /// </summary>
+        private ResourceDictionary LableStyle;
        
     }
 }

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using SmartKeyPad.BusinessLayer.ServiceLayer;
-using SmartKeyPad.BusinessLayer.ServiceLayer.Transfer;
 using SmartKeyPad.Common;
 using SmartKeyPad.Communication;
 using SmartKeyPad.Model;

@@ -1503,6 +1503,63 @@ namespace SmartKeyPad
         /// </summary>
         public static string RESPONSE_TEXT = "Response";
 
+        #region Reply offsets and sizes of the drive protocol
+
+        /// <summary>
+        /// Byte offsets and sizes the GCI reply parser reads (see GciRequest for the layout).
+        /// </summary>
+        public const int INTEGER_CONSTANT_ZERO = 0;
+        public const int INTEGER_EIGHT = 8;
+        public const int INTEGER_SIXTEEN = 16;
+        public const int INTEGER_SEVENTEEN = 17;
+        public const int INTEGER_EIGHTEEN = 18;
+        public const int INTEGER_NINTEEN = 19;
+        public const int INTEGER_TWENTHY = 20;
+        public const int INTEGER_TWENTONE = 21;
+        public const int INTEGER_TWENTTWO = 22;
+        public const int INTEGER_TWENTTHREE = 23;
+        public const int INTEGER_TWENTFOUR = 24;
+        public const int INTEGER_TWENTFIVE = 25;
+        public const int INTEGER_TWENTSIX = 26;
+        public const int INTEGER_TWENTSEVEN = 27;
+        public const int INTEGER_TWENTYEIGHT = 28;
+        public const int INTEGER_TWENTYNINE = 29;
+        public const int INTEGER_THIRTY = 30;
+        public const int INTEGER_THIRTYONE = 31;
+        public const int INTEGER_THIRTYTWO = 32;
+        public const int INTEGER_THIRTYTHREE = 33;
+        public const int INTEGER_THIRTYFOUR = 34;
+        public const int INTEGER_THIRTYFIVE = 35;
+
+        /// <summary>
+        /// Error code of a block entry the drive could not read or write.
+        /// </summary>
+        public const int INTEGER_ONETHIRTYTWO = 132;
+
+        /// <summary>
+        /// Widths in bits of the integer conversions in CommonUtility.
+        /// </summary>
+        public const int INTEGER_TYPE_INTEGER8 = 8;
+        public const int INTEGER_TYPE_INTEGER16 = 16;
+        public const int INTEGER_TYPE_INTEGER32 = 32;
+        public const int INTEGER_TYPE_INTEGER64 = 64;
+
+        /// <summary>
+        /// Code page of ISO-8859-1, the encoding of the drive's strings.
+        /// </summary>
+        public const int ENCODEING_TYPE_ISO88591 = 28591;
+
+        public const string SPACE = " ";
+
+        public const string COLON = ":";
+
+        #endregion
+
+        /// <summary>
+        /// Index of the drive's favourites parameter.
+        /// </summary>
+        public const string FAVORITES_261C_INDEX = "261C";
+
     }
 
 

@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using SmartKeyPad.Util;
 using SmartKeyPad.UI;
 using SmartKeyPad.PresentationLayer.View;
-using SmartKeyPad.Presentation.ViewModel;
 
 namespace SmartKeyPad.Common
 {

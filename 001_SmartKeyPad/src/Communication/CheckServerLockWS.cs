@@ -1,6 +1,7 @@
 using SmartKeyPad.Common;
 using SmartKeyPad.Model;
 using SmartKeyPad.Service;
+using SmartKeyPad.Util;
 using System;
 using System.Net;
 using Xamarin.Forms;

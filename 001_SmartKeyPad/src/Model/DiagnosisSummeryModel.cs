@@ -9,7 +9,6 @@ using SmartKeyPad.UI;
 using SmartKeyPad.Util;
 using SmartKeyPad.Utility;
 using Xamarin.Forms;
-using static SmartKeyPad.Service.StaticDataProvider;
 
 namespace SmartKeyPad.Model
 {

@@ -26,7 +26,7 @@ namespace SmartKeyPad.Model
         {
             // The drive type is the third colon-separated field of the first index object's
             // default value; an empty list or a value with fewer than three fields throws here.
-            get{ return IndexObjectList.indexObject[0].AttrDefaultValue.Split(':')[2]; }
+            get{ return IndexObjectList.indexObjectList[0].defaultValue.attrValue.Split(':')[2]; }
         }
         #endregion
 

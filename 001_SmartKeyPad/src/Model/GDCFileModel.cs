@@ -2,10 +2,36 @@ using SmartKeyPad.Service;
 using SmartKeyPad.Util;
 using SmartKeyPad.Utility;
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 namespace SmartKeyPad.Model
 {
+    /// <summary>
+    /// A parameter-set (.gdc) file: its header and its parameters keyed "INDEX:SUB".
+    /// </summary>
+    public class GDCFileModel
+    {
+        public GDCFileModel()
+        {
+        }
+
+        /// <param name="copyHeader">Keep a copy of the header rather than the header itself.</param>
+        public GDCFileModel(GDCFileHeader fileHeader, bool copyHeader)
+        {
+            FileHeader = copyHeader ? new GDCFileHeader(fileHeader) : fileHeader;
+        }
+
+        public GDCFileHeader FileHeader { get; set; }
+
+        public Dictionary<string, GDCFileParameter> FileParameterDictionary { get; set; }
+
+        /// <summary>
+        /// Number of parameters, as the file's IdCount gives it.
+        /// </summary>
+        public int ParameterCount { get; set; }
+    }
+
     public class GDCFileParameter
     {
         #region Fields

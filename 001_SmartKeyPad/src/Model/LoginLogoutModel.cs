@@ -2,7 +2,7 @@ using System;
 using SkiaSharp;
 using SmartKeyPad.Common;
 using SmartKeyPad.Service;
-using SmartKeyPad.Service.DriveService;
+using static SmartKeyPad.Service.DriveService;
 using SmartKeyPad.Util;
 
 namespace SmartKeyPad.Model

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using SmartKeyPad.Model.Parser;
 using SmartKeyPad.Service;
-using SmartKeyPad.Service.DriveService;
+using static SmartKeyPad.Service.DriveService;
 using SmartKeyPad.Util;
 using SmartKeyPad.Utility;
 using Xamarin.Forms;

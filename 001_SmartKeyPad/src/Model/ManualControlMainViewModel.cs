@@ -9,12 +9,9 @@ using Xamarin.Forms;
 using System.Collections;
 using Xamarin.CommunityToolkit.UI.Views;
 using System.Timers;
-using SmartKeyPad.Services.Encoders;
 using System.Globalization;
-using static SmartKeyPad.Model.ParameterModel;
-using SmartKeyPad.Service.DriveService;
+using static SmartKeyPad.Service.DriveService;
 using SmartKeyPad.Model.Parser;
-using SmartKeyPad.Service.ReadWrite;
 using SmartKeyPad.Util;
 using SmartKeyPad.BusinessLayer.ServiceLayer;
 

@@ -1,6 +1,4 @@
-using SmartKeyPad.Annotations;
 using SmartKeyPad.Model.Parser;
-using SmartKeyPad.Properties;
 using SmartKeyPad.Utility;
 using SmartKeyPad.Util;
 using System;

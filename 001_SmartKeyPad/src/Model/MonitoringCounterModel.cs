@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using SmartKeyPad.Service;
-using SmartKeyPad.Model.Type;
 using SmartKeyPad.Utility;
-using SmartKeyPad.Annotations;
 using SmartKeyPad.Util;
 using SmartKeyPad.Model.Parser;
 

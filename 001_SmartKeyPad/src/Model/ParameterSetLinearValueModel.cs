@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using SmartKeyPad.Model.Parser;
 using SmartKeyPad.Service;
-using SmartKeyPad.Service.DriveService;
+using static SmartKeyPad.Service.DriveService;
 using SmartKeyPad.Util;
 using SmartKeyPad.Utility;
 

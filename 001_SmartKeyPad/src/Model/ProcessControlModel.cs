@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using SmartKeyPad.Common;
 using SmartKeyPad.Model.Parser;
 using SmartKeyPad.Service;
-using SmartKeyPad.Service.DriveService;
+using static SmartKeyPad.Service.DriveService;
 using SmartKeyPad.UI;
 using SmartKeyPad.Util;
 using SmartKeyPad.Utility;

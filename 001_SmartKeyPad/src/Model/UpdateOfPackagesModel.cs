@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using SmartKeyPad.Common;
-using SmartKeyPad.Resources.Strings;
 using SmartKeyPad.Service;
 using SmartKeyPad.Util;
 using SmartKeyPad.Utility;

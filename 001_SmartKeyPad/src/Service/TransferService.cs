@@ -1064,7 +1064,7 @@ namespace SmartKeyPad.Service
                                                 // like a device failure.
                                                 if (ApplicationUtility.IsSimulationInProgress)
                                                 {
-                                                    var isOperationSuccess = driveDescription.UpdateActualValue(eachGdcParam.EntryAddress, eachGdcParam.EntrySubAddress, correctValue);
+                                                    var isOperationSuccess = driveDescription.UpdateActualValue(eachGdcParam.EntryAddress, eachGdcParam.EntrySubAddress, correctValue, false);
                                                     if (!isOperationSuccess)
                                                     {
                                                         failedParameters.Add("0x" + writeParameter.Address);

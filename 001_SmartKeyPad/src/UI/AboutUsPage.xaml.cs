@@ -2,7 +2,6 @@ using System.ComponentModel;
 using SmartKeyPad.Utility;
 using SmartKeyPad.ViewModel;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace SmartKeyPad.UI
 {

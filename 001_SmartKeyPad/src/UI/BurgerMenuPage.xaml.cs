@@ -1,5 +1,3 @@
-using SmartKeyPad.AppConstant;
-using SmartKeyPad.RepoServices;
 using SmartKeyPad.Utility;
 using SmartKeyPad.ViewModel;
 using System;

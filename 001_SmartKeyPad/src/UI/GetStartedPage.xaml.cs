@@ -1,6 +1,4 @@
 using System;
-using SmartKeyPad.Database;
-using SmartKeyPad.Database.Tables;
 using SmartKeyPad.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using SmartKeyPad.BusinessLayer.ApplicationLayer;
 using SmartKeyPad.BusinessLayer.ServiceLayer;
 using SmartKeyPad.Utility;
 using SmartKeyPad.ViewModel;

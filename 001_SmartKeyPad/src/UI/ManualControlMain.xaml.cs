@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Behaviors;
-using Xamarin.CommunityToolkit.Core;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SmartKeyPad.Model;

@@ -2,7 +2,6 @@ using SmartKeyPad.Utility;
 using SmartKeyPad.Util;
 using SmartKeyPad.ViewModel;
 using System.Collections.Generic;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

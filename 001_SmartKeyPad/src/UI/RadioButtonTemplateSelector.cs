@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace SmartKeyPad.UI
 {
     /// <summary>
-    /// Any TemplateType other than the two label variants gets the image template.
+    /// Any TemplateTypeValue other than the two label variants gets the image template.
     /// </summary>
     class RadioButtonTemplateSelector : DataTemplateSelector
     {
@@ -21,13 +21,13 @@ namespace SmartKeyPad.UI
         {
             // The cast yields null for other item types, and the next line then throws a
             // NullReferenceException.
-            var temp = item as CustomRadioButton.ListofItems;
+            var temp = item as TemplateBaseClass;
 
-            if (temp.TemplateType == TypeOfTemplate.LabelTemplate)
+            if (temp.TemplateTypeValue == TypeOfTemplate.LabelTemplate)
             {
                 return LabelTemplate;
             }
-            else if (temp.TemplateType == TypeOfTemplate.LabelInfoTemplate)
+            else if (temp.TemplateTypeValue == TypeOfTemplate.LabelInfoTemplate)
             {
                 return LabelInfoTemplate;
 

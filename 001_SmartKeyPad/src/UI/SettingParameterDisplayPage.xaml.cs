@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SmartKeyPad.UI
 {
-    [XamlFilePath("PresentationLayer\\View\\SettingParameterDisplayPage.xaml")]
     public partial class SettingParameterDisplayPage : ContentPage
     {
         private SettingParameterDisplayViewModel viewModel;

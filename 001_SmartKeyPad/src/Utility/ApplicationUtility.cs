@@ -13,7 +13,6 @@ using System.Xml.Serialization;
 using System.Xml.Xsl;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static Xamarin.Essentials.Permissions;
 
 namespace SmartKeyPad.Utility
 {
@@ -56,5 +55,10 @@ namespace SmartKeyPad.Utility
         public static bool ShowRationale { get; set; }
         public static Boolean IsStoragePermissionProvided { get; set; }
         public static bool IsPackageUpdateComplete { get; set; }
+        /// <summary>
+        /// Screen size the login page logs when it opens.
+        /// </summary>
+        public static double WIDTH_ORIGIN { get; set; }
+        public static double HEIGHT_ORIGIN { get; set; }
     }
 }

@@ -71,7 +71,7 @@ namespace SmartKeyPad.ViewModel
             CauseOfStop = diagnosisCauseModel.CauseOfStop;
             // Unsubscribing here keeps later broadcasts from reaching this page after it has been
             // shown.
-            MessagingCenter.Unsubscribe<DriveService, DiagnosisCauseModel>(this, AppConstants.DIAGNOSIS_CAUSE_DATA_RECEIVED);
+            MessagingCenter.Unsubscribe<DriveService, DiagnosisCauseModel>(this, AppConstants.EVENT_NOTIFIER_DIAGNOSIS_CAUSE_DATA_RECEIVED);
         }
 
         public ICommand AppearingCommand { get; }
@@ -143,7 +143,7 @@ namespace SmartKeyPad.ViewModel
         {
             try
             {
-                MessagingCenter.Subscribe<DriveService, DiagnosisCauseModel>(this, AppConstants.DIAGNOSIS_CAUSE_DATA_RECEIVED, OnDiagnosisCauseDataReceived);
+                MessagingCenter.Subscribe<DriveService, DiagnosisCauseModel>(this, AppConstants.EVENT_NOTIFIER_DIAGNOSIS_CAUSE_DATA_RECEIVED, OnDiagnosisCauseDataReceived);
                 // Runs in the background so the page is not blocked; errors inside this task do
                 // not reach the catch below.
                 Task.Run(() => DriveService.DriveServiceInstance.GetDiagnosisCauseData());

@@ -1,4 +1,3 @@
-using SmartKeyPad.Event;
 using SmartKeyPad.Model;
 using SmartKeyPad.PresentationLayer.ViewModel;
 using System;

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using SmartKeyPad.View;
 using System.Windows.Input;
 
 namespace SmartKeyPad.ViewModel

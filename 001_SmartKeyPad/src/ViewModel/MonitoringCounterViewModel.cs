@@ -1,6 +1,5 @@
 namespace SmartKeyPad.ViewModel
 {
-    using SmartKeyPad.Resources;
     using SmartKeyPad.Service;
     using System;
     using Xamarin.Forms;

@@ -6,7 +6,6 @@ namespace SmartKeyPad.ViewModel
     using System.Windows.Input;
     using Acr.UserDialogs;
     using SmartKeyPad.Model;
-    using SmartKeyPad.Resources;
     using SmartKeyPad.Service;
     using SmartKeyPad.Util;
     using SmartKeyPad.Utility;

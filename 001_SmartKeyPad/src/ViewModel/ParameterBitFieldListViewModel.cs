@@ -5,7 +5,6 @@ namespace SmartKeyPad.ViewModel
     using System.Threading.Tasks;
     using System.Windows.Input;
     using SmartKeyPad.Model;
-    using SmartKeyPad.Resources;
     using SmartKeyPad.Service;
     using SmartKeyPad.Util;
     using SmartKeyPad.Utility;

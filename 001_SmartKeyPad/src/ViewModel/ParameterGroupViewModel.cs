@@ -420,8 +420,8 @@ namespace SmartKeyPad.ViewModel
             // Two subscriptions on the same message key: one for updates sent by DriveService and
             // one for updates sent by a ParameterGroupModel. OnAppearing removes and adds both
             // again each time the page shows.
-            MessagingCenter.Subscribe<DriveService, ParameterGroupModel>(this, AppConstants.UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<DriveService>);
-            MessagingCenter.Subscribe<ParameterGroupModel, ParameterGroupModel>(this, AppConstants.UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<ParameterGroupModel>);
+            MessagingCenter.Subscribe<DriveService, ParameterGroupModel>(this, AppConstants.EVENT_NOTIFIER_UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<DriveService>);
+            MessagingCenter.Subscribe<ParameterGroupModel, ParameterGroupModel>(this, AppConstants.EVENT_NOTIFIER_UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<ParameterGroupModel>);
         }
 
         /// <summary>
@@ -484,12 +484,12 @@ namespace SmartKeyPad.ViewModel
         {
             try
             {
-                MessagingCenter.Unsubscribe<DriveService, ParameterGroupModel>(this, AppConstants.UPDATE_PARAMETER_GROUP_PAGE);
-                MessagingCenter.Unsubscribe<ParameterGroupModel, ParameterGroupModel>(this, AppConstants.UPDATE_PARAMETER_GROUP_PAGE);
+                MessagingCenter.Unsubscribe<DriveService, ParameterGroupModel>(this, AppConstants.EVENT_NOTIFIER_UPDATE_PARAMETER_GROUP_PAGE);
+                MessagingCenter.Unsubscribe<ParameterGroupModel, ParameterGroupModel>(this, AppConstants.EVENT_NOTIFIER_UPDATE_PARAMETER_GROUP_PAGE);
                 // The connected-device subscription is added only in OnAppearing, but it is
                 // removed here as well. Disappearing therefore also stops the modal pop on device
                 // change.
-                MessagingCenter.Unsubscribe<App, BurgerMenuUpdateNotifier>(this, AppConstants.UPDATED_CONNECTED_DEVICE);
+                MessagingCenter.Unsubscribe<App, BurgerMenuUpdateNotifier>(this, AppConstants.EVENT_NOTIFIER_UPDATED_CONNECTED_DEVICE);
             }
             catch (Exception exception)
             {
@@ -506,7 +506,7 @@ namespace SmartKeyPad.ViewModel
             {
                 // This subscribes only the DriveService sender. The ParameterGroupModel-sent
                 // updates stay off until OnAppearing subscribes them again.
-                MessagingCenter.Subscribe<DriveService, ParameterGroupModel>(this, AppConstants.UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<DriveService>);
+                MessagingCenter.Subscribe<DriveService, ParameterGroupModel>(this, AppConstants.EVENT_NOTIFIER_UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<DriveService>);
             }
             catch (Exception exception)
             {
@@ -835,9 +835,9 @@ namespace SmartKeyPad.ViewModel
             // Unsubscribing first keeps the handlers from being registered twice when the page
             // shows again. The constructor's subscriptions also fall under this removal.
             this.UnsubscribeParameterListListener();
-            MessagingCenter.Subscribe<App, BurgerMenuUpdateNotifier>(this, AppConstants.UPDATED_CONNECTED_DEVICE, this.OnUpdatedConnectedDevice<App>);
-            MessagingCenter.Subscribe<DriveService, ParameterGroupModel>(this, AppConstants.UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<DriveService>);
-            MessagingCenter.Subscribe<ParameterGroupModel, ParameterGroupModel>(this, AppConstants.UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<ParameterGroupModel>);
+            MessagingCenter.Subscribe<App, BurgerMenuUpdateNotifier>(this, AppConstants.EVENT_NOTIFIER_UPDATED_CONNECTED_DEVICE, this.OnUpdatedConnectedDevice<App>);
+            MessagingCenter.Subscribe<DriveService, ParameterGroupModel>(this, AppConstants.EVENT_NOTIFIER_UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<DriveService>);
+            MessagingCenter.Subscribe<ParameterGroupModel, ParameterGroupModel>(this, AppConstants.EVENT_NOTIFIER_UPDATE_PARAMETER_GROUP_PAGE, this.OnUpdateParameterGroupPage<ParameterGroupModel>);
             // Re-arm single-tap handling, since a selection may have been left in progress when
             // the page was left.
             this.isFirstTap = true;

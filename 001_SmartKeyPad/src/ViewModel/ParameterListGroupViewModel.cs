@@ -6,9 +6,7 @@ namespace SmartKeyPad.ViewModel
     using System.Threading.Tasks;
     using System.Windows.Input;
     using SmartKeyPad.BusinessLayer.ServiceLayer;
-    using SmartKeyPad.BusinessLayer.ServiceLayer.Http;
     using SmartKeyPad.Common;
-    using SmartKeyPad.FtpClientLibrary;
     using SmartKeyPad.Model;
     using SmartKeyPad.Model.Parser;
     using SmartKeyPad.Service;
@@ -16,7 +14,6 @@ namespace SmartKeyPad.ViewModel
     using SmartKeyPad.Util;
     using SmartKeyPad.Utility;
     using Xamarin.Forms;
-    using static SmartKeyPad.Common.CommonEnums;
 
     /// <summary>
     /// Define ParameterListGroupViewModel class to implement Model View Model object.
@@ -400,7 +397,7 @@ namespace SmartKeyPad.ViewModel
             {
                 // "-1" fetches only the top level parameter groups; the result is delivered
                 // through the UPDATE_PARAMETER_LIST_PAGE message.
-                _ = DriveService.DriveServiceInstance.GetParameterGroupList("-1");
+                DriveService.DriveServiceInstance.GetParameterGroupList("-1");
             }
             catch (Exception ex)
             {

@@ -8,7 +8,6 @@ using SmartKeyPad.Model;
 using SmartKeyPad.Model.Parser;
 using SmartKeyPad.Service;
 using SmartKeyPad.UI;
-using SmartKeyPad.UI.CustomPopUp;
 using SmartKeyPad.Util;
 using SmartKeyPad.Utility;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using SmartKeyPad.BusinessLayer.ServiceLayer;
 using SmartKeyPad.Model;
 using SmartKeyPad.Service;
-using SmartKeyPad.UI.CustomPopUp;
 using Xamarin.Forms;
 
 namespace SmartKeyPad.ViewModel

@@ -7,8 +7,6 @@ using SmartKeyPad.BusinessLayer.ServiceLayer;
 using SmartKeyPad.Model;
 using SmartKeyPad.Service;
 using SmartKeyPad.Utility;
-using SmartKeyPad.View;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 
 namespace SmartKeyPad.ViewModel

@@ -11,7 +11,7 @@ using SmartKeyPad.BusinessLayer.ServiceLayer;
 using SmartKeyPad.Common;
 using SmartKeyPad.Model;
 using SmartKeyPad.Service;
-using SmartKeyPad.Service.DriveService;
+using static SmartKeyPad.Service.DriveService;
 using SmartKeyPad.UI;
 using SmartKeyPad.Util;
 using SmartKeyPad.Utility;
@@ -954,7 +954,7 @@ namespace SmartKeyPad.ViewModel
 
             // The login view is shown only for a write to a protected drive; reading the drive
             // into a file goes ahead without it.
-            if (DriveService.DriveServiceInstance.ConnectedDrive != null && DriveService.DriveServiceInstance.ConnectedDrive.WriteProtectionState != AccessProtection.NotProtected && !ButtonTrasnferText.Equals(LocalisedString.TXT_UPLOAD_AND_SAVE_IN_FILE))
+            if (DriveService.DriveServiceInstance.ConnectedDrive != null && DriveService.DriveServiceInstance.ConnectedDrive.WriteProtectionState != WriteProtectionState.AllWritable && !ButtonTrasnferText.Equals(LocalisedString.TXT_UPLOAD_AND_SAVE_IN_FILE))
             {
                 View dummyView = null;
                 await DependencyService.Get<IController>().Services[typeof(TransferPage)].CreateView(ViewType.LoginLogout, navigation, dummyView);

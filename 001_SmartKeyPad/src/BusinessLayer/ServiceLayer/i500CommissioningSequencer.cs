@@ -9,7 +9,6 @@ using SmartKeyPad.Model.Parser;
 using SmartKeyPad.PresentationLayer.View;
 using SmartKeyPad.PresentationLayer.ViewModel;
 using SmartKeyPad.Service;
-using SmartKeyPad.Service.Parser;
 using SmartKeyPad.UI;
 using SmartKeyPad.Utility;
 using SmartKeyPad.ViewModel;
@@ -294,7 +293,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
                 {
                     1, new CurrentStepInfo()
                     {
-                        NextCommand = new Command(delegate {
+                        NextCommand = new Command(delegate () {
                             // Polling is stopped and given 100 ms to settle before the write, so
                             // the parameter writes do not overlap poll traffic. The same pattern
                             // appears in every Next action below.
@@ -321,7 +320,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
                 {
                     3, new CurrentStepInfo()
                     {
-                        NextCommand = new Command(delegate {
+                        NextCommand = new Command(delegate () {
                             DriveService.DriveServiceInstance.StartPollingForType(PollingType.None);
                             Task.Delay(100).Wait();
                             // Control mode and oscillation damping are written before the general
@@ -340,7 +339,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
                 {
                     4, new CurrentStepInfo()
                     {
-                        NextCommand = new Command(delegate {
+                        NextCommand = new Command(delegate () {
                             // Disposes the starting/stopping view model before leaving the step.
                             // Next is then disabled for the following step until it enables it
                             // again.
@@ -365,7 +364,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
                 {
                     6, new CurrentStepInfo()
                     {
-                        NextCommand = new Command(delegate { 
+                        NextCommand = new Command(delegate () { 
                             DriveService.DriveServiceInstance.StartPollingForType(PollingType.None);
                             Task.Delay(100).Wait(); 
                             CommissioningServicei500.WriteParametersToDrive();
@@ -379,7 +378,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
                 {
                     7, new CurrentStepInfo()
                     {
-                        NextCommand = new Command(delegate {
+                        NextCommand = new Command(delegate () {
                             DriveService.DriveServiceInstance.StartPollingForType(PollingType.None);
                             Task.Delay(100).Wait();
                             CommissioningServicei500.SetpointSourceWriteToDrive();

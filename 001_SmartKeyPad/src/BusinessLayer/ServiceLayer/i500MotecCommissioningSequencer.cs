@@ -7,6 +7,7 @@ using SmartKeyPad.PresentationLayer.View;
 using SmartKeyPad.PresentationLayer.ViewModel;
 using SmartKeyPad.UI;
 using SmartKeyPad.ViewModel;
+using SmartKeyPad.Utility;
 
 namespace SmartKeyPad.BusinessLayer.ServiceLayer
 {

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using SmartKeyPad.Model;
 using SmartKeyPad.Model.Parser;
-using SmartKeyPad.PresentationLayer.Scheduler;
+using static SmartKeyPad.PresentationLayer.Scheduler;
 using SmartKeyPad.Service;
 using SmartKeyPad.Util;
 using SmartKeyPad.ViewModel;
 using Xamarin.Forms;
-using static SmartKeyPad.CommunicationInterface.DriveComInterface;
-using static SmartKeyPad.RestClientProject.RestClient;
 
 namespace SmartKeyPad.BusinessLayer.ServiceLayer
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 
-using SmartKeyPad.Service.DriveService;
+using static SmartKeyPad.Service.DriveService;
 using SmartKeyPad.Util;
 
 using Xamarin.Forms;
@@ -976,9 +976,9 @@ namespace SmartKeyPad.Model.Parser
         public static String HIGHLIMIT = "HighLimit";
 
         [XmlAttribute("LowLimit")]
-        public Object attrLowLimit { get; set; }
+        public string attrLowLimit { get; set; }
         [XmlAttribute("HighLimit")]
-        public Object attrHighLimit { get; set; }
+        public string attrHighLimit { get; set; }
     }
 
     [XmlRoot("Default")]
@@ -987,7 +987,7 @@ namespace SmartKeyPad.Model.Parser
         public static String VALUE = "Value";
 
         [XmlAttribute("Value")]
-        public Object attrValue { get; set; }
+        public string attrValue { get; set; }
     }
 
     [XmlRoot("DisplayFactor")]
@@ -1192,7 +1192,7 @@ namespace SmartKeyPad.Model.Parser
         public string attrRid { get; set; }
 
         [XmlAttribute("Value")]
-        public Object attrValue { get; set; }
+        public string attrValue { get; set; }
 
         [XmlText]
         public string InnerValue
@@ -1222,7 +1222,7 @@ namespace SmartKeyPad.Model.Parser
         public string attrRid { get; set; }
 
         [XmlAttribute("BitPos")]
-        public Object attrBitPos { get; set; }
+        public string attrBitPos { get; set; }
 
         [XmlText]
         public string InnerValue

@@ -14,7 +14,7 @@ namespace SmartKeyPad.Model.Parser
         /// Typed as object, so callers must convert the index themselves.
         /// </summary>
         [XmlAttribute("Index")]
-        public object AttrIndex { get; set; }
+        public string AttrIndex { get; set; }
 
         [XmlElement("SubObjectRecord")]
         public IndexSubObjectRecord SubIndexObjectRecord { get; set; }
@@ -86,7 +86,7 @@ namespace SmartKeyPad.Model.Parser
         /// Like AttrIndex, kept as object, so comparisons need an explicit conversion.
         /// </summary>
         [XmlAttribute("SubIndex")]
-        public object attrSubIndex { get; set; }
+        public string attrSubIndex { get; set; }
 
         [XmlAttribute("RID")]
         public string AttrRid { get; set; }

@@ -1,7 +1,6 @@
 using SmartKeyPad.PresentationLayer.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.CommunityToolkit.Extensions;
 
 namespace SmartKeyPad.PresentationLayer.View
 {

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 namespace SmartKeyPad.PresentationLayer.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("PresentationLayer\\View\\CommissioningSetpointSourceView.xaml")]
     public partial class CommissioningSetpointSourceView : ContentView
     {
         public CommissioningSetpointSourceView()

@@ -1,5 +1,4 @@
 using SmartKeyPad.UI;
-using SmartKeyPad.UI.List;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,6 @@
 using SmartKeyPad.PresentationLayer.ViewModel;
-using SmartKeyPad.Resources.Languages;
 using SmartKeyPad.Utility;
+using SmartKeyPad.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,9 +1,7 @@
-using SmartKeyPad.View;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 using Plugin.Connectivity.Abstractions;
 using Plugin.Connectivity;
-using SmartKeyPad.PresentationLayer.Model;
 using MvvmHelpers;
 using SmartKeyPad.PresentationLayer;
 

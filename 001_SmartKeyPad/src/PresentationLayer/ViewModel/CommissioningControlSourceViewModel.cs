@@ -6,11 +6,11 @@ using SmartKeyPad.Service;
 using SmartKeyPad.UI;
 using SmartKeyPad.Util;
 using SmartKeyPad.ViewModel;
+using SmartKeyPad.Utility;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using SmartKeyPad.BusinessLayer.Entity;
 
 namespace SmartKeyPad.PresentationLayer.ViewModel
 {

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using MvvmHelpers;
 using Xamarin.Forms;
 using SmartKeyPad.UI;
-using SmartKeyPad.BusinessLayer.ServiceLayer.i500CommissioningSequencer;
+using static SmartKeyPad.BusinessLayer.ServiceLayer.i500CommissioningSequencer;
 using System.ComponentModel.DataAnnotations;
 using SmartKeyPad.Service;
 

@@ -4,7 +4,6 @@ using MvvmHelpers;
 using SmartKeyPad.UI;
 using Xamarin.Forms;
 using SmartKeyPad.Service;
-using SmartKeyPad.Parser;
 using System.Collections.Generic;
 using SmartKeyPad.Utility;
 

@@ -1,4 +1,5 @@
 using SmartKeyPad.UI;
+using SmartKeyPad.Utility;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using SmartKeyPad.BusinessLayer.ServiceLayer;
 using SmartKeyPad.Model;
-using SmartKeyPad.Interface;
 using System;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
@@ -9,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using SmartKeyPad.Model.Parser;
 using SmartKeyPad.Utility;
-using SmartKeyPad.FileIO;
 using SmartKeyPad.PresentationLayer.ViewModel;
 using Xamarin.Forms;
 using System.Linq;

@@ -6,10 +6,10 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using SmartKeyPad.BusinessLayer.ServiceLayer;
 using static SmartKeyPad.BusinessLayer.ServiceLayer.i500CommissioningSequencer;
-using SmartKeyPad.CustomBase;
 using SmartKeyPad.Model;
 using SmartKeyPad.UI;
 using SmartKeyPad.ViewModel;
+using SmartKeyPad.Utility;
 using Xamarin.Forms;
 
 namespace SmartKeyPad.PresentationLayer.ViewModel

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using SmartKeyPad.Model;
+using SmartKeyPad.Utility;
 using TemplateUI = SmartKeyPad.UI;
 
 

@@ -2,13 +2,11 @@ using SmartKeyPad.Model;
 using SmartKeyPad.Service;
 using SmartKeyPad.Util;
 using SmartKeyPad.Utility;
-using SmartKeyPad.View;
 using SmartKeyPad.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using static SmartKeyPad.ViewModel.DriveDiscoveryViewModel;
 
@@ -161,7 +159,7 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
                     });
                 });
                 // Tells the burger menu that no device is connected while the search runs.
-                MessagingCenter.Send<DriveDiscoveryStartedViewModel, BurgerMenuUpdateNotifier>(this, MessageConstant.UPDATED_CONNECTED_DEVICE, burgerMenuUpdateNotifier);
+                MessagingCenter.Send<DriveDiscoveryStartedViewModel, BurgerMenuUpdateNotifier>(this, AppConstants.EVENT_NOTIFIER_UPDATED_CONNECTED_DEVICE, burgerMenuUpdateNotifier);
             }
         }
 

@@ -6,7 +6,6 @@ using SmartKeyPad.Service;
 using SmartKeyPad.UI;
 using SmartKeyPad.ViewModel;
 using Xamarin.Forms;
-using static SmartKeyPad.CommunicationInterface.DriveComInterface;
 
 namespace SmartKeyPad.BusinessLayer.ServiceLayer.ServiceProvider
 {
