@@ -27,7 +27,7 @@ using SmartKeyPad;
 using SmartKeyPad.Common;
 using SmartKeyPad.Droid;
 using SmartKeyPad.Droid.Utils;
-using SmartKeyPad.Service.GDCFileService;
+using static SmartKeyPad.Service.GDCFileService;
 using SmartKeyPad.Droid.Services;
 using SmartKeyPad.BusinessLayer.ServiceLayer;
 using SmartKeyPad.ViewModel;

@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Graphics;
 using Android.Runtime;
-using Android.Text.Method;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;

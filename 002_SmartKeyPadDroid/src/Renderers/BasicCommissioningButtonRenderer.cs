@@ -3,6 +3,7 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Widget;
 using SmartKeyPad.Droid.Renderers;
+using SmartKeyPad.UI;
 using SmartKeyPad.Util;
 using System.ComponentModel;
 using Xamarin.Forms;
@@ -11,7 +12,9 @@ using AndroidColor = Android.Graphics.Color;
 using Button = Xamarin.Forms.Button;
 using Context = Android.Content.Context;
 
-[assembly: ExportRenderer(typeof(Button), typeof(BasicCommissioningButtonRenderer))]
+// Exported for the commissioning buttons it is named and styled for; Xamarin.Forms.Button keeps
+// FlatButtonRenderer, since one type with two renderers gets whichever the registrar reads last.
+[assembly: ExportRenderer(typeof(BasicCommissioningButton), typeof(BasicCommissioningButtonRenderer))]
 namespace SmartKeyPad.Droid.Renderers
 {
     /// <summary>  

@@ -14,8 +14,7 @@ namespace SmartKeyPad.Droid.Renderers
     public class FlatButtonRenderer : ButtonRenderer
     {
         /// <summary>
-        /// Draws exactly like the base renderer; the two renderers are registered for the same
-        /// Button type.
+        /// Draws exactly like the base renderer.
         /// </summary>
         public FlatButtonRenderer(Context context) : base(context)
         {

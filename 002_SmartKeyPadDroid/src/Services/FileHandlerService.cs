@@ -15,6 +15,7 @@ using Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager;
 using SmartKeyPad.Droid.UpdatePackage.Helper;
 using System.Text;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SmartKeyPad.Droid.Services.FileHandlerService))]
 namespace SmartKeyPad.Droid.Services
 {
     public class FileHandlerService : IFileHandlerService

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.Dependency(typeof(SmartKeyPad.Droid.Services.PlatformApiDetails))]
 namespace SmartKeyPad.Droid.Services
 {
     using System.Collections.Generic;
@@ -5,7 +6,6 @@ namespace SmartKeyPad.Droid.Services
     using Android;
     using Android.App;
     using Android.Content.PM;
-    using Android.Hardware.Camera2;
     using Android.Views;
     using AndroidX.Core.App;
     using Java.Lang;

@@ -2,9 +2,9 @@ using Android.App;
 using Android.Content;
 using Android.Net;
 using Android.Net.Wifi;
-using Java.Util.Jar;
 using SmartKeyPad.BusinessLayer.ServiceLayer;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SmartKeyPad.Droid.Services.PlatformFunctions))]
 namespace SmartKeyPad.Droid.Services
 {
     [Android.Runtime.Preserve]

@@ -5,6 +5,7 @@ using Android.Net.Wifi;
 using Java.Lang;
 using SmartKeyPad.BusinessLayer.ServiceLayer;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SmartKeyPad.Droid.Services.WifiSettings))]
 namespace SmartKeyPad.Droid.Services
 {
     public class WifiSettings : IWifiSettings

@@ -4,6 +4,7 @@ using SmartKeyPad.BusinessLayer.ServiceLayer;
 using SmartKeyPad.Droid.Utils;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SmartKeyPad.Droid.Services.WindowService))]
 namespace SmartKeyPad.Droid.Services
 {
     public class WindowService : IWindowService

@@ -16,7 +16,7 @@ using Android.OS;
 
 namespace Android.Content
 {
-    public abstract class Context : Java.Lang.Object
+    public abstract partial class Context : Java.Lang.Object
     {
         public const string WifiService = "wifi";
         public const string ConnectivityService = "connectivity";

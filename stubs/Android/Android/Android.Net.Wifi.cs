@@ -23,13 +23,37 @@ namespace Android.Net.Wifi
         }
     }
 
+    public enum WifiMode
+    {
+        FullHighPerf = 3
+    }
+
     public class WifiManager : Java.Lang.Object
     {
+        public WifiLock CreateWifiLock(WifiMode lockType, string tag)
+        {
+            return new WifiLock();
+        }
+
         public WifiInfo ConnectionInfo
         {
             get
             {
                 return new WifiInfo();
+            }
+        }
+
+        /// <summary>
+        /// The stand-in phone's Wi-Fi never sleeps, so holding the lock changes nothing.
+        /// </summary>
+        public class WifiLock : Java.Lang.Object
+        {
+            public void Acquire()
+            {
+            }
+
+            public void Release()
+            {
             }
         }
     }

@@ -32,7 +32,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Helper
         private string GetBaseURL(PackageType packageType)
         {
             string baseURL = null;
-            if (packageType == PackageType.LENZEENGINEERING)
+            if (packageType == PackageType.LANROVEL_ENGINEERING_PACKAGE)
             {
                 baseURL = packageServerAddress + "/updates/LanrovelEngineering/";
             }
@@ -45,7 +45,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Helper
 
         public int IsUpdatePackagesAvailable()
         {
-            int lEStatus = CheckUpdatePackagesAvailableOrNot(PackageType.LENZEENGINEERING);
+            int lEStatus = CheckUpdatePackagesAvailableOrNot(PackageType.LANROVEL_ENGINEERING_PACKAGE);
             int helpStatus = CheckUpdatePackagesAvailableOrNot(PackageType.HELP);
             int status = 1;
             if(helpStatus == 3 || lEStatus == 3)
@@ -176,7 +176,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Helper
 
                     switch(packageType)
                     {
-                        case PackageType.LENZEENGINEERING:
+                        case PackageType.LANROVEL_ENGINEERING_PACKAGE:
                             tempPackageDictionaryLanrovelEngg = tempPackageDictionary;
                             break;
                          case PackageType.HELP:
@@ -197,7 +197,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Helper
 
                         switch (packageType)
                         {
-                            case PackageType.LENZEENGINEERING:
+                            case PackageType.LANROVEL_ENGINEERING_PACKAGE:
                                 internalPackageDictionaryLanrovelEngg = internalPackageDictionary;
                                 break;
                             case PackageType.HELP:
@@ -437,7 +437,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Helper
             {
                 switch(packageType)
                 {
-                    case PackageType.LENZEENGINEERING: tempLDPDir.Mkdirs(); break;
+                    case PackageType.LANROVEL_ENGINEERING_PACKAGE: tempLDPDir.Mkdirs(); break;
                     case PackageType.HELP: tempXMLDir.Mkdirs(); break;
                 }                               
                 tempManifestDir.Mkdirs();
@@ -580,7 +580,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Helper
 
             switch (packageType)
             {
-                case PackageType.LENZEENGINEERING: 
+                case PackageType.LANROVEL_ENGINEERING_PACKAGE: 
                     dateTime = tempPackageDictionaryLanrovelEngg.DateTime; 
                     schemaVersion = tempPackageDictionaryLanrovelEngg.SchemaVersion;
                     break;
@@ -625,7 +625,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Helper
             List<PackageInfoClass> internalPackageInfo = null;
             switch (packageType)
             {
-                case PackageType.LENZEENGINEERING:
+                case PackageType.LANROVEL_ENGINEERING_PACKAGE:
                     if (internalPackageDictionaryLanrovelEngg != null)
                     {
                         internalPackageInfo = internalPackageDictionaryLanrovelEngg.PackageInfo;
