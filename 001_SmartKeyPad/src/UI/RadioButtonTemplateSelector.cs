@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace SmartKeyPad.UI
 {
     /// <summary>
-    /// Any TemplateTypeValue other than the two label variants gets the image template.
+    /// Any TemplateType other than the two label variants gets the image template.
     /// </summary>
     class RadioButtonTemplateSelector : DataTemplateSelector
     {
@@ -21,13 +21,13 @@ namespace SmartKeyPad.UI
         {
             // The cast yields null for other item types, and the next line then throws a
             // NullReferenceException.
-            var temp = item as TemplateBaseClass;
+            var temp = item as CustomRadioButton.ListofItems;
 
-            if (temp.TemplateTypeValue == TypeOfTemplate.LabelTemplate)
+            if (temp.TemplateType == TypeOfTemplate.LabelTemplate)
             {
                 return LabelTemplate;
             }
-            else if (temp.TemplateTypeValue == TypeOfTemplate.LabelInfoTemplate)
+            else if (temp.TemplateType == TypeOfTemplate.LabelInfoTemplate)
             {
                 return LabelInfoTemplate;
 

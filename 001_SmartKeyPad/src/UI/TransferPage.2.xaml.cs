@@ -1,8 +1,5 @@
 using System;
 using Plugin.Connectivity;
-using SmartKeyPad.ACR;
-using SmartKeyPad.PresentationLayer.Constants;
-using SmartKeyPad.PresentationLayer.Model;
 using SmartKeyPad.PresentationLayer.ViewModel;
 using SmartKeyPad.Service;
 using SmartKeyPad.UI;
@@ -25,11 +22,6 @@ namespace SmartKeyPad.UI
         private Label labelImportedParameters;
         private ListViewCustomControl listViewDownloadedFiles;
         private Button btnTrasfer;
-
-        public TransferPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the whole page in code. Grid rows 0, 2 and 4 hold the device, local and imported

@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using SmartKeyPad.RemoteHelper;
-using SmartKeyPad.UI.Helper;
 using Acr.UserDialogs;
 
 namespace SmartKeyPad.UI

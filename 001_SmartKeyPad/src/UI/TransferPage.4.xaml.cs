@@ -4,24 +4,15 @@ using Xamarin.Forms.Xaml;
 
 namespace SmartKeyPad.UI
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransferPage : ContentPage
     {
-        #region Constructor
-
-        public TransferPage()
-        {
-            InitializeComponent();
-        }
-
-        #endregion
-
         #region Private methods
 
         /// <summary>
-        /// Builds the cell that shows one local file in the list.
+        /// Builds the cell that shows one file in a file list; its taps go to the given commands of
+        /// the list's view model.
         /// </summary>
-        private ViewCell CreateLocalFileCell()
+        private ViewCell CreateLocalFileCell(ListView fileList, string selectCommandPath, string loadCommandPath)
         {
             var selectionBar = new BoxView
             {
@@ -48,7 +39,7 @@ namespace SmartKeyPad.UI
             // The cell's binding context is the file item, so the command is bound through the
             // list view's context to reach the page's view model; the item itself goes as the
             // parameter.
-            selectTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.SelectLocalItemCommand", source: listViewLocalFiles));
+            selectTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext." + selectCommandPath, source: fileList));
             selectTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
             fileGrid.GestureRecognizers.Add(selectTap);
 
@@ -88,7 +79,7 @@ namespace SmartKeyPad.UI
             // A tap anywhere in the info column loads the item's contents instead of selecting it,
             // because this recognizer sits on a separate grid from the select tap.
             var image = new TapGestureRecognizer { NumberOfTapsRequired = 1, StyleId = "image" };
-            image.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.LoadItemsCommand", source: listViewLocalFiles));
+            image.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext." + loadCommandPath, source: fileList));
             image.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
             infoGrid.GestureRecognizers.Add(image);
 

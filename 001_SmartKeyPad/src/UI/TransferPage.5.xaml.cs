@@ -103,12 +103,6 @@ namespace SmartKeyPad.UI
 			grid.Children.Add(value, 1, row);
 		}
 
-		private static string Translate(string key)
-		{
-			// No service provider is passed, so the extension must not need one to translate.
-			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
-		}
-
 		/// <summary>
 		/// Page resources override application ones. The application indexer throws when the key
 		/// exists in neither.

@@ -43,6 +43,43 @@ namespace SmartKeyPad.UI
                 await c.View.FadeTo(1, 1000);
             }
         }
+        /// <summary>
+        /// The templates of the two file lists: a file's row as group header, its details as the
+        /// group's item.
+        /// </summary>
+        private object LoadLocalFileGroupHeaderTemplate()
+        {
+            return CreateLocalFileCell(listViewLocalFiles, "SelectLocalItemCommand", "LoadItemsCommand");
+        }
+
+        private object LoadLocalFileItemTemplate()
+        {
+            return new AdditionalListTemplate(this).LoadDataTemplate();
+        }
+
+        private object LoadDownloadedFileGroupHeaderTemplate()
+        {
+            return CreateLocalFileCell(listViewDownloadedFiles, "SelectDownloadedItemCommand", "LoadDownloadedItemsCommand");
+        }
+
+        private object LoadDownloadedFileItemTemplate()
+        {
+            return LoadDownloadAdditionalCell();
+        }
+
+        /// <summary>
+        /// Builds the detail cells of the local file list for this page.
+        /// </summary>
+        private sealed partial class AdditionalListTemplate
+        {
+            private readonly TransferPage root;
+
+            public AdditionalListTemplate(TransferPage root)
+            {
+                this.root = root;
+            }
+        }
+
         protected override bool OnBackButtonPressed()
         {
             // The alert is queued on the main thread rather than shown inside the back-button
