@@ -222,6 +222,13 @@ namespace SocketLibrary
 		{
 			endpoint = new IPEndPoint(IPAddress.Broadcast, portNumber);
 		}
+		/// <summary>
+		/// Sends go to the given broadcast address on the given port.
+		/// </summary>
+		public UDPClient(int portNumber, string broadcastAddress)
+		{
+			endpoint = new IPEndPoint(IPAddress.Parse(broadcastAddress), portNumber);
+		}
 		public void WriteToSocket(byte[] data)
 		{
 			if (data != null)

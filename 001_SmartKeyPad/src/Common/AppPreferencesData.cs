@@ -334,6 +334,27 @@ namespace SmartKeyPad.Common
             }
         }
 
+        /// <summary>
+        /// Address the drive discovery request is broadcast to.
+        /// </summary>
+        public static string DiscoveryBroadcastAddress
+        {
+            get
+            {
+                if (!CheckPropertyExistence("DISCOVERY_BROADCAST_ADDRESS"))
+                {
+                    SaveToDictionary("DISCOVERY_BROADCAST_ADDRESS", "255.255.255.255");
+                }
+
+                return Convert.ToString(Application.Current.Properties["DISCOVERY_BROADCAST_ADDRESS"]);
+            }
+
+            set
+            {
+                SaveToDictionary("DISCOVERY_BROADCAST_ADDRESS", value);
+            }
+        }
+
         public static string ManualIPAddress
         {
             get

@@ -316,7 +316,7 @@ namespace SmartKeyPad.Communication
 
                         if (socketClientUDP == null)
                         {
-                            socketClientUDP = new UDPClient(portUDPClient);
+                            socketClientUDP = new UDPClient(portUDPClient, AppPreferencesData.DiscoveryBroadcastAddress);
                         }
 
                         isFirstBroadcast = true;

@@ -208,8 +208,7 @@ namespace SmartKeyPad.UpdatePackageModels
     }
 
     /// <summary>
-    /// One package entry. Each child is a single object even though it carries XmlArrayItem, so
-    /// each is read as one element.
+    /// One package entry; each child is one element.
     /// </summary>
     [XmlRoot("PackageInfo")]
     public class PackageInfoClass
@@ -229,7 +228,7 @@ namespace SmartKeyPad.UpdatePackageModels
 
         private PackageDictionaryProperty property;
 
-        [System.Xml.Serialization.XmlArrayItem("Description")]
+        [System.Xml.Serialization.XmlElement("Description")]
         public PackageDictionaryDescription Description
         {
             get
@@ -242,7 +241,7 @@ namespace SmartKeyPad.UpdatePackageModels
             }
         }
 
-        [System.Xml.Serialization.XmlArrayItem("FileInfo")]
+        [System.Xml.Serialization.XmlElement("FileInfo")]
         public PackageDictionaryFileInfo FileInfo
         {
             get
@@ -255,7 +254,7 @@ namespace SmartKeyPad.UpdatePackageModels
             }
         }
 
-        [System.Xml.Serialization.XmlArrayItem("History")]
+        [System.Xml.Serialization.XmlElement("History")]
         public PackageDictionaryHistory History
         {
             get
@@ -268,7 +267,7 @@ namespace SmartKeyPad.UpdatePackageModels
             }
         }
 
-        [System.Xml.Serialization.XmlArrayItem("Identification")]
+        [System.Xml.Serialization.XmlElement("Identification")]
         public PackageDictionaryIdentification Identification
         {
             get
@@ -281,7 +280,7 @@ namespace SmartKeyPad.UpdatePackageModels
             }
         }
 
-        [System.Xml.Serialization.XmlArrayItem("Module")]
+        [System.Xml.Serialization.XmlElement("Module")]
         public PackageDictionaryModule Module
         {
             get
@@ -294,7 +293,7 @@ namespace SmartKeyPad.UpdatePackageModels
             }
         }
 
-        [System.Xml.Serialization.XmlArrayItem("ModuleInfo")]
+        [System.Xml.Serialization.XmlElement("ModuleInfo")]
         public PackageDictionaryModuleInfo ModuleInfo
         {
             get
@@ -306,7 +305,7 @@ namespace SmartKeyPad.UpdatePackageModels
                 this.moduleInfo = value;
             }
         }
-        [System.Xml.Serialization.XmlArrayItem("Property")]
+        [System.Xml.Serialization.XmlElement("Property")]
         public PackageDictionaryProperty Property
         {
             get
