@@ -21,6 +21,8 @@ namespace DriveSimulator
         private readonly Drive drive;
         private readonly IPAddress address;
         private readonly IPAddress broadcast;
+        private UdpClient own;
+        private UdpClient shared;
 
         public DiscoveryResponder(Drive drive, IPAddress address)
         {
@@ -31,19 +33,36 @@ namespace DriveSimulator
 
         public void Start()
         {
-            UdpClient own = new UdpClient(new IPEndPoint(address, PORT)) { EnableBroadcast = true };
-            UdpClient shared = new UdpClient();
+            own = new UdpClient(new IPEndPoint(address, PORT)) { EnableBroadcast = true };
+            shared = new UdpClient();
             shared.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             shared.Client.Bind(new IPEndPoint(broadcast, PORT));
             listen(own, own);
             listen(shared, own);
         }
 
+        /// <summary>
+        /// The drive goes off the network: discovery requests go unanswered.
+        /// </summary>
+        public void Stop()
+        {
+            own.Close();
+            shared.Close();
+        }
+
         private async void listen(UdpClient socket, UdpClient sender)
         {
             while (true)
             {
-                UdpReceiveResult received = await socket.ReceiveAsync();
+                UdpReceiveResult received;
+                try
+                {
+                    received = await socket.ReceiveAsync();
+                }
+                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+                {
+                    return;
+                }
                 byte[] request = received.Buffer;
                 // Request: magic, then the command big-endian at bytes 18-19.
                 if (request.Length < 54 || request[0] != MAGIC[0] || request[1] != MAGIC[1] || request[2] != MAGIC[2] || request[3] != MAGIC[3]

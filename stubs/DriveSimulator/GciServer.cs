@@ -23,6 +23,8 @@ namespace DriveSimulator
         private readonly Drive drive;
         private readonly IPAddress address;
         private readonly System.Collections.Generic.Dictionary<int, byte[]> openFiles = new System.Collections.Generic.Dictionary<int, byte[]>();
+        private readonly System.Collections.Generic.List<TcpClient> clients = new System.Collections.Generic.List<TcpClient>();
+        private TcpListener listener;
         private int nextHandle = 1;
 
         public GciServer(Drive drive, IPAddress address)
@@ -33,12 +35,35 @@ namespace DriveSimulator
 
         public async void Start()
         {
-            TcpListener listener = new TcpListener(address, PORT);
+            listener = new TcpListener(address, PORT);
             listener.Start();
-            while (true)
+            try
             {
-                TcpClient client = await listener.AcceptTcpClientAsync();
-                _ = Task.Run(() => serve(client));
+                while (true)
+                {
+                    TcpClient client = await listener.AcceptTcpClientAsync();
+                    lock (clients)
+                    {
+                        clients.Add(client);
+                    }
+                    _ = Task.Run(() => serve(client));
+                }
+            }
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+            {
+                // Stopped.
+            }
+        }
+
+        /// <summary>
+        /// The drive goes off the network: no new connections, and the open ones are closed.
+        /// </summary>
+        public void Stop()
+        {
+            listener.Stop();
+            lock (clients)
+            {
+                clients.ForEach(client => client.Close());
             }
         }
 

@@ -23,7 +23,7 @@ namespace SmartKeyPad.Tests
     /// </summary>
     public class AppFixture
     {
-        private static readonly Dictionary<string, Drive> drives = new Dictionary<string, Drive>();
+        private static readonly Dictionary<string, (Drive Drive, Action Stop)> drives = new Dictionary<string, (Drive, Action)>();
 
         public AppFixture()
         {
@@ -174,16 +174,41 @@ namespace SmartKeyPad.Tests
         {
             lock (drives)
             {
-                if (!drives.TryGetValue(address, out Drive drive))
+                if (!drives.TryGetValue(address, out var running))
                 {
                     string file = Path.Combine(RepositoryFolder, "002_SmartKeyPadDroid", "Assets", "Descriptions", description, description + ".lxd");
                     IPAddress ip = IPAddress.Parse(address);
-                    drive = new Drive(isI900, file, ip, name, productCode);
-                    new DiscoveryResponder(drive, ip).Start();
-                    new GciServer(drive, ip).Start();
-                    drives.Add(address, drive);
+                    Drive drive = new Drive(isI900, file, ip, name, productCode);
+                    var responder = new DiscoveryResponder(drive, ip);
+                    var server = new GciServer(drive, ip);
+                    // Started outside the test's context, which would otherwise wait for their loops.
+                    SynchronizationContext context = SynchronizationContext.Current;
+                    SynchronizationContext.SetSynchronizationContext(null);
+                    responder.Start();
+                    server.Start();
+                    SynchronizationContext.SetSynchronizationContext(context);
+                    running = (drive, () =>
+                    {
+                        responder.Stop();
+                        server.Stop();
+                    });
+                    drives.Add(address, running);
                 }
-                return drive;
+                return running.Drive;
+            }
+        }
+
+        /// <summary>
+        /// Takes the drive stand-in at the address off the network (a later StartDrive starts a fresh one).
+        /// </summary>
+        public void StopDrive(string address)
+        {
+            lock (drives)
+            {
+                if (drives.Remove(address, out var running))
+                {
+                    running.Stop();
+                }
             }
         }
     }

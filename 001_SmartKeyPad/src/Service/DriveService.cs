@@ -2424,9 +2424,8 @@ namespace SmartKeyPad.Service
         public async void startPolling()
         {
             CommonUtility.PrintLog(AppConstants.LOG_INFORMATION, "Diagnosis Tab : " + currentPollingType.ToString(), "startPolling");
-            // Leaving the IO page turns off the summary model's Simulate flag. If the collection
-            // exists but is empty, this indexing throws before the try.
-            if (currentPollingType != PollingType.IO && diagnosisSummaryModelCollection != null)
+            // Leaving the IO page turns off the summary model's Simulate flag.
+            if (currentPollingType != PollingType.IO && diagnosisSummaryModelCollection?.Count > 0)
             {
                 diagnosisSummaryModelCollection[0].Simulate = false;
             }
