@@ -44,8 +44,8 @@ namespace SocketLibrary
 			ipEndPoint = new IPEndPoint(this.ipAddress, portNumber);
 		}
 		/// <summary>
-		/// Returns false on most failures instead of throwing; only an unreachable or timed-out
-		/// host raises HostUnReachableException.
+		/// Returns false on most failures instead of throwing; only an unreachable, timed-out or
+		/// refusing host raises HostUnReachableException.
 		/// </summary>
 		public async Task<bool> Connect()
 		{
@@ -62,11 +62,12 @@ namespace SocketLibrary
 				catch (SocketException s)
 				{
 					Console.WriteLine(s.Message);
-					if (s.SocketErrorCode == SocketError.HostUnreachable || s.SocketErrorCode == SocketError.TimedOut)
+					if (s.SocketErrorCode == SocketError.HostUnreachable || s.SocketErrorCode == SocketError.TimedOut || s.SocketErrorCode == SocketError.ConnectionRefused)
 					{
 						Console.WriteLine("The host is not reachable. Please check the connections.");
-						// Callers get this exception only for these two socket errors; any other
-						// SocketException just yields false.
+						// Callers get this exception only for these three socket errors (a drive
+						// that refuses the connection is gone too); any other SocketException just
+						// yields false.
 						throw new HostUnReachableException(10065);
 					}
 				}

@@ -9,7 +9,10 @@ using Acr.UserDialogs;
 using Android.OS;
 using DriveSimulator;
 using SmartKeyPad.Droid;
+using SmartKeyPad.PresentationLayer.View;
+using SmartKeyPad.PresentationLayer.ViewModel;
 using SmartKeyPad.UI;
+using SmartKeyPad.ViewModel;
 using Xamarin.Forms;
 using Xunit;
 
@@ -155,6 +158,75 @@ namespace SmartKeyPad.Tests
                 }
             });
             WaitUntil(() => App.BurgerMenuMasterPage != null && CurrentPage() is DriveDiscoveryPage);
+        }
+
+        /// <summary>
+        /// Brings the app to the connect page showing its search options, as a user does: past the
+        /// Get started page, the menu's Connect entry, and the page's refresh when it lists drives
+        /// (which drops the connected drive). A simulated drive stays until the next search.
+        /// </summary>
+        public DriveDiscoveryViewModel ShowConnectPage()
+        {
+            if (OnMain(() => CurrentPage() is GetStartedPage))
+            {
+                PassGetStarted();
+            }
+            OnMain(() =>
+            {
+                if (Application.Current.MainPage.Navigation.ModalStack.Count > 0)
+                {
+                    Application.Current.MainPage.Navigation.PopModalAsync();
+                }
+                var menu = (BurgerMenuViewModel)App.BurgerMenuMasterPage.Master.BindingContext;
+                menu.SelectedBurgerMenu = menu.BurgerMenuList[0];
+            });
+            WaitUntil(() => CurrentPage() is DriveDiscoveryPage);
+            var page = OnMain(() => (DriveDiscoveryViewModel)CurrentPage().BindingContext);
+            OnMain(() =>
+            {
+                if (page.ContainedView.Content is DriveListView)
+                {
+                    page.RefreshCommand.Execute(null);
+                }
+            });
+            WaitUntil(() => page.ContainedView.Content is WifiConnectionView && page.IsButtonConnectEnabled);
+            return page;
+        }
+
+        /// <summary>
+        /// Searches for the drive at the address with the connect page's "IP address" option: the
+        /// address typed on its IPv4 page, then Next. Returns the page once it lists what it found.
+        /// </summary>
+        public DriveDiscoveryViewModel SearchAt(string address)
+        {
+            DriveDiscoveryViewModel page = ShowConnectPage();
+            OnMain(() => ((WifiConnectionViewModel)page.ContainedView.Content.BindingContext).IPaddressEditCommand.Execute(null));
+            WaitUntil(() => CurrentPage() is ParameterSetIPv4Page);
+            OnMain(() =>
+            {
+                Page ipPage = CurrentPage();
+                string[] octets = address.Split('.');
+                for (int i = 0; i < 4; i++)
+                {
+                    ipPage.FindByName<Entry>("valueTextBox" + (i + 1)).Text = octets[i];
+                }
+                ((IButtonController)ipPage.FindByName<Button>("buttonAccept")).SendClicked();
+            });
+            WaitUntil(() => CurrentPage() is DriveDiscoveryPage);
+            OnMain(() => page.CommandConnectButtonClicked.Execute(null));
+            WaitUntil(() => page.ContainedView.Content is DriveListView || page.ConnectionPageHeader == LocalisedString.TXT_NO_DEVICES_FOUND);
+            return page;
+        }
+
+        /// <summary>
+        /// Connects the app to the drive stand-in at the address as a user does: SearchAt, then
+        /// Connect on the drive found. Returns when the Diagnosis page shows.
+        /// </summary>
+        public void ConnectTo(string address)
+        {
+            DriveDiscoveryViewModel page = SearchAt(address);
+            OnMain(() => page.CommandConnectButtonClicked.Execute(null));
+            WaitUntil(() => CurrentPage() is DiagnosisPage && Service.DriveService.DriveServiceInstance.ConnectedDrive?.IpAddress == address, 30);
         }
 
         /// <summary>
