@@ -162,8 +162,9 @@ namespace SmartKeyPad.Tests
 
         /// <summary>
         /// Brings the app to the connect page showing its search options, as a user does: past the
-        /// Get started page, the menu's Connect entry, and the page's refresh when it lists drives
-        /// (which drops the connected drive). A simulated drive stays until the next search.
+        /// Get started page, the menu's Connect entry, and the page's refresh (or back, from the
+        /// file list) when it lists drives or files; the refresh drops the connected drive. A
+        /// simulated drive stays until the next search.
         /// </summary>
         public DriveDiscoveryViewModel ShowConnectPage()
         {
@@ -184,9 +185,9 @@ namespace SmartKeyPad.Tests
             var page = OnMain(() => (DriveDiscoveryViewModel)CurrentPage().BindingContext);
             OnMain(() =>
             {
-                if (page.ContainedView.Content is DriveListView)
+                if (!(page.ContainedView.Content is WifiConnectionView))
                 {
-                    page.RefreshCommand.Execute(null);
+                    (page.IsRefreshVisible ? page.RefreshCommand : page.BackCommand)?.Execute(null);
                 }
             });
             WaitUntil(() => page.ContainedView.Content is WifiConnectionView && page.IsButtonConnectEnabled);
