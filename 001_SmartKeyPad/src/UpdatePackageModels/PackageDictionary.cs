@@ -20,6 +20,7 @@ namespace SmartKeyPad.UpdatePackageModels
         public const int IoError = 6;
         public const int ParserError = 7;
         public const int ChecksumError = 8;
+        public const int ServerLocked = 9;
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using SmartKeyPad.Common;
 using SmartKeyPad.Communication;
 using SmartKeyPad.Model;
 using SmartKeyPad.Service;
+using SmartKeyPad.UpdatePackageModels;
 using SmartKeyPad.Util;
 using Xamarin.Forms;
 
@@ -525,9 +526,9 @@ namespace SmartKeyPad.ViewModel
             {
                 switch (checkResult)
                 {
-                    // Result codes: 1 means no internet, 2 means already up to date, and 3 means
-                    // an update is available and starts at once. Any other value only closes the
-                    // dialog.
+                    // Result codes: 1 means no internet, 2 means already up to date, 3 means an
+                    // update is available and starts at once, and ServerLocked means the server is
+                    // being packaged. Any other value only closes the dialog.
                     case 1:
                         
                         Device.BeginInvokeOnMainThread(() => {
@@ -542,10 +543,11 @@ namespace SmartKeyPad.ViewModel
                         });                        
                         break;
                     case 2:
+                    case CheckResult.ServerLocked:
                         Device.BeginInvokeOnMainThread(() => {
                             UserDialogs.Instance.Alert(new AlertConfig
                             {
-                                Message = LocalisedString.TXT_PACKAGES_UP_TO_DATE,
+                                Message = checkResult == CheckResult.ServerLocked ? LocalisedString.ERROR_TXT_PACKAGE_UPDATE_LOCKED : LocalisedString.TXT_PACKAGES_UP_TO_DATE,
                                 OkText = LocalisedString.TXT_OK,
                                 OnAction = () => {
                                     IsEnabled = true;

@@ -48,7 +48,11 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Helper
             int lEStatus = CheckUpdatePackagesAvailableOrNot(PackageType.LANROVEL_ENGINEERING_PACKAGE);
             int helpStatus = CheckUpdatePackagesAvailableOrNot(PackageType.HELP);
             int status = 1;
-            if(helpStatus == 3 || lEStatus == 3)
+            if (helpStatus == CheckResult.ServerLocked || lEStatus == CheckResult.ServerLocked)
+            {
+                status = CheckResult.ServerLocked;
+            }
+            else if(helpStatus == 3 || lEStatus == 3)
             {
                 status = 3;
             }
@@ -69,7 +73,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Helper
                 string urlLockFileHasPackagingStarted = baseURL + "admin.lock";
                 if (NetworkUtils.IsWebsiteReachable(urlLockFileHasPackagingStarted).Result)
                 {
-                    status = 2;
+                    status = CheckResult.ServerLocked;
                 }
                 else
                 {
