@@ -318,6 +318,13 @@ namespace SmartKeyPad.ViewModel
         {
             // Preferences are cleared first so SetData rebuilds the rows from the reset values.
             AppPreferencesData.ResetAllValues();
+            // The platform updater keeps its own copy of the server and update mode, as the edit
+            // pages push them there.
+            if (DependencyService.Get<IHandlePreference>() != null)
+            {
+                DependencyService.Get<IHandlePreference>().PackageServerAddress = AppPreferencesData.PackageServerAddress;
+                DependencyService.Get<IHandlePreference>().UpdatePackageType = AppPreferencesData.UpdateOfPackages;
+            }
             this.Setting = new ObservableCollection<Setting>(this.SettingModel.SetData());
         }
 
