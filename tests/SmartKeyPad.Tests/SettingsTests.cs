@@ -39,12 +39,8 @@ namespace SmartKeyPad.Tests
             app.OnMain(() => settings.ItemClicked.Execute("0"));
             app.OnMain(() => settings.ItemClicked.Execute("1"));
             app.WaitUntil(() => app.CurrentPage() is SettingParameterDisplayPage);
-            app.OnMain(() =>
-            {
-                var display = (SettingParameterDisplayViewModel)app.CurrentPage().BindingContext;
-                display.SelectedParameterValue = display.SettingParameterDisplay[0];
-                display.CommandAcceptButtonClicked.Execute(null);
-            });
+            Choose((int)ParameterDisplay.DisplayCode);
+            app.OnMain(() => ((SettingParameterDisplayViewModel)app.CurrentPage().BindingContext).CommandAcceptButtonClicked.Execute(null));
             string[] entered = { "+49 511 1234", "service@example.org", "Jane Doe", "+49 511 5678", "http://127.0.0.1:8000" };
             for (int row = 2; row <= 6; row++)
             {
@@ -192,13 +188,22 @@ namespace SmartKeyPad.Tests
             app.WaitUntil(() => app.CurrentPage() is SettingPage);
             app.OnMain(() => settings.ItemClicked.Execute("7"));
             app.WaitUntil(() => app.CurrentPage() is UpdateOfPackagesPage);
+            Choose((int)mode);
+            app.OnMain(() => ((UpdateOfPackagesViewModel)app.CurrentPage().BindingContext).CommandAcceptButtonClicked.Execute(null));
+            app.WaitUntil(() => app.CurrentPage() is SettingPage);
+        }
+
+        /// <summary>
+        /// Checks the radio button of a row of the list on the page shown.
+        /// </summary>
+        private void Choose(int row)
+        {
             app.OnMain(() =>
             {
-                var update = (UpdateOfPackagesViewModel)app.CurrentPage().BindingContext;
-                update.SelectedPackage = update.UpdateOfPackages[(int)mode];
-                update.CommandAcceptButtonClicked.Execute(null);
+                ListView list = ((ContentPage)app.CurrentPage()).Content.Descendants().OfType<ListView>().First();
+                var cell = (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[row];
+                cell.View.Descendants().OfType<Xamarin.Forms.RadioButton>().First().IsChecked = true;
             });
-            app.WaitUntil(() => app.CurrentPage() is SettingPage);
         }
 
         private void UpdateNow(UpdateOfPackagesViewModel update, string message)
