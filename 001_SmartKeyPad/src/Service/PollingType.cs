@@ -1,12 +1,11 @@
 namespace SmartKeyPad.Service
 {
     /// <summary>
-    /// Which page's values the drive service polls.
+    /// Which page's values the drive service polls. Summary comes first: the diagnosis page polls
+    /// its selected type from the start, and that is Summary until another tab is chosen.
     /// </summary>
     public enum PollingType
     {
-        None,
-        KeepAlive,
         Summary,
         Logbook,
         Fieldbus,
@@ -14,6 +13,8 @@ namespace SmartKeyPad.Service
         Process,
         MonitorCounter,
         ParameterList,
-        ManualControl
+        ManualControl,
+        KeepAlive,
+        None
     }
 }
