@@ -2040,14 +2040,17 @@ namespace SmartKeyPad.Service
                     LxdObject lxdObject = GetIndexObjectSubObject(parameterList[Counter], objectList);
                     if (lxdObject != null)
                     {
-                        // These data types are read with a single-parameter request and left out
-                        // of the block request, so they never occupy a slot in parsedData.
+                        // These data types (wider than the 4 value bytes of a block entry) are
+                        // read with a single-parameter request and left out of the block request,
+                        // so they never occupy a slot in parsedData.
                         switch (lxdObject.dataType.ArrValue)
                         {
                             case GCIParameterDataType.INTEGER_64:
                             case GCIParameterDataType.UNSIGNED_64:
                             case GCIParameterDataType.CHAR128:
                             case GCIParameterDataType.BITSET_32:
+                            case GCIParameterDataType.OCTET_STRING:
+                            case GCIParameterDataType.VISIBLE_STRING:
                                 ReadValueOfParameter<object>(parameterList[Counter]);
                                 continue;
 
