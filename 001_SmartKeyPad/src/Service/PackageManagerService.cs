@@ -314,14 +314,16 @@ namespace SmartKeyPad.Service
 
         /// <summary>
         /// The cache maps an encoded type pattern, minus its first 4 characters, to an error-hint
-        /// file name. The call fails with an exception, which is logged and returns null, if
-        /// encodedTypePattern is shorter than 4 plus the key length.
+        /// file name; a product type matches a key it continues with from its fifth character.
         /// </summary>
         public ErrorHint GetErrorHints(string encodedTypePattern)
         {
             ErrorHint errorHint = null;
             string localPackageDictionaryPath = Path.Combine("LanrovelEngineeringPackages", "ErrorHints");
-            FileDataModel[] errorHintFiles = Xamarin.Forms.DependencyService.Get<IFileHandlerService>().GetFileListOnPath(localPackageDictionaryPath, true);
+            // Only the hint documents (*.xml); the folder also keeps their package manifests and
+            // dictionary, which are no error hints.
+            FileDataModel[] errorHintFiles = Xamarin.Forms.DependencyService.Get<IFileHandlerService>().GetFileListOnPath(localPackageDictionaryPath, true)?
+                .Where(fileModel => fileModel.FileName.EndsWith(".xml", StringComparison.OrdinalIgnoreCase)).ToArray();
 
             try
             {
@@ -336,7 +338,7 @@ namespace SmartKeyPad.Service
                         // Compares the key with the same span of the requested pattern, starting
                         // at offset 4; for example key "AB12" is matched against characters 4 to
                         // 7.
-                        if (key.Equals(encodedTypePattern.Substring(4, key.Length)))
+                        if (encodedTypePattern.Substring(4).StartsWith(key, StringComparison.Ordinal))
                         {
                             string fileContents = Path.Combine(localPackageDictionaryPath, errorHints[key]);
                             string errorHintXMLDataTemp = Xamarin.Forms.DependencyService.Get<IFileHandlerService>().Read(fileContents);
@@ -393,7 +395,7 @@ namespace SmartKeyPad.Service
                             if (!errorHints.ContainsKey(encodedpattern))
                             {
                                 errorHints.Add(encodedpattern, fileModel.FileName);
-                                if (encodedpattern.Equals(encodedTypePattern.Substring(4, encodedpattern.Length)))
+                                if (encodedTypePattern.Substring(4).StartsWith(encodedpattern, StringComparison.Ordinal))
                                 {
                                     errorHint = newErrorHint;
                                 }
@@ -411,7 +413,7 @@ namespace SmartKeyPad.Service
                             if (!errorHints.ContainsKey(encodedpattern))
                             {
                                 errorHints.Add(encodedpattern, fileModel.FileName);
-                                if (encodedpattern.Equals(encodedTypePattern.Substring(4, encodedpattern.Length)))
+                                if (encodedTypePattern.Substring(4).StartsWith(encodedpattern, StringComparison.Ordinal))
                                 {
                                     errorHint = newErrorHint;
                                 }

@@ -39,9 +39,10 @@ namespace SmartKeyPad.ViewModel
                 // shown.
                 if (!ApplicationUtility.IsSimulationInProgress) // drive clicked
                 {
-                    // A missing sub-object gives null, which concatenates as empty text in Cause.
-                    LxdObj1Value = LxdObj1?.actualValue.ToString();
-                    LxdObj2Value = LxdObj2?.actualValue.ToString();
+                    // A missing sub-object or a value not read yet gives null, which concatenates
+                    // as empty text in Cause.
+                    LxdObj1Value = LxdObj1?.actualValue?.ToString();
+                    LxdObj2Value = LxdObj2?.actualValue?.ToString();
                 }
                 else
                 {

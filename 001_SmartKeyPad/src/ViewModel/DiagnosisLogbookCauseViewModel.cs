@@ -42,16 +42,17 @@ namespace SmartKeyPad.ViewModel
                         if (errors != null)
                         {
                             string errorText = (string)diagnosisList[1];
-                            // Keeps only the part after the first dot, for example "Err.57624"
-                            // becomes "57624".
-                            if (failureCode.Contains("."))
+                            // The title shows only the part after the first dot, for example
+                            // "Err.57624" gives "57624"; the hints are looked up by the whole code.
+                            string eventNumber = failureCode;
+                            if (eventNumber.Contains("."))
                             {
-                                int countLastDot = failureCode.IndexOf(".");
-                                failureCode = failureCode.Substring(countLastDot + 1, failureCode.Length - countLastDot - 1);
+                                int countLastDot = eventNumber.IndexOf(".");
+                                eventNumber = eventNumber.Substring(countLastDot + 1, eventNumber.Length - countLastDot - 1);
                             }
                             // The code must be decimal digits by now; int.Parse throws on anything
                             // else, for example 57624 becomes "0xE118".
-                            PageTitle = string.Format("{0} (0x{1})", errorText, int.Parse(failureCode).ToString("X"));
+                            PageTitle = string.Format("{0} (0x{1})", errorText, int.Parse(eventNumber).ToString("X"));
                         }
                     }
                     else
