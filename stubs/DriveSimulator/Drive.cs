@@ -325,7 +325,8 @@ namespace DriveSimulator
             }
             else if (address == key("2022:36"))
             {
-                if (value == 1)
+                // An export not yet deleted (2022:37) stays as it is.
+                if (value == 1 && !Files.ContainsKey(LOGBOOK_EXPORT_FILE))
                 {
                     Files[LOGBOOK_EXPORT_FILE] = logbookExport();
                 }
