@@ -113,7 +113,10 @@ namespace SmartKeyPad.Droid
             if (Intent.Data != null)
             {
                 // The file is imported before the Forms app is created, so App(true) can show the
-                // file that was just imported.
+                // file that was just imported. The folders and the file service's base paths come
+                // from CreateFileStructure, which App.OnStart runs only after this, so it runs here
+                // first.
+                Xamarin.Forms.DependencyService.Get<IFileHandlerService>().CreateFileStructure();
                 MoveGDCfiletoScopedStorage(Intent.Data);
                 LoadApplication(new App(true));
                 InitializeComponents();
