@@ -19,7 +19,7 @@ namespace SmartKeyPad.PresentationLayer.View
             // The folders listed for the current version come from the platform file service. The
             // folders for the older version are fixed paths.
             string documentsPath = service.GetScopedStorageLocation();
-            var filePathV18 = Path.Combine(documentsPath, "SmartKeypad");
+            var filePathV18 = Path.Combine(documentsPath, "LanrovelSmartKeypad");
             var filePathV18Import = Path.Combine(documentsPath, "Imported");
             var localtion = "/storage/emulated/0/LanrovelSmartKeypad";
             var filePathV17 = "/storage/emulated/0/Download";
