@@ -811,16 +811,13 @@ namespace SmartKeyPad.Droid.Services
             {
                 foreach (var entry in deviceLxds)
                 {
-                    Stream inputStream = zipFile.GetInputStream(entry);
-
                     // The companion name keeps only the text before the first dot, so
                     // "drive.v2.lxd" becomes "drive.de-DE.lxd".
                     var tempName = entry.Name.Split('.')[0] + ".de-DE.lxd";
-                    // Identity and DescriptionInformation are both parsed from one entry stream in
-                    // argument order, so the second parse starts where the first one left the
-                    // stream.
-                    OfflineDriveDetails offlineDriveDetails = new OfflineDriveDetails(XMLParserService.ParseLXD<Identity>(inputStream),
-                        XMLParserService.ParseLXD<DescriptionInformation>(inputStream), sourcePath, entry.Name, tempName);
+                    // Identity and DescriptionInformation are each parsed from their own entry
+                    // stream, since a parse reads on past its element.
+                    OfflineDriveDetails offlineDriveDetails = new OfflineDriveDetails(XMLParserService.ParseLXD<Identity>(zipFile.GetInputStream(entry)),
+                        XMLParserService.ParseLXD<DescriptionInformation>(zipFile.GetInputStream(entry)), sourcePath, entry.Name, tempName);
                     returnDevices.Add(offlineDriveDetails);
                 }
             }
