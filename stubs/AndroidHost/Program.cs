@@ -364,6 +364,10 @@ namespace AndroidHost
                 if (list.IsGroupingEnabled)
                 {
                     items.Add(("group: " + string.Join(" | ", CellTexts(rows.HeaderContent)), null, null));
+                    if (rows.HeaderContent is ViewCell header && header.View != null)
+                    {
+                        Walk(header.View, items, false);
+                    }
                 }
                 for (int i = 0; i < rows.Count; i++)
                 {
