@@ -157,7 +157,7 @@ namespace SmartKeyPad.Tests
                     ((ViewModel.GetStartedViewModel)page.BindingContext).CommandButtonInfoPageStartClicked.Execute(null);
                 }
             });
-            WaitUntil(() => App.BurgerMenuMasterPage != null && CurrentPage() is DriveDiscoveryPage);
+            WaitUntil(() => App.BurgerMenuMasterPage != null && !(CurrentPage() is GetStartedPage));
         }
 
         /// <summary>

@@ -152,7 +152,7 @@ namespace SmartKeyPad.Tests
         {
             // Pages a failed test left open.
             app.OnMain(() => Application.Current.MainPage.Navigation.ModalStack.ToList().ForEach(page => Application.Current.MainPage.Navigation.PopModalAsync(false)));
-            app.PassGetStarted();
+            app.ShowConnectPage();
             app.OnMain(() => ((BurgerMenuViewModel)App.BurgerMenuMasterPage.Master.BindingContext).BurgerMenuImageTapCommand.Execute("imgSetting"));
             app.WaitUntil(() => app.CurrentPage() is SettingPage);
             return app.OnMain(() => (SettingViewModel)app.CurrentPage().BindingContext);

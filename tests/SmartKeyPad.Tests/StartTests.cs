@@ -24,7 +24,7 @@ namespace SmartKeyPad.Tests
         {
             Assert.Equal(typeof(GetStartedPage), app.StartPageType);
 
-            app.PassGetStarted();
+            app.ShowConnectPage();
 
             string[] menu = app.OnMain(() => ((BurgerMenuViewModel)App.BurgerMenuMasterPage.Master.BindingContext).BurgerMenuList.Select(item => item.Title).ToArray());
             Assert.Equal(new[] { LocalisedString.TXT_TITLE_CONNECT, LocalisedString.TXT_TITLE_TRANSFER }, menu);
