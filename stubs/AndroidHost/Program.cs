@@ -342,6 +342,13 @@ namespace AndroidHost
                     case ListView list:
                         WalkList(list, items);
                         return;
+                    case CarouselView carousel:
+                        // The screen shows the item at the carousel's position.
+                        if (carousel.ItemsSource is System.Collections.IList shown && carousel.Position < shown.Count && shown[carousel.Position] is Element item)
+                        {
+                            Walk(item, items, inTappable);
+                        }
+                        return;
                 }
             }
             foreach (Element child in ((IElementController)element).LogicalChildren)
