@@ -137,10 +137,10 @@ namespace DriveSimulator
                 return null;
             }
             byte[] value = parameter.Value;
-            // Saving reports "in progress" once, then done.
-            if ((index << 8 | subIndex) == key("2022:3") && get("2022:3") == 2)
+            // A device command reports "in progress" once, then done.
+            if (isDeviceCommand(index << 8 | subIndex) && get(index << 8 | subIndex) == 2)
             {
-                set("2022:3", 0);
+                set(index << 8 | subIndex, 0);
             }
             return value;
         }
@@ -292,13 +292,18 @@ namespace DriveSimulator
         /// </summary>
         private void command(int address, long value)
         {
-            if (address == key("2022:1") || address == key("2022:5"))
+            if (isDeviceCommand(address) && value == 1 && get("2040:0") != 0)
+            {
+                // Access protection refuses device commands: "no access".
+                set(address, 4);
+            }
+            else if (address == key("2022:1") || address == key("2022:5"))
             {
                 if (value == 1)
                 {
                     reset(address == key("2022:1") && get("2024:1") == 1);
                 }
-                set(address, 0);
+                set(address, value == 1 ? 2 : 0);
             }
             else if (address == key("2022:3"))
             {
@@ -317,7 +322,7 @@ namespace DriveSimulator
                         table[saved.Key].Value = saved.Value;
                     }
                 }
-                set(address, 0);
+                set(address, value == 1 ? 2 : 0);
             }
             else if (address == key("2022:32") || address == key("2022:33"))
             {
@@ -599,6 +604,14 @@ namespace DriveSimulator
         private double noise()
         {
             return 1 + 0.03 * (random.NextDouble() - 0.5);
+        }
+
+        /// <summary>
+        /// Load default/OEM/saved settings and save settings (2022:1, 3, 4, 5).
+        /// </summary>
+        private static bool isDeviceCommand(int address)
+        {
+            return address >> 8 == 0x2022 && (address & 0xFF) is 1 or 3 or 4 or 5;
         }
 
         private static int key(string address)

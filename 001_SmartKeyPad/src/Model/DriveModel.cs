@@ -9,6 +9,7 @@ namespace SmartKeyPad.Model
     public class DriveModel : SmartKeyPadBaseModel
     {
         private Color tintColor = Color.Transparent;
+        private WriteProtectionState writeProtectionState;
 
         public DriveModel()
         {
@@ -87,7 +88,19 @@ namespace SmartKeyPad.Model
 
         public bool DeviceDescriptionMatched { get; set; }
 
-        public WriteProtectionState WriteProtectionState { get; set; }
+        /// <summary>
+        /// The drive's access protection (2040:0); a change tells the parameter lists to set again
+        /// which parameters are editable.
+        /// </summary>
+        public WriteProtectionState WriteProtectionState
+        {
+            get { return writeProtectionState; }
+            set
+            {
+                writeProtectionState = value;
+                MessagingCenter.Send(this, AppConstants.EVENT_NOTIFIER_UPDATED_ACCESS_PROTECTION_STATE);
+            }
+        }
 
         public string ErrorHintProductStr { get; set; }
 

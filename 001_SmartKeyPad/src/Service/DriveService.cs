@@ -2040,10 +2040,12 @@ namespace SmartKeyPad.Service
                     LxdObject lxdObject = GetIndexObjectSubObject(parameterList[Counter], objectList);
                     if (lxdObject != null)
                     {
-                        // These data types are read with a single-parameter request and left out
-                        // of the block request, so they never occupy a slot in parsedData.
+                        // These data types (and texts, which a block entry's four bytes cannot
+                        // carry) are read with a single-parameter request and left out of the
+                        // block request, so they never occupy a slot in parsedData.
                         switch (lxdObject.dataType.ArrValue)
                         {
+                            case GCIParameterDataType.VISIBLE_STRING:
                             case GCIParameterDataType.INTEGER_64:
                             case GCIParameterDataType.UNSIGNED_64:
                             case GCIParameterDataType.CHAR128:

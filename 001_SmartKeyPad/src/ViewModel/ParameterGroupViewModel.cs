@@ -587,9 +587,9 @@ namespace SmartKeyPad.ViewModel
                     parameterGroupListItem = this.SelectedParameterGroup;
                 }
 
-                // Only Read and Protected items lead anywhere. Any other edit type, or a parameter
-                // type not listed below, does nothing.
-                if (parameterGroupListItem.EditType == ParameterEditType.Read)
+                // Only Editable and Protected items lead anywhere. Any other edit type, or a
+                // parameter type not listed below, does nothing.
+                if (parameterGroupListItem.EditType == ParameterEditType.Editable)
                 {
                     switch (parameterGroupListItem.ParameterType)
                     {

@@ -438,7 +438,6 @@ namespace SmartKeyPad.ViewModel
                 if (await DriveService.DriveServiceInstance.WriteParameterValue(address, 1))
                 {
                     await DependencyService.Get<IViewService>().ShowProgressPopUp(this.navigation, LocalisedString.TXT_PARAMETER_SET_BEING_SAVED, null, GDCOperationType.OPERATION_SAVE_PARAMETER);
-                    MessagingCenter.Subscribe<object>(this, "UPLOAD_DOWNLOAD_PARAMETER_COMPLETED", this.OnParamameterSaveCompleted);
 
                     MessagingCenter.Send(this, "FILE_UPLOAD_DOWNLOAD_PROGRESS_MESSAGE", LocalisedString.TXT_PARAMETER_SET_BEING_SAVED);
 
@@ -451,6 +450,9 @@ namespace SmartKeyPad.ViewModel
                     {
                         try
                         {
+                            // Waits before each status read, so the drive is not polled in a
+                            // tight loop and the pop-up listens before the first status arrives.
+                            await Task.Delay(500);
                             // A failed read or a value that cannot convert is treated as in
                             // progress (result 2), so the loop keeps polling every 500 ms until a
                             // readable status other than 2 arrives.
@@ -485,10 +487,6 @@ namespace SmartKeyPad.ViewModel
                                 MessagingCenter.Send(this, "FILE_UPLOAD_DOWNLOAD_PROGRESS_MESSAGE", LocalisedString.TXT_FAILED_CONTROLLER_IS_INHIBITED);
                             }
 
-                            // Waits between status reads so the drive is not polled in a tight
-                            // loop; this delay also runs once after a final status of 3, 4 or 5
-                            // before the loop exits.
-                            await Task.Delay(500);
                             result = value;
                         }
                         catch
