@@ -123,7 +123,7 @@ namespace SmartKeyPad.Tests
             Assert.False(about.PackageListVisibility);
             app.OnMain(() => about.TapCommand.Execute(null));
             Assert.True(about.PackageListVisibility);
-            Assert.Matches(@"ERRORHINTS \n001 - i500demo\.en 1\n\nDEVICE DESCRIPTIONS\n001 - i500demo\n002 - i900demo\n$", about.ErrorHintsAndPackagesText);
+            Assert.Matches(@"ERRORHINTS \n001 - i500demo\.en 1\n002 - i900demo\.en 1\n\nDEVICE DESCRIPTIONS\n001 - i500demo\n002 - i900demo\n$", about.ErrorHintsAndPackagesText);
 
             app.OnMain(() => about.BackCommand.Execute(null));
             Close(settings);
@@ -152,7 +152,7 @@ namespace SmartKeyPad.Tests
         {
             // Pages a failed test left open.
             app.OnMain(() => Application.Current.MainPage.Navigation.ModalStack.ToList().ForEach(page => Application.Current.MainPage.Navigation.PopModalAsync(false)));
-            app.PassGetStarted();
+            app.ShowConnectPage();
             app.OnMain(() => ((BurgerMenuViewModel)App.BurgerMenuMasterPage.Master.BindingContext).BurgerMenuImageTapCommand.Execute("imgSetting"));
             app.WaitUntil(() => app.CurrentPage() is SettingPage);
             return app.OnMain(() => (SettingViewModel)app.CurrentPage().BindingContext);
