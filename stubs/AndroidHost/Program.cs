@@ -17,6 +17,9 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using AView = Android.Views.View;
+using AViewGroup = Android.Views.ViewGroup;
 using Application = Xamarin.Forms.Application;
 
 namespace AndroidHost
@@ -324,7 +327,7 @@ namespace AndroidHost
                         }
                         break;
                     case Button button:
-                        items.Add(("button [" + (string.IsNullOrEmpty(button.Text) ? button.ImageSource?.ToString() : button.Text) + "]" + disabled, Enabled(button.SendClicked), null));
+                        items.Add(("button [" + (string.IsNullOrEmpty(button.Text) ? button.ImageSource?.ToString() : button.Text) + "]" + disabled, Enabled(() => Press(button)), null));
                         break;
                     case Entry entry:
                         items.Add(("entry [" + entry.Text + "] " + entry.Placeholder + disabled, null, text =>
@@ -340,7 +343,10 @@ namespace AndroidHost
                         items.Add(("check box [" + (box.IsChecked ? "x" : " ") + "]" + disabled, Enabled(() => box.IsChecked = !box.IsChecked), null));
                         break;
                     case ListView list:
-                        WalkList(list, items);
+                        if (!WalkNativeList(list, items, disabled))
+                        {
+                            WalkList(list, items);
+                        }
                         return;
                     case CarouselView carousel:
                         // The screen shows the item at the carousel's position.
@@ -355,6 +361,63 @@ namespace AndroidHost
             {
                 Walk(child, items, inTappable);
             }
+        }
+
+        /// <summary>
+        /// A finger's tap on a button: down and up on the view its renderer draws, if it has one.
+        /// </summary>
+        private static void Press(Button button)
+        {
+            AView native = (Platform.GetRenderer(button)?.View as AViewGroup)?.GetChildAt(0);
+            if (native == null)
+            {
+                button.SendClicked();
+                return;
+            }
+            native.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, Android.Views.MotionEventActions.Down, 0, 0, Android.Views.MetaKeyStates.None));
+            native.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, Android.Views.MotionEventActions.Up, 0, 0, Android.Views.MetaKeyStates.None));
+        }
+
+        /// <summary>
+        /// The rows of a list its renderer draws as a native list: the texts of the views its
+        /// adapter makes; a tap on a row is the native list's item click.
+        /// </summary>
+        private static bool WalkNativeList(ListView list, List<(string Text, Func<string> Tap, Action<string> Type)> items, string disabled)
+        {
+            var native = (Platform.GetRenderer(list)?.View as AViewGroup)?.GetChildAt(0) as Android.Widget.ListView;
+            if (native?.Adapter == null)
+            {
+                return false;
+            }
+            for (int i = 0; i < native.Adapter.Count; i++)
+            {
+                int position = i;
+                AView row = native.Adapter.GetView(position, null, native);
+                items.Add(("item: " + string.Join(" | ", NativeTexts(row)) + disabled, () =>
+                {
+                    if (disabled.Length > 0)
+                    {
+                        return "disabled" + System.Environment.NewLine;
+                    }
+                    native.PerformItemClick(row, position, native.Adapter.GetItemId(position));
+                    return string.Empty;
+                }, null));
+            }
+            return true;
+        }
+
+        private static IEnumerable<string> NativeTexts(AView view)
+        {
+            if (view.Visibility != Android.Views.ViewStates.Visible)
+            {
+                return Enumerable.Empty<string>();
+            }
+            if (view is Android.Widget.TextView text)
+            {
+                return string.IsNullOrWhiteSpace(text.Text) ? Enumerable.Empty<string>() : new[] { text.Text.Trim() };
+            }
+            var group = view as AViewGroup;
+            return Enumerable.Range(0, group?.ChildCount ?? 0).SelectMany(i => NativeTexts(group.GetChildAt(i)));
         }
 
         /// <summary>

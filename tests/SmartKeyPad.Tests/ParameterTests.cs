@@ -9,6 +9,7 @@ using SmartKeyPad.Model;
 using SmartKeyPad.UI;
 using SmartKeyPad.ViewModel;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace SmartKeyPad.Tests
@@ -225,8 +226,6 @@ namespace SmartKeyPad.Tests
             string value = null;
             app.WaitUntil(() =>
             {
-                // As the list's Android renderer does, the rows on screen are handed to polling.
-                group.UpdateParameterAddressList(0, 20);
                 value = group.ParameterGroupList.First(p => p.Address == address).LabelParameterValue;
                 return value != LocalisedString.TXT_READING && (expected == null || value.Trim() == expected);
             });
@@ -234,14 +233,15 @@ namespace SmartKeyPad.Tests
         }
 
         /// <summary>
-        /// Taps the row once its value shows, as the list's Android renderer reports it; returns
-        /// the page that opens.
+        /// Taps the row once its value shows, on the native list the list's Android renderer
+        /// draws; returns the page that opens.
         /// </summary>
         private Page Edit(ParameterGroupViewModel group, string address)
         {
             Shown(group, address);
             Page current = app.OnMain(() => app.CurrentPage());
-            app.OnMain(() => current.FindByName<CustomListView>("listViewParameterGroup").NotifyItemSelected(group.ParameterGroupList.First(p => p.Address == address)));
+            var list = app.OnMain(() => (global::Android.Widget.ListView)((global::Android.Views.ViewGroup)Platform.GetRenderer(current.FindByName<CustomListView>("listViewParameterGroup")).View).GetChildAt(0));
+            app.OnMain(() => list.PerformItemClick(null, group.ParameterGroupList.ToList().FindIndex(p => p.Address == address), 0));
             app.WaitUntil(() => app.CurrentPage() != current);
             // The value page sets its slider on a timer tick after it appears.
             Thread.Sleep(300);

@@ -1,6 +1,10 @@
 // Stand-in for the android.view types of Mono.Android that the app calls. The views hold their
-// state and raise their events but draw nothing: the stand-in phone shows the Forms pages as text.
+// state, children and ids and raise their events but draw nothing: the stand-in phone shows the
+// Forms pages as text. Layouts are inflated from the app's layout files (see Resources).
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -37,9 +41,20 @@ namespace Android.Views
         Up = 1
     }
 
+    [Flags]
+    public enum MetaKeyStates
+    {
+        None = 0
+    }
+
     public class MotionEvent : Java.Lang.Object
     {
-        public MotionEventActions Action { get; }
+        public MotionEventActions Action { get; private set; }
+
+        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState)
+        {
+            return new MotionEvent { Action = action };
+        }
     }
 
     public class View : Java.Lang.Object
@@ -53,11 +68,13 @@ namespace Android.Views
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 #pragma warning restore CS0067
 
-#pragma warning disable CS0067 // nothing is touched, focused or scrolled on the stand-in phone
         public event EventHandler<TouchEventArgs> Touch;
-#pragma warning restore CS0067
+
+        public event EventHandler Click;
 
         public Context Context { get; }
+
+        internal int Id { get; set; } = -1;
 
         public Resources Resources => Context.Resources;
 
@@ -78,11 +95,35 @@ namespace Android.Views
         public StatusBarVisibility SystemUiVisibility { get; set; }
 
         /// <summary>
-        /// Layouts are not inflated on the stand-in phone, so no view has children with ids.
+        /// This view or the first of its descendants with the id.
         /// </summary>
         public T FindViewById<T>(int id) where T : View
         {
-            return null;
+            return FindViewTraversal(id) as T;
+        }
+
+        /// <summary>
+        /// A finger's touch: the touch listener gets it first; one it leaves unhandled makes a
+        /// clickable view click when the finger lifts.
+        /// </summary>
+        public bool DispatchTouchEvent(MotionEvent e)
+        {
+            var args = new TouchEventArgs(true, e);
+            Touch?.Invoke(this, args);
+            if (Touch != null && args.Handled)
+            {
+                return true;
+            }
+            if (Clickable && e.Action == MotionEventActions.Up)
+            {
+                Click?.Invoke(this, EventArgs.Empty);
+            }
+            return Clickable;
+        }
+
+        internal virtual View FindViewTraversal(int id)
+        {
+            return Id == id ? this : null;
         }
 
         public void SetBackgroundResource(int resid)
@@ -113,10 +154,13 @@ namespace Android.Views
 
         public class TouchEventArgs : EventArgs
         {
-            public TouchEventArgs(MotionEvent e)
+            public TouchEventArgs(bool handled, MotionEvent e)
             {
+                Handled = handled;
                 Event = e;
             }
+
+            public bool Handled { get; set; }
 
             public MotionEvent Event { get; }
         }
@@ -124,16 +168,32 @@ namespace Android.Views
 
     public abstract class ViewGroup : View
     {
+        private readonly List<View> children = new List<View>();
+
         protected ViewGroup(Context context) : base(context)
         {
         }
 
-        /// <summary>
-        /// Nothing is laid out on the stand-in phone, so a group has no child views.
-        /// </summary>
+        public int ChildCount => children.Count;
+
         public View GetChildAt(int index)
         {
-            return null;
+            return index >= 0 && index < children.Count ? children[index] : null;
+        }
+
+        internal void AddView(View child)
+        {
+            children.Add(child);
+        }
+
+        internal void RemoveAllViews()
+        {
+            children.Clear();
+        }
+
+        internal override View FindViewTraversal(int id)
+        {
+            return base.FindViewTraversal(id) ?? children.Select(child => child.FindViewTraversal(id)).FirstOrDefault(found => found != null);
         }
     }
 
@@ -174,11 +234,38 @@ namespace Android.Views
         }
 
         /// <summary>
-        /// Layout files are not read on the stand-in phone: the row is an empty view.
+        /// The views of the app's layout file: each element becomes the android.widget or
+        /// android.view type of its name (a group of views where the stand-in has no such type),
+        /// with the id of its android:id. The root is not attached to the given root.
         /// </summary>
         public View Inflate(int resource, ViewGroup root)
         {
-            return new View(context);
+            return Create(context.Resources.GetLayout(resource));
+        }
+
+        private View Create(XElement element)
+        {
+            Type type = typeof(View).Assembly.GetType("Android.Widget." + element.Name.LocalName) ?? typeof(View).Assembly.GetType("Android.Views." + element.Name.LocalName);
+            View view = type != null && !type.IsAbstract && typeof(View).IsAssignableFrom(type)
+                ? (View)Activator.CreateInstance(type, context)
+                : element.HasElements ? new Layout(context) : new View(context);
+            string id = (string)element.Attribute(Resources.AndroidNamespace + "id");
+            if (id != null)
+            {
+                view.Id = context.Resources.GetIdentifier(id.Substring(id.IndexOf('/') + 1), "id");
+            }
+            foreach (XElement child in element.Elements())
+            {
+                ((ViewGroup)view).AddView(Create(child));
+            }
+            return view;
+        }
+
+        private sealed class Layout : ViewGroup
+        {
+            public Layout(Context context) : base(context)
+            {
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the android.widget types of Mono.Android that the app calls. Widgets hold their
-// state and draw nothing; a toast is written to the console, where the stand-in phone shows it.
+// state and draw nothing; a toast is written to the console, where the stand-in phone shows it. A
+// list view lays out the rows that fit on the screen from its adapter, as a phone's screen does.
 using System;
 using Android.Content;
 using Android.Content.Res;
@@ -94,6 +95,7 @@ namespace Android.Widget
     {
         public Button(Context context) : base(context)
         {
+            Clickable = true;
         }
     }
 
@@ -130,21 +132,28 @@ namespace Android.Widget
     public interface IListAdapter
     {
         int Count { get; }
+
+        long GetItemId(int position);
+
+        View GetView(int position, View convertView, ViewGroup parent);
     }
 
     public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
     {
+        /// <summary>
+        /// The lists showing the adapter's rows.
+        /// </summary>
+        internal event Action DataSetChanged;
+
         public abstract int Count { get; }
 
         public abstract long GetItemId(int position);
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
 
-        /// <summary>
-        /// No list draws the rows on the stand-in phone, so none is told.
-        /// </summary>
         public void NotifyDataSetChanged()
         {
+            DataSetChanged?.Invoke();
         }
     }
 
@@ -164,11 +173,18 @@ namespace Android.Widget
         {
         }
 
-#pragma warning disable CS0067 // nothing is touched, focused or scrolled on the stand-in phone
         public event EventHandler<ItemClickEventArgs> ItemClick;
-#pragma warning restore CS0067
 
         public int FirstVisiblePosition { get; }
+
+        /// <summary>
+        /// A tap on the row at the position; true when a listener took it.
+        /// </summary>
+        public bool PerformItemClick(View view, int position, long id)
+        {
+            ItemClick?.Invoke(this, new ItemClickEventArgs(position));
+            return ItemClick != null;
+        }
 
         public class ItemClickEventArgs : EventArgs
         {
@@ -187,13 +203,19 @@ namespace Android.Widget
         {
         }
 
-#pragma warning disable CS0067 // nothing is touched, focused or scrolled on the stand-in phone
         public event EventHandler<ScrollEventArgs> Scroll;
-#pragma warning restore CS0067
 
-#pragma warning disable CS0067 // nothing is touched, focused or scrolled on the stand-in phone
         public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
-#pragma warning restore CS0067
+
+        /// <summary>
+        /// The rows from the first visible one on the screen have been laid out and the list
+        /// rests there.
+        /// </summary>
+        internal void OnScrolled(int visibleItemCount)
+        {
+            Scroll?.Invoke(this, new ScrollEventArgs(FirstVisiblePosition, visibleItemCount));
+            ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(ScrollState.Idle));
+        }
 
         public class ScrollEventArgs : EventArgs
         {
@@ -219,13 +241,42 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>
+    /// A list on the phone's screen, which has room for 16 rows: whenever its adapter is set or
+    /// reports a change, the rows that fit are laid out on the main thread (the adapter makes
+    /// their views, reusing the rows laid out before), then the list reports them scrolled into
+    /// view and resting.
+    /// </summary>
     public class ListView : AbsListView
     {
+        private const int VisibleRows = 16;
+        private IListAdapter adapter;
+        private bool layoutRequested;
+
         public ListView(Context context) : base(context)
         {
         }
 
-        public IListAdapter Adapter { get; set; }
+        public IListAdapter Adapter
+        {
+            get
+            {
+                return adapter;
+            }
+            set
+            {
+                if (adapter is BaseAdapter old)
+                {
+                    old.DataSetChanged -= RequestLayout;
+                }
+                adapter = value;
+                if (adapter is BaseAdapter added)
+                {
+                    added.DataSetChanged += RequestLayout;
+                }
+                RequestLayout();
+            }
+        }
 
         public Color CacheColorHint { get; set; }
 
@@ -235,6 +286,32 @@ namespace Android.Widget
 
         public void SetSelector(int resID)
         {
+        }
+
+        private void RequestLayout()
+        {
+            if (!layoutRequested)
+            {
+                layoutRequested = true;
+                Android.OS.Looper.MainLooper.Enqueue(LayoutChildren, 0);
+            }
+        }
+
+        private void LayoutChildren()
+        {
+            layoutRequested = false;
+            var recycled = new View[ChildCount];
+            for (int i = 0; i < recycled.Length; i++)
+            {
+                recycled[i] = GetChildAt(i);
+            }
+            RemoveAllViews();
+            int count = Math.Min(VisibleRows, adapter?.Count ?? 0);
+            for (int position = 0; position < count; position++)
+            {
+                AddView(adapter.GetView(position, position < recycled.Length ? recycled[position] : null, this));
+            }
+            OnScrolled(count);
         }
     }
 }

@@ -2,11 +2,15 @@
 // Xamarin.Forms application. It passes the activity lifecycle to the application (start, sleep,
 // resume), sends the back key to the page on top, and plays the part of the page renderers: the
 // pages on the screen (the main page, or the top modal page, with the shown pages inside it) are
-// platform-enabled and get Appearing, and pages that leave the screen get Disappearing.
+// platform-enabled, get the renderers exported for their elements and Appearing, and pages that
+// leave the screen get Disappearing and their renderers disposed.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
+using Android.Content;
 using Android.OS;
+using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -28,7 +32,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application;
             Application.SetCurrentApplication(application);
-            PageTracker.Start();
+            PageTracker.Start(this);
         }
 
         protected override void OnStart()
@@ -69,16 +73,19 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>
-    /// Keeps Appearing and Disappearing in step with the pages on the screen, checked whenever the
-    /// main thread has no work due.
+    /// Keeps Appearing and Disappearing, and the renderers of the pages' elements, in step with
+    /// the pages on the screen, checked whenever the main thread has no work due.
     /// </summary>
     internal static class PageTracker
     {
+        private static readonly Dictionary<Page, List<IVisualElementRenderer>> renderers = new Dictionary<Page, List<IVisualElementRenderer>>();
         private static List<Page> shown = new List<Page>();
+        private static Context context;
         private static bool running;
 
-        internal static void Start()
+        internal static void Start(Context activity)
         {
+            context = activity;
             if (!running)
             {
                 running = true;
@@ -97,13 +104,55 @@ namespace Xamarin.Forms.Platform.Android
             foreach (Page gone in shown.Except(now).Reverse().ToList())
             {
                 gone.SendDisappearing();
+                renderers[gone].ForEach(renderer => Run(renderer, renderer.Dispose));
+                renderers.Remove(gone);
             }
             foreach (Page added in now.Except(shown).ToList())
             {
                 added.IsPlatformEnabled = true;
+                renderers[added] = new List<IVisualElementRenderer>();
+                Render(added, renderers[added]);
                 added.SendAppearing();
             }
             shown = now;
+        }
+
+        /// <summary>
+        /// Creates the renderer exported for the element and for each of its descendants that has
+        /// one (the pages inside a page have their own turn).
+        /// </summary>
+        private static void Render(Element element, List<IVisualElementRenderer> into)
+        {
+            Type handler = element is Page ? null : Registrar.Registered.GetHandlerType(element.GetType());
+            if (handler != null && element is VisualElement visual)
+            {
+                Run(handler, () =>
+                {
+                    var renderer = (IVisualElementRenderer)Activator.CreateInstance(handler, context);
+                    into.Add(renderer);
+                    Platform.SetRenderer(visual, renderer);
+                    renderer.SetElement(visual);
+                });
+            }
+            foreach (Element child in ((IElementController)element).LogicalChildren.Where(child => !(child is Page)))
+            {
+                Render(child, into);
+            }
+        }
+
+        /// <summary>
+        /// A renderer that needs more than the stand-in offers fails alone: the page goes on.
+        /// </summary>
+        private static void Run(object renderer, Action work)
+        {
+            try
+            {
+                work();
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine("[renderer] " + ((renderer as Type) ?? renderer.GetType()).Name + ": " + exception.Message);
+            }
         }
 
         private static void Collect(Page page, List<Page> into)

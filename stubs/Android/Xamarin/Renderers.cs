@@ -1,6 +1,8 @@
 // Stand-in for the renderer base classes and helpers of Xamarin.Forms.Platform.Android that the
-// app's renderers build on. Renderers are registered through ExportRenderer, but the stand-in
-// phone shows pages as text, so none is created and nothing is drawn.
+// app's renderers build on. The renderers exported for the elements of a shown page are created
+// by the page tracker (FormsAppCompatActivity) and given their element as Xamarin.Forms does:
+// OnElementChanged, then each property change of the element to OnElementPropertyChanged, until
+// the renderer is disposed. The stand-in phone shows pages as text, so nothing is drawn.
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
@@ -27,7 +29,32 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public abstract class VisualElementRenderer<TElement> : AViewGroup where TElement : VisualElement
+    public interface IVisualElementRenderer : IDisposable
+    {
+        AView View { get; }
+
+        void SetElement(VisualElement element);
+    }
+
+    /// <summary>
+    /// Which renderer draws an element.
+    /// </summary>
+    public static class Platform
+    {
+        private static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(IVisualElementRenderer), typeof(Platform), null);
+
+        public static IVisualElementRenderer GetRenderer(VisualElement bindable)
+        {
+            return (IVisualElementRenderer)bindable.GetValue(RendererProperty);
+        }
+
+        internal static void SetRenderer(VisualElement bindable, IVisualElementRenderer value)
+        {
+            bindable.SetValue(RendererProperty, value);
+        }
+    }
+
+    public abstract class VisualElementRenderer<TElement> : AViewGroup, IVisualElementRenderer where TElement : VisualElement
     {
         protected VisualElementRenderer(Context context) : base(context)
         {
@@ -35,12 +62,55 @@ namespace Xamarin.Forms.Platform.Android
 
         public TElement Element { get; private set; }
 
+        AView IVisualElementRenderer.View => this;
+
+        void IVisualElementRenderer.SetElement(VisualElement element)
+        {
+            TElement oldElement = Element;
+            if (oldElement != null)
+            {
+                oldElement.PropertyChanged -= ElementPropertyChanged;
+            }
+            Element = (TElement)element;
+            if (Element != null)
+            {
+                Element.PropertyChanged += ElementPropertyChanged;
+            }
+            OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, Element));
+        }
+
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {
         }
 
         protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Element != null)
+            {
+                Element.PropertyChanged -= ElementPropertyChanged;
+                Platform.SetRenderer(Element, null);
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// A renderer that needs more than the stand-in offers fails alone: the element and the
+        /// page go on.
+        /// </summary>
+        private void ElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            try
+            {
+                OnElementPropertyChanged(sender, e);
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine("[renderer] " + GetType().Name + ": " + exception.Message);
+            }
         }
     }
 
@@ -55,6 +125,7 @@ namespace Xamarin.Forms.Platform.Android
         protected void SetNativeControl(TNativeView control)
         {
             Control = control;
+            AddView(control);
         }
     }
 
@@ -70,12 +141,34 @@ namespace Xamarin.Forms.Platform.Android
         public EntryRenderer(Context context) : base(context)
         {
         }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        {
+            base.OnElementChanged(e);
+            if (Control == null && e.NewElement != null)
+            {
+                SetNativeControl(new FormsEditText(Context));
+            }
+        }
     }
 
+    /// <summary>
+    /// The native button clicks the element.
+    /// </summary>
     public class ButtonRenderer : ViewRenderer<Button, global::Android.Widget.Button>
     {
         public ButtonRenderer(Context context) : base(context)
         {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
+        {
+            base.OnElementChanged(e);
+            if (Control == null && e.NewElement != null)
+            {
+                SetNativeControl(new global::Android.Widget.Button(Context));
+                Control.Click += (sender, args) => ((IButtonController)Element)?.SendClicked();
+            }
         }
     }
 
@@ -103,7 +196,7 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>
     /// A fast renderer: the native radio button is the renderer itself.
     /// </summary>
-    public class RadioButtonRenderer : AppCompatRadioButton
+    public class RadioButtonRenderer : AppCompatRadioButton, IVisualElementRenderer
     {
         public RadioButtonRenderer(Context context) : base(context)
         {
@@ -111,7 +204,16 @@ namespace Xamarin.Forms.Platform.Android
 
         public RadioButton Element { get; private set; }
 
+        AView IVisualElementRenderer.View => this;
+
         protected AppCompatRadioButton Control => this;
+
+        void IVisualElementRenderer.SetElement(VisualElement element)
+        {
+            RadioButton oldElement = Element;
+            Element = (RadioButton)element;
+            OnElementChanged(new ElementChangedEventArgs<RadioButton>(oldElement, Element));
+        }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<RadioButton> e)
         {
