@@ -198,7 +198,9 @@ namespace DriveSimulator
                 calibrationState = CALIBRATION_FINISHED;
             }
             bool calibrating = calibrationState == CALIBRATION_WAIT_FOR_ENABLE || calibrationState == CALIBRATION_RUNNING;
-            bool enabled = get("2822:1") == 1 && (!has("2631:1") || trigger(get("2631:1"))) && !fault;
+            // Under manual control the app's run and stop govern the drive, not the enable command
+            // and terminal.
+            bool enabled = (manual || get("2822:1") == 1 && (!has("2631:1") || trigger(get("2631:1")))) && !fault;
             bool run = (isI900 || (manual ? get("2602:5") == 1 : trigger(get("2631:2")))) && !calibrating;
             bool running = enabled && run;
 

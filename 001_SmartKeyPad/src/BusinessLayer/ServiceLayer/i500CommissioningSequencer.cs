@@ -769,16 +769,16 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
 
                         calibrationVM.SetDictionaryForPropertyHandlers(PropertyHandlersDict);
 
-                        // Subscribed only while the start command is being built; the finally
-                        // block removes it again right away.
-                        MotorCalibrationi500Service.IsCalibrationStopPressed += _IsCalibrationStopPressed;
-                        try
+                        // Runs on the caller's thread and blocks it: it disables navigation,
+                        // runs the calibration sequence, then re-enables both buttons. The
+                        // command parameter must be a CalibrationResult whose token is polled
+                        // between steps.
+                        calibrationVM.CommandStartCalibration = new Command(delegate (object obj)
                         {
-                            // Runs on the caller's thread and blocks it: it disables navigation,
-                            // runs the calibration sequence, then re-enables both buttons. The
-                            // command parameter must be a CalibrationResult whose token is polled
-                            // between steps.
-                            calibrationVM.CommandStartCalibration = new Command(delegate (object obj)
+                            // Subscribed while the calibration runs, so the service's polling
+                            // loops end on a stop request.
+                            MotorCalibrationi500Service.IsCalibrationStopPressed += _IsCalibrationStopPressed;
+                            try
                             {
                                 MessagingCenter.Send(this, "Disable Next");
                                 MessagingCenter.Send(this, "Disable Back");
@@ -865,14 +865,12 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
                                     MessagingCenter.Send(this, "Enable Next");
                                     MessagingCenter.Send(this, "Enable Back");
                                 }
-
-
-                            });
-                        }
-                        finally
-                        {
-                            MotorCalibrationi500Service.IsCalibrationStopPressed -= _IsCalibrationStopPressed;
-                        }
+                            }
+                            finally
+                            {
+                                MotorCalibrationi500Service.IsCalibrationStopPressed -= _IsCalibrationStopPressed;
+                            }
+                        });
 
                         // Stopping keeps Next disabled but allows Back, so the user can leave the
                         // calibration page.
