@@ -1,0 +1,242 @@
+using System;
+using System.Linq;
+using System.Windows.Input;
+using Acr.UserDialogs;
+using DriveSimulator;
+using SmartKeyPad.Model;
+using SmartKeyPad.PresentationLayer.ViewModel;
+using SmartKeyPad.UI;
+using SmartKeyPad.ViewModel;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SmartKeyPad.Tests
+{
+    /// <summary>
+    /// Jobs: basic commissioning, motor calibration, manual control of an i500 (drive stand-ins on
+    /// 127.0.0.40 - 127.0.0.42). Several of the app's view models are internal; their public
+    /// members are reached by name.
+    /// </summary>
+    [Collection("app")]
+    public class CommissioningTests
+    {
+        private readonly AppFixture app;
+
+        public CommissioningTests(AppFixture app)
+        {
+            this.app = app;
+        }
+
+        private static BurgerMenuViewModel BurgerMenu => (BurgerMenuViewModel)App.BurgerMenuMasterPage.Master.BindingContext;
+
+        private static object Get(object viewModel, string property)
+        {
+            return viewModel.GetType().GetProperty(property).GetValue(viewModel);
+        }
+
+        private void Run(object viewModel, string command, object parameter = null)
+        {
+            app.OnMain(() => ((ICommand)Get(viewModel, command)).Execute(parameter));
+        }
+
+        private static long Value(Drive drive, string address)
+        {
+            string[] parts = address.Split(':');
+            lock (drive)
+            {
+                return BitConverter.ToInt64(drive.Read(Convert.ToInt32(parts[0], 16), int.Parse(parts[1])), 0);
+            }
+        }
+
+        private void Open(string title)
+        {
+            app.OnMain(() => BurgerMenu.SelectedBurgerMenu = BurgerMenu.BurgerMenuList.First(item => item.Title == title));
+        }
+
+        /// <summary>
+        /// Opens the wizard on a freshly connected drive and returns its container view model.
+        /// </summary>
+        private object OpenWizard(string address)
+        {
+            app.ConnectTo(address);
+            Open(LocalisedString.TXT_TITLE_BASICCOMMISSIONING);
+            app.WaitUntil(() => app.CurrentPage() is BasicCommissioningContainerPage);
+            return app.OnMain(() => app.CurrentPage().BindingContext);
+        }
+
+        /// <summary>
+        /// The view model of the step the wizard shows, once it is bound.
+        /// </summary>
+        private object Step(object wizard)
+        {
+            object step = null;
+            app.WaitUntil(() => (step = ((ContentView)Get(wizard, "ContainedView")).Content?.BindingContext) != null && step != wizard);
+            return step;
+        }
+
+        /// <summary>
+        /// Next, then the step the wizard shows once it is titled so (and Next is enabled).
+        /// </summary>
+        private object Next(object wizard, string title, bool waitForNext = true)
+        {
+            Run(wizard, "NextCommand", wizard);
+            app.WaitUntil(() => (string)Get(wizard, "HeaderLabelTXT") == title && (!waitForNext || (bool)Get(wizard, "IsNextButtonEnabled")), 30);
+            return Step(wizard);
+        }
+
+        private static object Item(object viewModel, string list, string label)
+        {
+            return ((System.Collections.IEnumerable)Get(viewModel, list)).Cast<TemplateBaseClass>().First(item => (string)Get(item, "ItemLabelText") == label);
+        }
+
+        /// <summary>
+        /// Leaves the wizard for the Diagnosis page, closing it when the app asks.
+        /// </summary>
+        private void LeaveWizard()
+        {
+            Open(LocalisedString.TXT_TITLE_DIAGNOSIS);
+            app.Answer(LocalisedString.TXT_CLOSE_COMMISSIONING_WIZARD_WARNING, 0);
+            app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
+        }
+
+        [Fact]
+        public void BasicCommissioningWritesEveryStepToTheDriveAndSavesAtTheEnd()
+        {
+            Drive drive = app.StartDrive("127.0.0.40", "i500demo");
+            lock (drive)
+            {
+                drive.Write(0x2B00, 0, new byte[] { 1 });
+            }
+            object wizard = OpenWizard("127.0.0.40");
+            object step = Step(wizard);
+            Run(step, "CommandButtonInfoPageStartClicked");
+            app.WaitUntil(() => (string)Get(step, "RecommendationLabelTXT") == LocalisedString.TXT_LOAD_DEFAULT_SETTING_SUCCESSFUL);
+            Assert.Equal(0, Value(drive, "2B00:0"));
+
+            step = Next(wizard, LocalisedString.TXT_MAINS_VOLTAGE);
+            app.WaitUntil(() => ((System.Collections.IList)Get(step, "MainsVoltageList")).Count == 2);
+            Run(step, "ItemSelectedCommand", Item(step, "MainsVoltageList", "480 Veff"));
+            // Leaving mid-way asks first; Cancel keeps the wizard.
+            Open(LocalisedString.TXT_TITLE_DIAGNOSIS);
+            app.Answer(LocalisedString.TXT_CLOSE_COMMISSIONING_WIZARD_WARNING, 1);
+            app.WaitUntil(() => app.CurrentPage() is BasicCommissioningContainerPage);
+
+            Next(wizard, LocalisedString.TXT_MOTOR_PARAMETERS);
+            Assert.Equal(2, Value(drive, "2540:1"));
+            step = Next(wizard, LocalisedString.TXT_MOTOR_CONTROL_MODE, false);
+            Run(step, "SelectCommand", "LINEARselected");
+            Run(step, "ItemSelectedCommand", Item(step, "MotorControlModeSelectionData", LocalisedString.TXT_HIGH));
+            step = Next(wizard, LocalisedString.TXT_STARTING_STOPPING);
+            Assert.Equal(7000, Value(drive, "2B09:1"));
+            Run(step, "ItemSelectedCommand", Item(step, "StartMethodData", LocalisedString.TXT_FLYING_RESTART));
+            Run(step, "ItemSelectedCommand", Item(step, "StopMethodData", LocalisedString.TXT_COAST_STOP));
+            step = Next(wizard, LocalisedString.TXT_LIMITS_AND_TIMES);
+            Assert.Equal(2, Value(drive, "2838:1"));
+            Assert.Equal(0, Value(drive, "2838:3"));
+            Assert.False((bool)Get(step, "DecelerationTimeVisibility"));
+            step = Next(wizard, LocalisedString.TXT_CONTROL_SOURCE, false);
+            Run(step, "ItemSelectedCommand", Item(step, "ControlSourceSelectionData", LocalisedString.TXT_TWO_WIRE_CONTROL));
+            step = Next(wizard, LocalisedString.TXT_SETPOINT_SOURCE, false);
+            Assert.Equal(12, Value(drive, "2631:8"));
+            Run(step, "ItemSelectedCommand", Item(step, "SetpointSourceSelectionData", LocalisedString.TXT_ANALOG_INPUT_1));
+            app.WaitUntil(() => (bool)Get(wizard, "IsNextButtonEnabled"));
+            step = Next(wizard, LocalisedString.TXT_END_OF_COMMISSIONING);
+            Assert.Equal(2, Value(drive, "2860:1"));
+
+            Run(step, "SaveCommand");
+            app.WaitUntil(() => (string)Get(step, "EndOfCommissioningInfoText") == LocalisedString.TXT_PARAMETERS_SAVE_SUCCESSFUL);
+            Assert.Equal(0, Value(drive, "2022:3"));
+            Run(wizard, "NextCommand", wizard);
+            app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
+        }
+
+        [Fact]
+        public void MotorCalibrationWaitsForAnInhibitedDriveRunsToDoneAndStopsMidWay()
+        {
+            Drive drive = app.StartDrive("127.0.0.41", "i500demo");
+            object wizard = OpenWizard("127.0.0.41");
+            try
+            {
+                Next(wizard, LocalisedString.TXT_MAINS_VOLTAGE);
+                Next(wizard, LocalisedString.TXT_MOTOR_PARAMETERS);
+                for (int run = 0; run < 2; run++)
+                {
+                    object step = run == 0 ? Next(wizard, LocalisedString.TXT_MOTOR_CONTROL_MODE, false) : Step(wizard);
+                    Run(step, "SelectCommand", "SLVCselected");
+                    step = Next(wizard, "Motor Calibration", false);
+                    Assert.Equal(4, Value(drive, "2C00:0"));
+
+                    // The drive runs, so the page holds the start back and tells why.
+                    System.Threading.Thread.Sleep(1500);
+                    Assert.False((bool)Get(step, "IsStartEnabled"));
+                    Assert.Equal(LocalisedString.TXT_MOTOR_IS_ENERGIZED, Get(step, "CalibrationStatusText"));
+                    app.OnMain(() => BurgerMenu.BurgerMenuImageTapCommand.Execute("imgInhibitController"));
+                    app.WaitUntil(() => (bool)Get(step, "IsStartEnabled"));
+                    Run(step, "CommandButtonStartClicked");
+                    if (run == 0)
+                    {
+                        app.WaitUntil(() => (string)Get(step, "CalibrationStatusText") == LocalisedString.TXT_CALIBRATION_SUCCESSFUL, 30);
+                        Assert.Equal(0, Value(drive, "2823:2"));
+                        Assert.Equal(1, Value(drive, "2822:1"));
+                        Run(wizard, "BackCommand", wizard);
+                        app.WaitUntil(() => (string)Get(wizard, "HeaderLabelTXT") == LocalisedString.TXT_MOTOR_CONTROL_MODE);
+                    }
+                    else
+                    {
+                        app.WaitUntil(() => Value(drive, "2823:2") == 8);
+                        Run(step, "CommandButtonStopClicked");
+                        app.WaitUntil(() => (string)Get(step, "CalibrationStatusText") == LocalisedString.TXT_CALIBRATION_FAILURE, 30);
+                        Assert.Equal(15, Value(drive, "2823:2"));
+                    }
+                }
+            }
+            finally
+            {
+                LeaveWizard();
+            }
+        }
+
+        [Fact]
+        public void ManualControlTakesAnInhibitedDriveRunsItAtTheSetpointAndStops()
+        {
+            Drive drive = app.StartDrive("127.0.0.42", "i500demo");
+            app.ConnectTo("127.0.0.42");
+            Open(LocalisedString.TXT_MANUAL_CONTROL);
+            app.WaitUntil(() => app.CurrentPage() is ManualControlPage);
+            var start = app.OnMain(() => (ManualControlViewModel)app.CurrentPage().BindingContext);
+
+            // The drive runs from its terminals: control is refused with the reason.
+            app.OnMain(() => start.ShowManualControl());
+            app.WaitUntil(() => app.CurrentPage() is ManualControlNotReadyTakeControl);
+            object refused = app.OnMain(() => app.CurrentPage().BindingContext);
+            Assert.True((bool)Get(refused, "NotInhibited"));
+            Assert.False((bool)Get(refused, "FullControl"));
+            Run(refused, "CommandInhibitController");
+            app.WaitUntil(() => Value(drive, "2822:1") == 0);
+            Run(refused, "BackCommand");
+            app.WaitUntil(() => app.CurrentPage() is ManualControlPage);
+            // The page gives up control as it appears again; the user taps START after that.
+            System.Threading.Thread.Sleep(1000);
+            app.OnMain(() => start.ShowManualControl());
+            app.WaitUntil(() => app.CurrentPage() is ManualControlMain);
+            var main = app.OnMain(() => (ManualControlMainViewModel)app.CurrentPage().BindingContext);
+            Assert.Equal(2, Value(drive, "2602:3"));
+            Run(main, "StartCommand");
+            app.WaitUntil(() => main.SpeedoMeterMainValue > 19.5f);
+            Assert.Equal(1, Value(drive, "2602:5"));
+            app.OnMain(() => main.ProgressBarValue = 300);
+            Run(main, "DragCompletedCommand");
+            app.WaitUntil(() => main.SpeedoMeterMainValue > 29.5f);
+            Run(main, "ReverseCommand");
+            app.WaitUntil(() => main.SpeedoMeterMainValue < -29.5f);
+            Assert.Equal(-300, Value(drive, "2602:6"));
+            long watchdog = Value(drive, "2602:10");
+            Run(main, "StopCommand");
+            app.WaitUntil(() => main.SpeedoMeterMainValue == 0);
+            Assert.Equal(0, Value(drive, "2602:5"));
+            Assert.True(Value(drive, "2602:10") > watchdog);
+            Run(main, "BackCommand");
+            app.WaitUntil(() => app.CurrentPage() is ManualControlPage);
+        }
+    }
+}
