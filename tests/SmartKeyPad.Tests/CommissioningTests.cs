@@ -90,10 +90,14 @@ namespace SmartKeyPad.Tests
         }
 
         /// <summary>
-        /// Leaves the wizard for the Diagnosis page, closing it when the app asks.
+        /// Leaves a wizard still shown for the Diagnosis page, closing it when the app asks.
         /// </summary>
         private void LeaveWizard()
         {
+            if (!app.OnMain(() => app.CurrentPage() is BasicCommissioningContainerPage))
+            {
+                return;
+            }
             Open(LocalisedString.TXT_TITLE_DIAGNOSIS);
             app.Answer(LocalisedString.TXT_CLOSE_COMMISSIONING_WIZARD_WARNING, 0);
             app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
@@ -108,46 +112,53 @@ namespace SmartKeyPad.Tests
                 drive.Write(0x2B00, 0, new byte[] { 1 });
             }
             object wizard = OpenWizard("127.0.0.40");
-            object step = Step(wizard);
-            Run(step, "CommandButtonInfoPageStartClicked");
-            app.WaitUntil(() => (string)Get(step, "RecommendationLabelTXT") == LocalisedString.TXT_LOAD_DEFAULT_SETTING_SUCCESSFUL);
-            Assert.Equal(0, Value(drive, "2B00:0"));
+            try
+            {
+                object step = Step(wizard);
+                Run(step, "CommandButtonInfoPageStartClicked");
+                app.WaitUntil(() => (string)Get(step, "RecommendationLabelTXT") == LocalisedString.TXT_LOAD_DEFAULT_SETTING_SUCCESSFUL);
+                Assert.Equal(0, Value(drive, "2B00:0"));
 
-            step = Next(wizard, LocalisedString.TXT_MAINS_VOLTAGE);
-            app.WaitUntil(() => ((System.Collections.IList)Get(step, "MainsVoltageList")).Count == 2);
-            Run(step, "ItemSelectedCommand", Item(step, "MainsVoltageList", "480 Veff"));
-            // Leaving mid-way asks first; Cancel keeps the wizard.
-            Open(LocalisedString.TXT_TITLE_DIAGNOSIS);
-            app.Answer(LocalisedString.TXT_CLOSE_COMMISSIONING_WIZARD_WARNING, 1);
-            app.WaitUntil(() => app.CurrentPage() is BasicCommissioningContainerPage);
+                step = Next(wizard, LocalisedString.TXT_MAINS_VOLTAGE);
+                app.WaitUntil(() => ((System.Collections.IList)Get(step, "MainsVoltageList")).Count == 2);
+                Run(step, "ItemSelectedCommand", Item(step, "MainsVoltageList", "480 Veff"));
+                // Leaving mid-way asks first; Cancel keeps the wizard.
+                Open(LocalisedString.TXT_TITLE_DIAGNOSIS);
+                app.Answer(LocalisedString.TXT_CLOSE_COMMISSIONING_WIZARD_WARNING, 1);
+                app.WaitUntil(() => app.CurrentPage() is BasicCommissioningContainerPage);
 
-            Next(wizard, LocalisedString.TXT_MOTOR_PARAMETERS);
-            Assert.Equal(2, Value(drive, "2540:1"));
-            step = Next(wizard, LocalisedString.TXT_MOTOR_CONTROL_MODE, false);
-            Run(step, "SelectCommand", "LINEARselected");
-            Run(step, "ItemSelectedCommand", Item(step, "MotorControlModeSelectionData", LocalisedString.TXT_HIGH));
-            step = Next(wizard, LocalisedString.TXT_STARTING_STOPPING);
-            Assert.Equal(7000, Value(drive, "2B09:1"));
-            Run(step, "ItemSelectedCommand", Item(step, "StartMethodData", LocalisedString.TXT_FLYING_RESTART));
-            Run(step, "ItemSelectedCommand", Item(step, "StopMethodData", LocalisedString.TXT_COAST_STOP));
-            step = Next(wizard, LocalisedString.TXT_LIMITS_AND_TIMES);
-            Assert.Equal(2, Value(drive, "2838:1"));
-            Assert.Equal(0, Value(drive, "2838:3"));
-            Assert.False((bool)Get(step, "DecelerationTimeVisibility"));
-            step = Next(wizard, LocalisedString.TXT_CONTROL_SOURCE, false);
-            Run(step, "ItemSelectedCommand", Item(step, "ControlSourceSelectionData", LocalisedString.TXT_TWO_WIRE_CONTROL));
-            step = Next(wizard, LocalisedString.TXT_SETPOINT_SOURCE, false);
-            Assert.Equal(12, Value(drive, "2631:8"));
-            Run(step, "ItemSelectedCommand", Item(step, "SetpointSourceSelectionData", LocalisedString.TXT_ANALOG_INPUT_1));
-            app.WaitUntil(() => (bool)Get(wizard, "IsNextButtonEnabled"));
-            step = Next(wizard, LocalisedString.TXT_END_OF_COMMISSIONING);
-            Assert.Equal(2, Value(drive, "2860:1"));
+                Next(wizard, LocalisedString.TXT_MOTOR_PARAMETERS);
+                Assert.Equal(2, Value(drive, "2540:1"));
+                step = Next(wizard, LocalisedString.TXT_MOTOR_CONTROL_MODE, false);
+                Run(step, "SelectCommand", "LINEARselected");
+                Run(step, "ItemSelectedCommand", Item(step, "MotorControlModeSelectionData", LocalisedString.TXT_HIGH));
+                step = Next(wizard, LocalisedString.TXT_STARTING_STOPPING);
+                Assert.Equal(7000, Value(drive, "2B09:1"));
+                Run(step, "ItemSelectedCommand", Item(step, "StartMethodData", LocalisedString.TXT_FLYING_RESTART));
+                Run(step, "ItemSelectedCommand", Item(step, "StopMethodData", LocalisedString.TXT_COAST_STOP));
+                step = Next(wizard, LocalisedString.TXT_LIMITS_AND_TIMES);
+                Assert.Equal(2, Value(drive, "2838:1"));
+                Assert.Equal(0, Value(drive, "2838:3"));
+                Assert.False((bool)Get(step, "DecelerationTimeVisibility"));
+                step = Next(wizard, LocalisedString.TXT_CONTROL_SOURCE, false);
+                Run(step, "ItemSelectedCommand", Item(step, "ControlSourceSelectionData", LocalisedString.TXT_TWO_WIRE_CONTROL));
+                step = Next(wizard, LocalisedString.TXT_SETPOINT_SOURCE, false);
+                Assert.Equal(12, Value(drive, "2631:8"));
+                Run(step, "ItemSelectedCommand", Item(step, "SetpointSourceSelectionData", LocalisedString.TXT_ANALOG_INPUT_1));
+                app.WaitUntil(() => (bool)Get(wizard, "IsNextButtonEnabled"));
+                step = Next(wizard, LocalisedString.TXT_END_OF_COMMISSIONING);
+                Assert.Equal(2, Value(drive, "2860:1"));
 
-            Run(step, "SaveCommand");
-            app.WaitUntil(() => (string)Get(step, "EndOfCommissioningInfoText") == LocalisedString.TXT_PARAMETERS_SAVE_SUCCESSFUL);
-            Assert.Equal(0, Value(drive, "2022:3"));
-            Run(wizard, "NextCommand", wizard);
-            app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
+                Run(step, "SaveCommand");
+                app.WaitUntil(() => (string)Get(step, "EndOfCommissioningInfoText") == LocalisedString.TXT_PARAMETERS_SAVE_SUCCESSFUL);
+                Assert.Equal(0, Value(drive, "2022:3"));
+                Run(wizard, "NextCommand", wizard);
+                app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
+            }
+            finally
+            {
+                LeaveWizard();
+            }
         }
 
         [Fact]
