@@ -151,7 +151,13 @@ namespace SmartKeyPad.Tests
 
                 Run(step, "SaveCommand");
                 app.WaitUntil(() => (string)Get(step, "EndOfCommissioningInfoText") == LocalisedString.TXT_PARAMETERS_SAVE_SUCCESSFUL);
-                Assert.Equal(0, Value(drive, "2022:3"));
+                // The drive saved the set: loading the saved set brings the wizard's voltage back.
+                lock (drive)
+                {
+                    drive.Write(0x2540, 1, new byte[] { 1 });
+                    drive.Write(0x2022, 4, new byte[] { 1 });
+                }
+                Assert.Equal(2, Value(drive, "2540:1"));
                 Run(wizard, "NextCommand", wizard);
                 app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
             }

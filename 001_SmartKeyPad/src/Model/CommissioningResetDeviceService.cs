@@ -16,7 +16,7 @@ namespace SmartKeyPad.Model
     {
         /// <summary>
         /// Shared static state: once resetErrorEnum leaves None, EnableController and FunctionSave
-        /// skip their writes, and nothing in this class sets it back to None.
+        /// skip their writes, until the next load of the default settings starts.
         /// </summary>
         static ResetDeviceViewModel.ResetError resetErrorEnum = ResetDeviceViewModel.ResetError.None;
         static string errorMessage = null;
@@ -44,6 +44,7 @@ namespace SmartKeyPad.Model
         {
             // Order matters: the controller is inhibited (2822:1 = 0), the factory load runs, then
             // the controller is enabled again only if no error was recorded.
+            resetErrorEnum = ResetDeviceViewModel.ResetError.None;
             InhibitController();
             StartLoadDefaultSetting();
             EnableController();
@@ -58,8 +59,8 @@ namespace SmartKeyPad.Model
         public static bool FunctionSave()
         {
 
-            // Saving only runs when no earlier step recorded an error; otherwise this returns the
-            // last stored isSaveSuccessful.
+            // Saving only runs when no earlier step recorded an error; otherwise it reports failure.
+            isSaveSuccessful = false;
             if (resetErrorEnum == ResetDeviceViewModel.ResetError.None)
             {
                 // Writes 1 to 2022:3 to start the save, then polls the same parameter until it
@@ -97,8 +98,6 @@ namespace SmartKeyPad.Model
                 }
                 if (!isErrorOccured)
                 {
-                    // Once true it stays true for later calls, because nothing here sets it back
-                    // to false.
                     isSaveSuccessful = true;
                 }
 
