@@ -140,6 +140,15 @@ namespace SmartKeyPad.Tests
                 Assert.Equal(2, Value(drive, "2838:1"));
                 Assert.Equal(0, Value(drive, "2838:3"));
                 Assert.False((bool)Get(step, "DecelerationTimeVisibility"));
+                Run(step, "EditImageCommand", "MaximumFrequencyButton");
+                app.WaitUntil(() => app.CurrentPage() is ParameterSetAnalogValuePage);
+                app.OnMain(() =>
+                {
+                    app.CurrentPage().FindByName<Entry>("valueTextBox").Text = "60";
+                    ((IButtonController)app.CurrentPage().FindByName<Button>("buttonAccept")).SendClicked();
+                });
+                app.WaitUntil(() => (string)Get(step, "MaxfreqValue") == "60.0 Hz" && app.CurrentPage() is BasicCommissioningContainerPage);
+                Assert.Equal(600, Value(drive, "2916:0"));
                 step = Next(wizard, LocalisedString.TXT_CONTROL_SOURCE, false);
                 Run(step, "ItemSelectedCommand", Item(step, "ControlSourceSelectionData", LocalisedString.TXT_TWO_WIRE_CONTROL));
                 step = Next(wizard, LocalisedString.TXT_SETPOINT_SOURCE, false);
