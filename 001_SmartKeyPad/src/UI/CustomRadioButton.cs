@@ -73,18 +73,28 @@ namespace SmartKeyPad.UI
             if (row != null && ItemSelectedCommand != null && ItemSelectedCommand.CanExecute(row.Item))
             {
                 ItemSelectedCommand.Execute(row.Item);
+                ShowRows(row.Item);
             }
         }
 
         /// <summary>
-        /// Rows are made again when the options or the selection change. The selection is often a
-        /// new object, so it is matched by its label text as well as by reference.
+        /// Rows are made again when the options or the selection change, and when an option is
+        /// tapped, as a radio button marks its choice.
         /// </summary>
         private static void OnItemsChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var radioButton = (CustomRadioButton)bindable;
-            var selected = radioButton.CurrentSelectedItem == null ? null : new ListofItems(radioButton.CurrentSelectedItem);
-            radioButton.ItemsSource = radioButton.ItemList?.Select(item =>
+            radioButton.ShowRows(radioButton.CurrentSelectedItem);
+        }
+
+        /// <summary>
+        /// The selection is often a new object, so it is matched by its label text as well as by
+        /// reference.
+        /// </summary>
+        private void ShowRows(TemplateBaseClass selectedItem)
+        {
+            var selected = selectedItem == null ? null : new ListofItems(selectedItem);
+            ItemsSource = ItemList?.Select(item =>
             {
                 var row = new ListofItems(item);
                 row.IsSelected = selected != null && (ReferenceEquals(item, selected.Item) || row.ListItemLabel == selected.ListItemLabel);
