@@ -14,7 +14,7 @@ namespace SmartKeyPad.Tests
 {
     /// <summary>
     /// Jobs: basic commissioning, motor calibration, manual control of an i500 (drive stand-ins on
-    /// 127.0.0.40 - 127.0.0.42). Several of the app's view models are internal; their public
+    /// 127.0.0.40 - 127.0.0.42, the IOFW6 drive on 127.0.0.70). Several of the app's view models are internal; their public
     /// members are reached by name.
     /// </summary>
     [Collection("app")]
@@ -167,6 +167,47 @@ namespace SmartKeyPad.Tests
                     drive.Write(0x2022, 4, new byte[] { 1 });
                 }
                 Assert.Equal(2, Value(drive, "2540:1"));
+                Run(wizard, "NextCommand", wizard);
+                app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
+            }
+            finally
+            {
+                LeaveWizard();
+            }
+        }
+
+        [Fact]
+        public void BasicCommissioningOfAnIofw6DriveTakesItsRampTimesAndEndsAfterTheLimits()
+        {
+            Drive drive = app.StartDrive("127.0.0.70", "i500m");
+            object wizard = OpenWizard("127.0.0.70");
+            try
+            {
+                object step = Next(wizard, LocalisedString.TXT_MAINS_VOLTAGE);
+                app.WaitUntil(() => ((System.Collections.IList)Get(step, "MainsVoltageList")).Count == 2);
+                Run(step, "ItemSelectedCommand", Item(step, "MainsVoltageList", "480 Veff"));
+                Next(wizard, LocalisedString.TXT_MOTOR_PARAMETERS);
+                Assert.Equal(2, Value(drive, "2540:1"));
+                step = Next(wizard, LocalisedString.TXT_MOTOR_CONTROL_MODE, false);
+                Run(step, "SelectCommand", "LINEARselected");
+                Run(step, "ItemSelectedCommand", Item(step, "MotorControlModeSelectionData", LocalisedString.TXT_HIGH));
+                Next(wizard, LocalisedString.TXT_STARTING_STOPPING);
+                step = Next(wizard, LocalisedString.TXT_LIMITS_AND_TIMES);
+                Assert.True((bool)Get(step, "DecelerationTimeVisibility"));
+                Run(step, "EditImageCommand", "DecelerationTime1Button");
+                app.WaitUntil(() => app.CurrentPage() is ParameterSetAnalogValuePage);
+                app.OnMain(() =>
+                {
+                    app.CurrentPage().FindByName<Entry>("valueTextBox").Text = "7.5";
+                    ((IButtonController)app.CurrentPage().FindByName<Button>("buttonAccept")).SendClicked();
+                });
+                app.WaitUntil(() => (string)Get(step, "DeceTimeValue") == "7.5 s" && app.CurrentPage() is BasicCommissioningContainerPage);
+                Assert.Equal(75, Value(drive, "291D:2"));
+
+                // No control and setpoint source steps: the limits lead to the end.
+                step = Next(wizard, LocalisedString.TXT_END_OF_COMMISSIONING);
+                Run(step, "SaveCommand");
+                app.WaitUntil(() => (string)Get(step, "EndOfCommissioningInfoText") == LocalisedString.TXT_PARAMETERS_SAVE_SUCCESSFUL);
                 Run(wizard, "NextCommand", wizard);
                 app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
             }

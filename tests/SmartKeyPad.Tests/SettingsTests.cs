@@ -123,7 +123,7 @@ namespace SmartKeyPad.Tests
             Assert.False(about.PackageListVisibility);
             app.OnMain(() => about.TapCommand.Execute(null));
             Assert.True(about.PackageListVisibility);
-            Assert.Matches(@"ERRORHINTS \n001 - i500demo\.en 1\n002 - i900demo\.en 1\n\nDEVICE DESCRIPTIONS\n001 - i500demo\n002 - i900demo\n$", about.ErrorHintsAndPackagesText);
+            Assert.Matches(@"ERRORHINTS \n001 - i500demo\.en 1\n002 - i900demo\.en 1\n\nDEVICE DESCRIPTIONS\n001 - i500demo\n002 - i500m\n003 - i900demo\n$", about.ErrorHintsAndPackagesText);
 
             app.OnMain(() => about.BackCommand.Execute(null));
             Close(settings);
