@@ -107,6 +107,17 @@ namespace Xamarin.Forms.Platform.Android
                 renderers[gone].ForEach(renderer => Run(renderer, renderer.Dispose));
                 renderers.Remove(gone);
             }
+            foreach (Page kept in now.Intersect(shown).ToList())
+            {
+                // Views swapped into a shown page get their renderers; those of views taken out
+                // are disposed.
+                foreach (IVisualElementRenderer renderer in renderers[kept].Where(renderer => !Within(renderer.Element, kept)).ToList())
+                {
+                    renderers[kept].Remove(renderer);
+                    Run(renderer, renderer.Dispose);
+                }
+                Render(kept, renderers[kept]);
+            }
             foreach (Page added in now.Except(shown).ToList())
             {
                 added.IsPlatformEnabled = true;
@@ -124,7 +135,7 @@ namespace Xamarin.Forms.Platform.Android
         private static void Render(Element element, List<IVisualElementRenderer> into)
         {
             Type handler = element is Page ? null : Registrar.Registered.GetHandlerType(element.GetType());
-            if (handler != null && element is VisualElement visual)
+            if (handler != null && element is VisualElement visual && Platform.GetRenderer(visual) == null)
             {
                 Run(handler, () =>
                 {
@@ -138,6 +149,15 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Render(child, into);
             }
+        }
+
+        private static bool Within(Element element, Page page)
+        {
+            while (element != null && element != page)
+            {
+                element = element.Parent;
+            }
+            return element == page;
         }
 
         /// <summary>

@@ -33,6 +33,8 @@ namespace Xamarin.Forms.Platform.Android
     {
         AView View { get; }
 
+        VisualElement Element { get; }
+
         void SetElement(VisualElement element);
     }
 
@@ -63,6 +65,8 @@ namespace Xamarin.Forms.Platform.Android
         public TElement Element { get; private set; }
 
         AView IVisualElementRenderer.View => this;
+
+        VisualElement IVisualElementRenderer.Element => Element;
 
         void IVisualElementRenderer.SetElement(VisualElement element)
         {
@@ -205,6 +209,8 @@ namespace Xamarin.Forms.Platform.Android
         public RadioButton Element { get; private set; }
 
         AView IVisualElementRenderer.View => this;
+
+        VisualElement IVisualElementRenderer.Element => Element;
 
         protected AppCompatRadioButton Control => this;
 
