@@ -268,9 +268,9 @@ namespace SmartKeyPad.Droid
                     alert.SetButton(LocalisedString.TXT_YES_CAMEL_CASE, (c, ev) =>
                     {
                         // Handle functionality of Rewrite existing file.
-                        if (GDCFileServiceSharedInstance.DeleteGDCFile(FileStorageType.LOCAL, CurrentFileName))
+                        if (GDCFileServiceSharedInstance.DeleteGDCFile(FileStorageType.Download, CurrentFileName))
                         {
-                            GDCFileServiceSharedInstance.WriteHeaderAndParameterSetEntries(CurrentFileName, fileModel, FileStorageType.LOCAL);
+                            GDCFileServiceSharedInstance.WriteHeaderAndParameterSetEntries(CurrentFileName, fileModel, FileStorageType.Download);
                         }
 
                         App.RefreshScopedStorageList(false,true);
@@ -281,7 +281,7 @@ namespace SmartKeyPad.Droid
                         // Handle functionality of rename the current file with updated name.
                         CurrentFileName = UpdatedFileName;
 
-                        GDCFileServiceSharedInstance.WriteHeaderAndParameterSetEntries(CurrentFileName, fileModel, FileStorageType.LOCAL);
+                        GDCFileServiceSharedInstance.WriteHeaderAndParameterSetEntries(CurrentFileName, fileModel, FileStorageType.Download);
                         App.RefreshScopedStorageList(false, true);
 
                     });
@@ -289,7 +289,7 @@ namespace SmartKeyPad.Droid
                 }
                 else if (!CurrentFileName.Equals(FileModel.FileHeader.FileName))
                 {
-                    GDCFileServiceSharedInstance.WriteHeaderAndParameterSetEntries(CurrentFileName, fileModel, FileStorageType.LOCAL);
+                    GDCFileServiceSharedInstance.WriteHeaderAndParameterSetEntries(CurrentFileName, fileModel, FileStorageType.Download);
                 }
                 else
                 {

@@ -218,7 +218,9 @@ namespace SmartKeyPad.Tests
                 ((TapGestureRecognizer)file.GestureRecognizers[0]).SendTapped(file);
                 page.NextCommand.Execute(null);
             });
-            app.WaitUntil(() => page.ContainedView.Content is GDCDriveFoundView || page.ContainedView.Content is DriveDescriptionUnavailableView);
+            // The found view is shown before its drive is chosen, and before a missing
+            // description replaces it.
+            app.WaitUntil(() => ((page.ContainedView.Content as GDCDriveFoundView)?.BindingContext as GDCDriveFoundViewModel)?.SelectedDrive != null || page.ContainedView.Content is DriveDescriptionUnavailableView);
             return page;
         }
 
@@ -244,16 +246,24 @@ namespace SmartKeyPad.Tests
             File.WriteAllText(sent, Gdc("Sent 35", "PDBI500DEMO0001", "2001;0;Sent", "2911;1;42.5"));
             app.ShowConnectPage();
 
-            app.OnMain(() =>
+            Action open = () => app.OnMain(() =>
             {
                 Context context = Android.App.Application.Context;
                 var intent = new Intent(context, typeof(OpenGDCActivity)) { Action = Intent.ActionView };
                 intent.SetData(Android.Net.Uri.Parse(new Uri(sent).AbsoluteUri));
                 context.StartActivity(intent);
             });
+            open();
 
             app.WaitUntil(() => app.CurrentPage() is TransferPage page && ((TransferViewModel)page.BindingContext).DownloadedFileList.Any(f => f.FileName == "Sent 35"));
-            Assert.Equal(File.ReadAllText(sent), File.ReadAllText(Path.Combine(Folder("Imported"), "Sent 35.gdc")));
+            string imported = Path.Combine(Folder("Imported"), "Sent 35.gdc");
+            Assert.Equal(File.ReadAllText(sent), File.ReadAllText(imported));
+
+            // A changed copy of the same file, opened again and answered Yes, replaces the import.
+            File.WriteAllText(sent, Gdc("Sent 35", "PDBI500DEMO0001", "2001;0;Sent", "2911;1;47.5"));
+            open();
+            app.Answer(LocalisedString.TXT_PARAMETER_SET_OVERWRITE_PERMISSION, 0);
+            app.WaitUntil(() => File.Exists(imported) && File.ReadAllText(imported).Contains(";1;47.5"));
         }
     }
 }
