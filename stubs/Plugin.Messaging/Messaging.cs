@@ -16,6 +16,8 @@ namespace Plugin.Messaging
 
         string Message { get; }
 
+        bool IsHtml { get; }
+
         IList<string> Attachments { get; }
     }
 
@@ -52,9 +54,10 @@ namespace Plugin.Messaging
             return this;
         }
 
-        public EmailMessageBuilder Body(string body)
+        public EmailMessageBuilder BodyAsHtml(string htmlBody)
         {
-            message.Message = body;
+            message.Message = htmlBody;
+            message.IsHtml = true;
             return this;
         }
 
@@ -76,6 +79,8 @@ namespace Plugin.Messaging
             public string Subject { get; set; }
 
             public string Message { get; set; }
+
+            public bool IsHtml { get; set; }
 
             public IList<string> Attachments { get; } = new List<string>();
         }
@@ -104,6 +109,7 @@ namespace Plugin.Messaging
             var text = new StringBuilder();
             text.AppendLine("To: " + string.Join(", ", email.Recipients));
             text.AppendLine("Subject: " + email.Subject);
+            text.AppendLine("Content-Type: " + (email.IsHtml ? "text/html" : "text/plain"));
             foreach (string attachment in email.Attachments)
             {
                 if (File.Exists(attachment))

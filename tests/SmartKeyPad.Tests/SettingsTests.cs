@@ -145,6 +145,7 @@ namespace SmartKeyPad.Tests
             Assert.Equal("tel:+49%20511%20", Xamarin.Essentials.Launcher.OpenedUris.Last());
             string mail = File.ReadAllText(new DirectoryInfo(Path.Combine(app.DataFolder, "outbox")).GetFiles("*.txt").OrderBy(file => file.LastWriteTimeUtc).Last().FullName);
             Assert.StartsWith("To: help@example.org\n", mail);
+            Assert.Contains("\nContent-Type: text/html\n", mail);
             Assert.Contains("Jane Doe", mail);
         }
 

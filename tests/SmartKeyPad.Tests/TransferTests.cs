@@ -194,6 +194,7 @@ namespace SmartKeyPad.Tests
             string mail = null;
             app.WaitUntil(() => (mail = Directory.Exists(outbox) ? Directory.GetFiles(outbox, "*.txt").Select(File.ReadAllText).FirstOrDefault(m => m.Contains("Mail 33.gdc")) : null) != null);
             Assert.StartsWith("To: " + Common.AppPreferencesData.ServiceMailAddress, mail);
+            Assert.Contains("\nContent-Type: text/html\n", mail);
             string attachment = mail.Split('\n').Single(l => l.StartsWith("Attachment: ")).Substring(12).Trim();
             Assert.Equal(File.ReadAllText(Path.Combine(Folder("LanrovelSmartKeypad"), "Mail 33.gdc")), File.ReadAllText(attachment));
         }

@@ -15,7 +15,7 @@ namespace SmartKeyPad.Util
             {
                 return;
             }
-            EmailMessageBuilder builder = new EmailMessageBuilder().To(to).Subject(subject).Body(body);
+            EmailMessageBuilder builder = new EmailMessageBuilder().To(to).Subject(subject).BodyAsHtml(body);
             if (!string.IsNullOrEmpty(attachmentPath))
             {
                 builder.WithAttachment(attachmentPath, "application/octet-stream");
