@@ -151,6 +151,17 @@ namespace SmartKeyPad.Tests
                 Assert.Equal(600, Value(drive, "2916:0"));
                 step = Next(wizard, LocalisedString.TXT_CONTROL_SOURCE, false);
                 Run(step, "ItemSelectedCommand", Item(step, "ControlSourceSelectionData", LocalisedString.TXT_TWO_WIRE_CONTROL));
+                // Digital output 1 offers its seven functions; the one picked reaches the drive.
+                Run(step, "EditImageCommand", "DigitalInput1Button");
+                app.WaitUntil(() => app.CurrentPage() is ParameterAllowedValueListPage);
+                var outputs = app.OnMain(() => (ParameterAllowedValueListViewModel)app.CurrentPage().BindingContext);
+                Assert.Equal(new[] { "50", "51", "52", "53", "56", "58", "115" }, app.OnMain(() => outputs.ParameterAllowedValueList.Select(v => v.ParameterValue).ToArray()));
+                app.OnMain(() =>
+                {
+                    outputs.SelectedParameterValue = outputs.ParameterAllowedValueList[5];
+                    ((IButtonController)app.CurrentPage().FindByName<Button>("buttonParamAllowValListAccept")).SendClicked();
+                });
+                app.WaitUntil(() => app.CurrentPage() is BasicCommissioningContainerPage && Value(drive, "2634:2") == 58);
                 step = Next(wizard, LocalisedString.TXT_SETPOINT_SOURCE, false);
                 Assert.Equal(12, Value(drive, "2631:8"));
                 Run(step, "ItemSelectedCommand", Item(step, "SetpointSourceSelectionData", LocalisedString.TXT_ANALOG_INPUT_1));
