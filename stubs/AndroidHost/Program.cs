@@ -3,6 +3,8 @@
 // --open FILE.gdc, hands the file to the activity that declares the VIEW filter), shows the
 // current page as text and takes typed touches on stdin:
 //   tap N, type N TEXT, back, menu, wait SECONDS, show, quit.
+// `type` on an entry focuses it, sets the text and completes it; on a slider it sets the value and
+// ends the drag. What each shown canvas drew is saved as a PNG in the data folder's screen/.
 // Addresses handed to other apps, intents for other apps and composed mails are printed.
 using System;
 using System.Collections.Generic;
@@ -16,6 +18,8 @@ using Acr.UserDialogs;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
@@ -29,6 +33,8 @@ namespace AndroidHost
         private static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
         private static readonly HashSet<string> mails = new HashSet<string>();
         private static string outbox;
+        private static string screen;
+        private static int canvases;
 
         public static int Main(string[] args)
         {
@@ -43,7 +49,9 @@ namespace AndroidHost
                 }
             }
             string data = System.Environment.GetEnvironmentVariable("SMARTKEYPAD_DATA");
-            outbox = Path.Combine(string.IsNullOrEmpty(data) ? Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".local", "share", "SmartKeyPad") : data, "outbox");
+            data = string.IsNullOrEmpty(data) ? Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".local", "share", "SmartKeyPad") : data;
+            outbox = Path.Combine(data, "outbox");
+            screen = Path.Combine(data, "screen");
             ReportMails(false);
             Xamarin.Essentials.Launcher.Opened += uri => Console.WriteLine("[opened by another app] " + uri);
             ActivityThread.OtherAppStarted += intent => Console.WriteLine("[another app started] " + intent.Action + " " + intent.Data);
@@ -277,7 +285,7 @@ namespace AndroidHost
             Action<string> type = Screen()[number - 1].Type;
             if (type == null)
             {
-                return "not an entry" + System.Environment.NewLine;
+                return "not an entry or slider" + System.Environment.NewLine;
             }
             type(text);
             return string.Empty;
@@ -289,6 +297,7 @@ namespace AndroidHost
         private static List<(string Text, Func<string> Tap, Action<string> Type)> Screen()
         {
             var items = new List<(string, Func<string>, Action<string>)>();
+            canvases = 0;
             Walk(CurrentPage(), items, false);
             return items;
         }
@@ -332,9 +341,21 @@ namespace AndroidHost
                     case Entry entry:
                         items.Add(("entry [" + entry.Text + "] " + entry.Placeholder + disabled, null, text =>
                         {
+                            // A finger on the box focuses it before the keyboard types.
+                            ((IElementController)entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                             entry.Text = text;
                             entry.SendCompleted();
                         }));
+                        break;
+                    case Slider slider:
+                        items.Add(("slider [" + slider.Value + "] " + slider.Minimum + " ... " + slider.Maximum + disabled, null, disabled.Length > 0 ? null : text =>
+                        {
+                            slider.Value = double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+                            ((ISliderController)slider).SendDragCompleted();
+                        }));
+                        break;
+                    case SKCanvasView canvas when !inTappable:
+                        items.Add(("drawing: " + Texts(canvas).First(), null, null));
                         break;
                     case Switch toggle:
                         items.Add(("switch [" + (toggle.IsToggled ? "on" : "off") + "]" + disabled, Enabled(() => toggle.IsToggled = !toggle.IsToggled), null));
@@ -471,6 +492,25 @@ namespace AndroidHost
         }
 
         /// <summary>
+        /// Saves what the canvas drew last as screen/PAGE-N.png (N counts the canvases shown)
+        /// and names the file.
+        /// </summary>
+        private static string Drawing(SKCanvasView canvas)
+        {
+            if (canvas.LastSnapshot == null)
+            {
+                return "(nothing drawn)";
+            }
+            Directory.CreateDirectory(screen);
+            string file = Path.Combine(screen, CurrentPage()?.GetType().Name + "-" + ++canvases + ".png");
+            using (SKData png = canvas.LastSnapshot.Encode(SKEncodedImageFormat.Png, 100))
+            {
+                File.WriteAllBytes(file, png.ToArray());
+            }
+            return "(" + file + ")";
+        }
+
+        /// <summary>
         /// The texts of the visible labels in and under the element, with the images' files and
         /// the radio buttons' states.
         /// </summary>
@@ -492,6 +532,10 @@ namespace AndroidHost
             if (element is RadioButton radio)
             {
                 return new[] { radio.IsChecked ? "(o)" : "( )" };
+            }
+            if (element is SKCanvasView canvas)
+            {
+                return new[] { Drawing(canvas) };
             }
             return ((IElementController)element).LogicalChildren.SelectMany(Texts);
         }
