@@ -272,6 +272,26 @@ namespace SmartKeyPad.Tests
         }
 
         /// <summary>
+        /// The value the drive stand-in holds at index:sub, its actual values moved on to now.
+        /// </summary>
+        public static long Read(Drive drive, int index, int subIndex)
+        {
+            lock (drive)
+            {
+                drive.Update();
+                return BitConverter.ToInt64(drive.Read(index, subIndex).Concat(new byte[8]).ToArray(), 0);
+            }
+        }
+
+        public static void Write(Drive drive, int index, int subIndex, long value)
+        {
+            lock (drive)
+            {
+                drive.Write(index, subIndex, BitConverter.GetBytes(value));
+            }
+        }
+
+        /// <summary>
         /// Takes the drive stand-in at the address off the network (a later StartDrive starts a fresh one).
         /// </summary>
         public void StopDrive(string address)

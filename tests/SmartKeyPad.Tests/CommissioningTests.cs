@@ -39,15 +39,6 @@ namespace SmartKeyPad.Tests
             app.OnMain(() => ((ICommand)Get(viewModel, command)).Execute(parameter));
         }
 
-        private static long Value(Drive drive, string address)
-        {
-            string[] parts = address.Split(':');
-            lock (drive)
-            {
-                return BitConverter.ToInt64(drive.Read(Convert.ToInt32(parts[0], 16), int.Parse(parts[1])), 0);
-            }
-        }
-
         private void Open(string title)
         {
             app.OnMain(() => BurgerMenu.SelectedBurgerMenu = BurgerMenu.BurgerMenuList.First(item => item.Title == title));
@@ -117,7 +108,7 @@ namespace SmartKeyPad.Tests
                 object step = Step(wizard);
                 Run(step, "CommandButtonInfoPageStartClicked");
                 app.WaitUntil(() => (string)Get(step, "RecommendationLabelTXT") == LocalisedString.TXT_LOAD_DEFAULT_SETTING_SUCCESSFUL);
-                Assert.Equal(0, Value(drive, "2B00:0"));
+                Assert.Equal(0, AppFixture.Read(drive, 0x2B00, 0));
 
                 step = Next(wizard, LocalisedString.TXT_MAINS_VOLTAGE);
                 app.WaitUntil(() => ((System.Collections.IList)Get(step, "MainsVoltageList")).Count == 2);
@@ -128,17 +119,17 @@ namespace SmartKeyPad.Tests
                 app.WaitUntil(() => app.CurrentPage() is BasicCommissioningContainerPage);
 
                 Next(wizard, LocalisedString.TXT_MOTOR_PARAMETERS);
-                Assert.Equal(2, Value(drive, "2540:1"));
+                Assert.Equal(2, AppFixture.Read(drive, 0x2540, 1));
                 step = Next(wizard, LocalisedString.TXT_MOTOR_CONTROL_MODE, false);
                 Run(step, "SelectCommand", "LINEARselected");
                 Run(step, "ItemSelectedCommand", Item(step, "MotorControlModeSelectionData", LocalisedString.TXT_HIGH));
                 step = Next(wizard, LocalisedString.TXT_STARTING_STOPPING);
-                Assert.Equal(7000, Value(drive, "2B09:1"));
+                Assert.Equal(7000, AppFixture.Read(drive, 0x2B09, 1));
                 Run(step, "ItemSelectedCommand", Item(step, "StartMethodData", LocalisedString.TXT_FLYING_RESTART));
                 Run(step, "ItemSelectedCommand", Item(step, "StopMethodData", LocalisedString.TXT_COAST_STOP));
                 step = Next(wizard, LocalisedString.TXT_LIMITS_AND_TIMES);
-                Assert.Equal(2, Value(drive, "2838:1"));
-                Assert.Equal(0, Value(drive, "2838:3"));
+                Assert.Equal(2, AppFixture.Read(drive, 0x2838, 1));
+                Assert.Equal(0, AppFixture.Read(drive, 0x2838, 3));
                 Assert.False((bool)Get(step, "DecelerationTimeVisibility"));
                 Run(step, "EditImageCommand", "MaximumFrequencyButton");
                 app.WaitUntil(() => app.CurrentPage() is ParameterSetAnalogValuePage);
@@ -148,7 +139,7 @@ namespace SmartKeyPad.Tests
                     ((IButtonController)app.CurrentPage().FindByName<Button>("buttonAccept")).SendClicked();
                 });
                 app.WaitUntil(() => (string)Get(step, "MaxfreqValue") == "60.0 Hz" && app.CurrentPage() is BasicCommissioningContainerPage);
-                Assert.Equal(600, Value(drive, "2916:0"));
+                Assert.Equal(600, AppFixture.Read(drive, 0x2916, 0));
                 step = Next(wizard, LocalisedString.TXT_CONTROL_SOURCE, false);
                 Run(step, "ItemSelectedCommand", Item(step, "ControlSourceSelectionData", LocalisedString.TXT_TWO_WIRE_CONTROL));
                 // Digital output 1 offers its seven functions; the one picked reaches the drive.
@@ -161,13 +152,13 @@ namespace SmartKeyPad.Tests
                     outputs.SelectedParameterValue = outputs.ParameterAllowedValueList[5];
                     ((IButtonController)app.CurrentPage().FindByName<Button>("buttonParamAllowValListAccept")).SendClicked();
                 });
-                app.WaitUntil(() => app.CurrentPage() is BasicCommissioningContainerPage && Value(drive, "2634:2") == 58);
+                app.WaitUntil(() => app.CurrentPage() is BasicCommissioningContainerPage && AppFixture.Read(drive, 0x2634, 2) == 58);
                 step = Next(wizard, LocalisedString.TXT_SETPOINT_SOURCE, false);
-                Assert.Equal(12, Value(drive, "2631:8"));
+                Assert.Equal(12, AppFixture.Read(drive, 0x2631, 8));
                 Run(step, "ItemSelectedCommand", Item(step, "SetpointSourceSelectionData", LocalisedString.TXT_ANALOG_INPUT_1));
                 app.WaitUntil(() => (bool)Get(wizard, "IsNextButtonEnabled"));
                 step = Next(wizard, LocalisedString.TXT_END_OF_COMMISSIONING);
-                Assert.Equal(2, Value(drive, "2860:1"));
+                Assert.Equal(2, AppFixture.Read(drive, 0x2860, 1));
 
                 Run(step, "SaveCommand");
                 app.WaitUntil(() => (string)Get(step, "EndOfCommissioningInfoText") == LocalisedString.TXT_PARAMETERS_SAVE_SUCCESSFUL);
@@ -177,7 +168,7 @@ namespace SmartKeyPad.Tests
                     drive.Write(0x2540, 1, new byte[] { 1 });
                     drive.Write(0x2022, 4, new byte[] { 1 });
                 }
-                Assert.Equal(2, Value(drive, "2540:1"));
+                Assert.Equal(2, AppFixture.Read(drive, 0x2540, 1));
                 Run(wizard, "NextCommand", wizard);
                 app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
             }
@@ -198,7 +189,7 @@ namespace SmartKeyPad.Tests
                 app.WaitUntil(() => ((System.Collections.IList)Get(step, "MainsVoltageList")).Count == 2);
                 Run(step, "ItemSelectedCommand", Item(step, "MainsVoltageList", "480 Veff"));
                 Next(wizard, LocalisedString.TXT_MOTOR_PARAMETERS);
-                Assert.Equal(2, Value(drive, "2540:1"));
+                Assert.Equal(2, AppFixture.Read(drive, 0x2540, 1));
                 step = Next(wizard, LocalisedString.TXT_MOTOR_CONTROL_MODE, false);
                 Run(step, "SelectCommand", "LINEARselected");
                 Run(step, "ItemSelectedCommand", Item(step, "MotorControlModeSelectionData", LocalisedString.TXT_HIGH));
@@ -213,7 +204,7 @@ namespace SmartKeyPad.Tests
                     ((IButtonController)app.CurrentPage().FindByName<Button>("buttonAccept")).SendClicked();
                 });
                 app.WaitUntil(() => (string)Get(step, "DeceTimeValue") == "7.5 s" && app.CurrentPage() is BasicCommissioningContainerPage);
-                Assert.Equal(75, Value(drive, "291D:2"));
+                Assert.Equal(75, AppFixture.Read(drive, 0x291D, 2));
 
                 // No control and setpoint source steps: the limits lead to the end.
                 step = Next(wizard, LocalisedString.TXT_END_OF_COMMISSIONING);
@@ -242,7 +233,7 @@ namespace SmartKeyPad.Tests
                     object step = run == 0 ? Next(wizard, LocalisedString.TXT_MOTOR_CONTROL_MODE, false) : Step(wizard);
                     Run(step, "SelectCommand", "SLVCselected");
                     step = Next(wizard, "Motor Calibration", false);
-                    Assert.Equal(4, Value(drive, "2C00:0"));
+                    Assert.Equal(4, AppFixture.Read(drive, 0x2C00, 0));
 
                     // The drive runs, so the page holds the start back and tells why.
                     System.Threading.Thread.Sleep(1500);
@@ -254,17 +245,17 @@ namespace SmartKeyPad.Tests
                     if (run == 0)
                     {
                         app.WaitUntil(() => (string)Get(step, "CalibrationStatusText") == LocalisedString.TXT_CALIBRATION_SUCCESSFUL, 30);
-                        Assert.Equal(0, Value(drive, "2823:2"));
-                        Assert.Equal(1, Value(drive, "2822:1"));
+                        Assert.Equal(0, AppFixture.Read(drive, 0x2823, 2));
+                        Assert.Equal(1, AppFixture.Read(drive, 0x2822, 1));
                         Run(wizard, "BackCommand", wizard);
                         app.WaitUntil(() => (string)Get(wizard, "HeaderLabelTXT") == LocalisedString.TXT_MOTOR_CONTROL_MODE);
                     }
                     else
                     {
-                        app.WaitUntil(() => Value(drive, "2823:2") == 8);
+                        app.WaitUntil(() => AppFixture.Read(drive, 0x2823, 2) == 8);
                         Run(step, "CommandButtonStopClicked");
                         app.WaitUntil(() => (string)Get(step, "CalibrationStatusText") == LocalisedString.TXT_CALIBRATION_FAILURE, 30);
-                        Assert.Equal(15, Value(drive, "2823:2"));
+                        Assert.Equal(15, AppFixture.Read(drive, 0x2823, 2));
                     }
                 }
             }
@@ -290,7 +281,7 @@ namespace SmartKeyPad.Tests
             Assert.True((bool)Get(refused, "NotInhibited"));
             Assert.False((bool)Get(refused, "FullControl"));
             Run(refused, "CommandInhibitController");
-            app.WaitUntil(() => Value(drive, "2822:1") == 0);
+            app.WaitUntil(() => AppFixture.Read(drive, 0x2822, 1) == 0);
             Run(refused, "BackCommand");
             app.WaitUntil(() => app.CurrentPage() is ManualControlPage);
             // The page gives up control as it appears again; the user taps START after that.
@@ -298,21 +289,21 @@ namespace SmartKeyPad.Tests
             app.OnMain(() => start.ShowManualControl());
             app.WaitUntil(() => app.CurrentPage() is ManualControlMain);
             var main = app.OnMain(() => (ManualControlMainViewModel)app.CurrentPage().BindingContext);
-            Assert.Equal(2, Value(drive, "2602:3"));
+            Assert.Equal(2, AppFixture.Read(drive, 0x2602, 3));
             Run(main, "StartCommand");
             app.WaitUntil(() => main.SpeedoMeterMainValue > 19.5f);
-            Assert.Equal(1, Value(drive, "2602:5"));
+            Assert.Equal(1, AppFixture.Read(drive, 0x2602, 5));
             app.OnMain(() => main.ProgressBarValue = 300);
             Run(main, "DragCompletedCommand");
             app.WaitUntil(() => main.SpeedoMeterMainValue > 29.5f);
             Run(main, "ReverseCommand");
             app.WaitUntil(() => main.SpeedoMeterMainValue < -29.5f);
-            Assert.Equal(-300, Value(drive, "2602:6"));
-            long watchdog = Value(drive, "2602:10");
+            Assert.Equal(-300, AppFixture.Read(drive, 0x2602, 6));
+            long watchdog = AppFixture.Read(drive, 0x2602, 10);
             Run(main, "StopCommand");
             app.WaitUntil(() => main.SpeedoMeterMainValue == 0);
-            Assert.Equal(0, Value(drive, "2602:5"));
-            Assert.True(Value(drive, "2602:10") > watchdog);
+            Assert.Equal(0, AppFixture.Read(drive, 0x2602, 5));
+            Assert.True(AppFixture.Read(drive, 0x2602, 10) > watchdog);
             Run(main, "BackCommand");
             app.WaitUntil(() => app.CurrentPage() is ManualControlPage);
         }

@@ -68,23 +68,6 @@ namespace SmartKeyPad.Tests
             app.WaitUntil(() => app.CurrentPage() is DiagnosisPage);
         }
 
-        private void Write(string address, long value)
-        {
-            string[] parts = address.Split(':');
-            lock (drive)
-            {
-                drive.Write(Convert.ToInt32(parts[0], 16), int.Parse(parts[1]), BitConverter.GetBytes(value));
-            }
-        }
-
-        private long Read(int index, int subIndex)
-        {
-            lock (drive)
-            {
-                return BitConverter.ToInt64(drive.Read(index, subIndex).Concat(new byte[8]).ToArray(), 0);
-            }
-        }
-
         private bool Exported()
         {
             lock (drive)
@@ -104,16 +87,16 @@ namespace SmartKeyPad.Tests
         [Fact]
         public void SummaryShowsStateSpeedometersAndErrorTextWhileShown()
         {
-            foreach ((string address, bool isI900, string error, string unit) in new[] { ("127.0.0.20", false, "603F:0", "Hz"), ("127.0.0.21", true, "2010:5", "rpm") })
+            foreach ((string address, bool isI900, int error, int errorSub, string unit) in new[] { ("127.0.0.20", false, 0x603F, 0, "Hz"), ("127.0.0.21", true, 0x2010, 5, "rpm") })
             {
                 DiagnosisSummaryViewModel summary = Show<DiagnosisSummaryViewModel>(Connect(address, isI900));
                 app.WaitUntil(() => summary.DeviceState == LocalisedString.TXT_OPERATION_ENABLED && summary.SpeedoMeterMainValue > 0);
                 string current = app.OnMain(() => summary.SpeedoMeterSecondValueString);
                 app.WaitUntil(() => summary.SpeedoMeterSecondValueString != current);
                 Assert.Equal(unit, summary.SpeedoMeterMainUnit);
-                Write(error, isI900 ? 3 << 16 | 33 : 8784);
+                AppFixture.Write(drive, error, errorSub, isI900 ? 3 << 16 | 33 : 8784);
                 app.WaitUntil(() => summary.FailureReason == (isI900 ? "Motor temperature high" : "Continuous overcurrent [8784]") && summary.FailureReasonIcon == "ic_error.png");
-                Write(error, 0);
+                AppFixture.Write(drive, error, errorSub, 0);
             }
         }
 
@@ -138,14 +121,14 @@ namespace SmartKeyPad.Tests
             foreach ((string address, bool isI900) in new[] { ("127.0.0.22", false), ("127.0.0.23", true) })
             {
                 DiagnosisSummaryViewModel summary = Show<DiagnosisSummaryViewModel>(Connect(address, isI900));
-                Write("2822:1", 0);
+                AppFixture.Write(drive, 0x2822, 1, 0);
                 app.WaitUntil(() => summary.DeviceState == LocalisedString.TXT_READY_TO_SWITCH_ON && !string.IsNullOrEmpty(summary.ArrowRightIconOne));
                 app.OnMain(() => summary.CommandReadyToSwitch.Execute(null));
 
                 DiagnosisCauseViewModel cause = Opened<DiagnosisCauseViewModel>();
                 app.WaitUntil(() => cause.IsVisibleStopCause && cause.CauseOfStop.Trim() == "Inverter inhibited");
                 app.OnMain(() => cause.CommandEnableController.Execute(null));
-                app.WaitUntil(() => Read(0x2822, 1) == 1);
+                app.WaitUntil(() => AppFixture.Read(drive, 0x2822, 1) == 1);
                 CloseModal();
             }
         }
@@ -154,7 +137,7 @@ namespace SmartKeyPad.Tests
         public void ErrorHintOfASummaryOrLogbookErrorComesFromTheHintsPackage()
         {
             DiagnosisSummaryViewModel summary = Show<DiagnosisSummaryViewModel>(Connect("127.0.0.24", false));
-            Write("603F:0", 8784);
+            AppFixture.Write(drive, 0x603F, 0, 8784);
             app.WaitUntil(() => !string.IsNullOrEmpty(summary.ArrowRightIconTwo) && summary.FailureReason == "Continuous overcurrent [8784]");
             app.OnMain(() => summary.CommandFailureReason.Execute(null));
             DiagnosisLogbookCauseViewModel hint = Opened<DiagnosisLogbookCauseViewModel>();
@@ -183,9 +166,9 @@ namespace SmartKeyPad.Tests
             }
             app.WaitUntil(() => logbook.LogBookCollection.Count == 4);
             Assert.Equal(new[] { "4:5:6:7 Parameter error", "3:2:2:5 Mains phase failure", "2:2:0:0 Heatsink temperature high", "1:2:3:4 Continuous overcurrent" }, logbook.LogBookCollection.Select(entry => entry.FailureSource + " " + entry.FailureReason));
-            Write("603F:0", 8784);
+            AppFixture.Write(drive, 0x603F, 0, 8784);
             app.OnMain(() => logbook.CommandResetError.Execute(null));
-            app.WaitUntil(() => Read(0x603F, 0) == 0);
+            app.WaitUntil(() => AppFixture.Read(drive, 0x603F, 0) == 0);
 
             DiagnosisViewModel diagnosis = Connect("127.0.0.27", true);
             logbook = Show<LogBookViewModel>(diagnosis);

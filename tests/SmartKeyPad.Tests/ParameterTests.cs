@@ -32,7 +32,7 @@ namespace SmartKeyPad.Tests
         [Fact]
         public void ListShowsGroupsSubGroupsFavouritesDriveValuesSearchResultsAndDisplayCodes()
         {
-            Write(app.StartDrive("127.0.0.10", "i500demo"), 0x2915, 0, 125);
+            AppFixture.Write(app.StartDrive("127.0.0.10", "i500demo"), 0x2915, 0, 125);
             ParameterListGroupViewModel list = OpenParameterList("127.0.0.10");
             Assert.Equal(new[] { LocalisedString.TXT_GROUP_FAVOURITES, "Grundeinstellung", "Motor", "Ein- und Ausgänge", "Netzwerk", "Diagnose", "Zugriffsschutz", "Motorregelung" }, app.OnMain(() => list.ParameterGroupList.Select(g => g.LabelGroupName).ToArray()));
 
@@ -73,13 +73,13 @@ namespace SmartKeyPad.Tests
             Page page = Edit(basic, "2915:0");
             Type(page, "valueTextBox", "12.5");
             Assert.Equal("12.5 Hz", Shown(basic, "2915:0", "12.5 Hz"));
-            Assert.Equal(125, Read(drive, 0x2915, 0));
+            Assert.Equal(125, AppFixture.Read(drive, 0x2915, 0));
 
             page = Edit(basic, "2915:0");
             Type(page, "valueTextBox", "700");
             Assert.Same(page, app.OnMain(() => app.CurrentPage()));
             Assert.Equal(Color.Red, app.OnMain(() => page.FindByName<Entry>("valueTextBox").TextColor));
-            Assert.Equal(125, Read(drive, 0x2915, 0));
+            Assert.Equal(125, AppFixture.Read(drive, 0x2915, 0));
             Back();
         }
 
@@ -104,7 +104,7 @@ namespace SmartKeyPad.Tests
             Assert.Same(page, app.OnMain(() => app.CurrentPage()));
             Type(page, "valueTextBox4", "254");
             Assert.Equal("192.168.0.254", Shown(network, "2381:3", "192.168.0.254"));
-            Assert.Equal(0xFE00A8C0L, Read(drive, 0x2381, 3));
+            Assert.Equal(0xFE00A8C0L, AppFixture.Read(drive, 0x2381, 3));
             Back();
 
             ParameterGroupViewModel basic = Open("Grundeinstellung");
@@ -112,7 +112,7 @@ namespace SmartKeyPad.Tests
             app.OnMain(() => choice.SelectedParameterValue = choice.ParameterAllowedValueList[1]);
             Click("buttonParamAllowValListAccept");
             Assert.Equal("Analog input 1 [2]", Shown(basic, "2860:1", "Analog input 1 [2]"));
-            Assert.Equal(2, Read(drive, 0x2860, 1));
+            Assert.Equal(2, AppFixture.Read(drive, 0x2860, 1));
             Back();
 
             Open("Motorregelung");
@@ -125,7 +125,7 @@ namespace SmartKeyPad.Tests
                 bits.CommandButtonAcceptClicked.Execute(null);
             });
             Assert.Equal("Slip compensation;Voltage boost", Shown(options, "2C11:0", "Slip compensation;Voltage boost"));
-            Assert.Equal(6, Read(drive, 0x2C11, 0));
+            Assert.Equal(6, AppFixture.Read(drive, 0x2C11, 0));
         }
 
         [Fact]
@@ -144,15 +144,15 @@ namespace SmartKeyPad.Tests
             Type(Edit(Open("Grundeinstellung"), "2915:0"), "valueTextBox", "5");
             Back();
             // Someone sets a PIN at the drive: saving is refused with "no access".
-            Write(drive, 0x203D, 0, 1234);
+            AppFixture.Write(drive, 0x203D, 0, 1234);
             Assert.Equal("2/2 " + LocalisedString.TXT_FAILED_NO_ACCESS, Save(list).Last());
-            Assert.Equal(4, Read(drive, 0x2022, 3));
+            Assert.Equal(4, AppFixture.Read(drive, 0x2022, 3));
         }
 
         [Fact]
         public void ProtectedParametersBecomeEditableWithTheRightPinAWrongOneCountsAFailedTry()
         {
-            Write(app.StartDrive("127.0.0.14", "i500demo"), 0x203D, 0, 1234);
+            AppFixture.Write(app.StartDrive("127.0.0.14", "i500demo"), 0x203D, 0, 1234);
             OpenParameterList("127.0.0.14");
             ParameterGroupViewModel basic = Open("Grundeinstellung");
             Assert.All(app.OnMain(() => basic.ParameterGroupList.ToList()), p => Assert.Equal(ParameterEditType.Protected, p.EditType));
@@ -170,8 +170,8 @@ namespace SmartKeyPad.Tests
         public void ResetRemovesThePinLoadsFactorySettingsSavesClearsTheLogbookAndFollowsEachStep()
         {
             Drive drive = app.StartDrive("127.0.0.15", "i500demo");
-            Write(drive, 0x2915, 0, 125);
-            Write(drive, 0x203D, 0, 1234);
+            AppFixture.Write(drive, 0x2915, 0, 125);
+            AppFixture.Write(drive, 0x203D, 0, 1234);
             OpenParameterList("127.0.0.15");
             app.OnMain(() => BurgerMenu.BurgerMenuImageTapCommand.Execute("imgReset"));
             app.WaitUntil(() => app.CurrentPage() is ResetDevicePage);
@@ -183,7 +183,7 @@ namespace SmartKeyPad.Tests
             app.WaitUntil(() => app.CurrentPage() is ParameterListPage);
 
             Assert.Equal("5/5", app.OnMain(() => progress.ProgressStatus));
-            Assert.Equal(new long[] { 0, 0, 0, 0, 0, 1 }, new[] { Read(drive, 0x2915, 0), Read(drive, 0x2040, 0), Read(drive, 0x2022, 1), Read(drive, 0x2022, 3), Read(drive, 0x2006, 1), Read(drive, 0x2822, 1) });
+            Assert.Equal(new long[] { 0, 0, 0, 0, 0, 1 }, new[] { AppFixture.Read(drive, 0x2915, 0), AppFixture.Read(drive, 0x2040, 0), AppFixture.Read(drive, 0x2022, 1), AppFixture.Read(drive, 0x2022, 3), AppFixture.Read(drive, 0x2006, 1), AppFixture.Read(drive, 0x2822, 1) });
         }
 
         /// <summary>
@@ -310,23 +310,6 @@ namespace SmartKeyPad.Tests
             app.WaitUntil(() => app.CurrentPage() is SettingPage);
             app.OnMain(() => settings.BackCommand.Execute(null));
             app.WaitUntil(() => app.CurrentPage() is ParameterListPage);
-        }
-
-        private static void Write(Drive drive, int index, int subIndex, long value)
-        {
-            lock (drive)
-            {
-                drive.Write(index, subIndex, BitConverter.GetBytes(value));
-            }
-        }
-
-        private static long Read(Drive drive, int index, int subIndex)
-        {
-            lock (drive)
-            {
-                drive.Update();
-                return BitConverter.ToInt64(drive.Read(index, subIndex), 0);
-            }
         }
 
         private static string ReadText(Drive drive, int index, int subIndex)

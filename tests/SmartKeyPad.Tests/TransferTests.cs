@@ -97,14 +97,6 @@ namespace SmartKeyPad.Tests
             return file;
         }
 
-        private static int Value(Drive drive, int index, int subIndex)
-        {
-            lock (drive)
-            {
-                return BitConverter.ToInt16(drive.Read(index, subIndex), 0);
-            }
-        }
-
         [Fact]
         public void UploadSavesTheDrivesParametersInAFileTheLocalListShowsWithItsDetails()
         {
@@ -152,8 +144,8 @@ namespace SmartKeyPad.Tests
                 Console.SetOut(console);
             }
 
-            Assert.Equal(425, Value(drive, 0x2911, 1));
-            Assert.Equal(1, Value(drive, 0x2838, 2) & 0xFF);
+            Assert.Equal(425, AppFixture.Read(drive, 0x2911, 1));
+            Assert.Equal(1, AppFixture.Read(drive, 0x2838, 2) & 0xFF);
             string[] writes = log.ToString().Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("write ")).ToArray();
             Assert.Equal(new[] { "write 2822:1 = 0", "write 2022:32 = 1" }, writes.Take(2));
             Assert.Equal(new[] { "write 2022:33 = 1", "write 2822:1 = 1" }, writes.Skip(writes.Length - 2));
