@@ -163,7 +163,7 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>
         /// A renderer that needs more than the stand-in offers fails alone: the page goes on.
         /// </summary>
-        private static void Run(object renderer, Action work)
+        internal static void Run(object renderer, Action work)
         {
             try
             {

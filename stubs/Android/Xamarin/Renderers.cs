@@ -107,14 +107,7 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         private void ElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            try
-            {
-                OnElementPropertyChanged(sender, e);
-            }
-            catch (Exception exception)
-            {
-                Console.WriteLine("[renderer] " + GetType().Name + ": " + exception.Message);
-            }
+            PageTracker.Run(this, () => OnElementPropertyChanged(sender, e));
         }
     }
 
