@@ -181,7 +181,8 @@ namespace SmartKeyPad.Tests
                 var menu = (BurgerMenuViewModel)App.BurgerMenuMasterPage.Master.BindingContext;
                 menu.SelectedBurgerMenu = menu.BurgerMenuList[0];
             });
-            WaitUntil(() => CurrentPage() is DriveDiscoveryPage);
+            // A new page picks its state when it appears, after it is shown.
+            WaitUntil(() => CurrentPage() is DriveDiscoveryPage shown && ((DriveDiscoveryViewModel)shown.BindingContext).ContainedView.Content != null);
             var page = OnMain(() => (DriveDiscoveryViewModel)CurrentPage().BindingContext);
             OnMain(() =>
             {
