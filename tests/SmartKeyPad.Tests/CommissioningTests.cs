@@ -56,12 +56,14 @@ namespace SmartKeyPad.Tests
         }
 
         /// <summary>
-        /// The view model of the step the wizard shows, once it is bound.
+        /// The view model of the step the wizard shows, once it is bound and has read the drive
+        /// (the loading overlay is gone).
         /// </summary>
         private object Step(object wizard)
         {
             object step = null;
-            app.WaitUntil(() => (step = ((ContentView)Get(wizard, "ContainedView")).Content?.BindingContext) != null && step != wizard);
+            app.WaitUntil(() => (step = ((ContentView)Get(wizard, "ContainedView")).Content?.BindingContext) != null && step != wizard
+                && !UserDialogs.Shown.Any(dialog => dialog.Title == LocalisedString.TXT_PROGRESS_BAR));
             return step;
         }
 
