@@ -256,10 +256,9 @@ namespace SmartKeyPad
                         MainPage?.Navigation.PopModalAsync();
                     }
 
-                    // If GetCurrentPage returns null, this awaits a null Task and throws
-                    // NullReferenceException inside the main-thread lambda. The surrounding catch
-                    // does not see that exception.
-                    await GetCurrentPage()?.Navigation.PopToRootAsync(false);
+                    // If GetCurrentPage returns null, there is no current page to pop, and only
+                    // MainPage is popped to its root below.
+                    await (GetCurrentPage()?.Navigation.PopToRootAsync(false) ?? Task.CompletedTask);
                     await MainPage.Navigation.PopToRootAsync(false);
 
                     var previousPage = BurgerMenuMasterPage.Detail.Navigation.NavigationStack[0];
@@ -321,7 +320,7 @@ namespace SmartKeyPad
                         }
 
                         //Pop All page to root
-                        GetCurrentPage().Navigation.PopToRootAsync(false);
+                        GetCurrentPage()?.Navigation.PopToRootAsync(false);
                         await MainPage.Navigation.PopToRootAsync(false);
                     }
 
