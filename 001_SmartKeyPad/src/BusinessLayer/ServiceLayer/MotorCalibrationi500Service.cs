@@ -190,8 +190,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
             const int writeValLocal = 1;
             string pAddressLocal = "2822".ToString();
             string pSubAddressLocal = 1.ToString();
-            // No delay separates these writes, and because the write helper is async void, they
-            // may reach the drive in any order.
+            // No delay separates these writes; each write completes before the next one starts.
             WriteValueForParameter(pAddressLocal, pSubAddressLocal, writeValLocal);
             
             int writeValLocal2 = 0;
@@ -225,29 +224,30 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
         }
 
         /// <summary>
-        /// Async void: callers cannot await it, so a return only means the write was started;
-        /// failures are just logged.
+        /// Blocks until the write completes; failures are logged and thrown to the caller.
         /// </summary>
-        private static async void WriteValueForParameter(string paramAddress, string paramSubAddress, int writeValue)
+        private static void WriteValueForParameter(string paramAddress, string paramSubAddress, int writeValue)
         {
             try
             {
-                var isWriteSuccessful =
-                    await DriveCommunicationService.SharedInstance
+                var isWriteFailed =
+                    Task.Run(() => DriveCommunicationService.SharedInstance
                         .ReadWriteSingleParameter<bool>(GCIRequestType.WriteParameter,
                             paramAddress,
                             paramSubAddress,
-                            writeValue.ToString());
+                            writeValue.ToString())).GetAwaiter().GetResult();
 
-                if (!isWriteSuccessful)
+                if (isWriteFailed)
                 {
                     Console.WriteLine(LocalisedString.ERROR_TXT_UNABLE_TO_WRITE);
+                    throw new InvalidOperationException(LocalisedString.ERROR_TXT_UNABLE_TO_WRITE);
                 }
             }
             catch (Exception ex)
             {
                 //Storing useful information for crash analysis
                 CommonUtility.PrintLog(AppConstants.LOG_EXCEPTION, ex.Message);
+                throw;
             }
         }
     }

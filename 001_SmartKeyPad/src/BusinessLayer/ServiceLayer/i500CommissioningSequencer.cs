@@ -881,7 +881,15 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
                             // In simulation there is no running calibration to stop.
                             if (!ApplicationUtility.IsSimulationInProgress)
                             {
-                                MotorCalibrationi500Service.StopMotorCalibration(obj as CalibrationResult);
+                                // A write the drive refuses ends the stop, and the result stays
+                                // unsuccessful.
+                                try
+                                {
+                                    MotorCalibrationi500Service.StopMotorCalibration(obj as CalibrationResult);
+                                }
+                                catch (InvalidOperationException)
+                                {
+                                }
                             }
                         });
 
