@@ -16,14 +16,11 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer.ServiceProvider
     public class DiagnosisServiceProvider : ILanrovelServiceProvider
     {
         /// <summary>
-        /// The returned task is never started, so awaiting it never completes.
+        /// The returned task is already completed with the result false.
         /// </summary>
         public Task<bool> CloseService()
         {
-            return new Task<bool>(() =>
-            {
-                return false;
-            });
+            return Task.FromResult(false);
         }
 
         public NavigationPage CreateNavigationPage(Color barBackgroundColor, Color barTextColor)
