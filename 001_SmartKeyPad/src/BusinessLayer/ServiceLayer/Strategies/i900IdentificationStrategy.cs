@@ -27,9 +27,9 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer.Strategies
         {
             OfflineDriveDetails offlineDriveDetails = null;
 
-            // Product type must be a decimal Int32 text; it is turned into a binary string, e.g. 5
+            // Product type must be a decimal 32-bit text; it is turned into a binary string, e.g. 5
             // gives "101".
-            string variantNumberFromDevicePC = Convert.ToString(Convert.ToInt32(productType), 2);
+            string variantNumberFromDevicePC = Convert.ToString(unchecked((int)Convert.ToInt64(productType)), 2);
 
             if (variantNumberFromDevicePC.Length != 32)
             {
@@ -80,11 +80,12 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer.Strategies
 
                     //Get highest Neutral App Version
                     var getOfflineDrivesDetailNeutralApp = OfflineDrivesDetails.Where(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == neutralEncodedTypeFromDevice &&
-                                                            Convert.ToInt32(nc.Identity.lanrovelSoftwareIdentification.version.Replace(".", "")) <= Convert.ToInt32(driverversionFromDevicePC.Replace(".", ""))).Max(nc => long.Parse(nc.Identity.lanrovelSoftwareIdentification.version.Replace(".", string.Empty)));
+                                                            VersionKey(nc.Identity.lanrovelSoftwareIdentification.version) <= VersionKey(driverversionFromDevicePC)).Max(nc => (long?)VersionKey(nc.Identity.lanrovelSoftwareIdentification.version));
                     var neturalHighestVersion = getOfflineDrivesDetailNeutralApp;
 
                     //Get offline drive for Neutral Application
-                    offlineDriveDetails = OfflineDrivesDetails.FirstOrDefault(nc => nc.Identity.lanrovelSoftwareIdentification.version.Replace(".", string.Empty).ToString() == neturalHighestVersion.ToString() && nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == neutralEncodedTypeFromDevice);                 
+                    if (neturalHighestVersion != null)
+                        offlineDriveDetails = OfflineDrivesDetails.FirstOrDefault(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == neutralEncodedTypeFromDevice && VersionKey(nc.Identity.lanrovelSoftwareIdentification.version) == neturalHighestVersion);
                     #endregion
 
                     #region get non-neutral app version
@@ -99,16 +100,16 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer.Strategies
 
                     //Get highest App Version
                     var getOfflineDrivesDetailApp = OfflineDrivesDetails.Where(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == encodedTypeFromDevice &&
-                                                            Convert.ToInt32(nc.Identity.lanrovelSoftwareIdentification.version.Replace(".", "")) <= Convert.ToInt32(driverversionFromDevicePC.Replace(".", ""))).Max(nc => (long?)long.Parse(nc.Identity.lanrovelSoftwareIdentification.version.Replace(".", string.Empty)));
+                                                            VersionKey(nc.Identity.lanrovelSoftwareIdentification.version) <= VersionKey(driverversionFromDevicePC)).Max(nc => (long?)VersionKey(nc.Identity.lanrovelSoftwareIdentification.version));
                     var highestVersion = getOfflineDrivesDetailApp;
 
                     if (highestVersion != null)
                         //Get offline drive for Application
-                        offlineDriveDetails = OfflineDrivesDetails.FirstOrDefault(nc => nc.Identity.lanrovelSoftwareIdentification.version.Replace(".", string.Empty).ToString() == highestVersion.ToString() && nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == encodedTypeFromDevice); 
+                        offlineDriveDetails = OfflineDrivesDetails.FirstOrDefault(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == encodedTypeFromDevice && VersionKey(nc.Identity.lanrovelSoftwareIdentification.version) == highestVersion);
                     #endregion
 
-                    // Compares the dot-free versions to flag an exact match.
-                    if (offlineDriveDetails.Identity.lanrovelSoftwareIdentification.version.Replace(".", "") == driverversionFromDevicePC.Replace(".", ""))
+                    // Compares the versions part by part to flag an exact match.
+                    if (VersionKey(offlineDriveDetails.Identity.lanrovelSoftwareIdentification.version) == VersionKey(driverversionFromDevicePC))
                     {
                         drive.DeviceDescriptionMatched = true;
                     }
@@ -241,6 +242,15 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer.Strategies
                 CommonUtility.PrintLog(AppConstants.LOG_EXCEPTION, ex.Message, "getDriveInfoI900");
             }
             return null;
+        }
+
+        private static long VersionKey(string version)
+        {
+            long key = 0;
+            string[] parts = version.Split('.');
+            for (int i = 0; i < 4; i++)
+                key = key * 65536 + (i < parts.Length ? long.Parse(parts[i]) : 0);
+            return key;
         }
 
         private string GetSOA(string productType)
