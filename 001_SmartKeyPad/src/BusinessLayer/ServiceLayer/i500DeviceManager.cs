@@ -80,9 +80,13 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
         /// </summary>
         public async Task DisconnectDriveSync()
         {              
-                DoDisconnect = true;
-                SyncDriveDisconnectTask = new Task(WaitForReadUIStops);
-                await SyncDriveDisconnectTask;
+                Task disconnectTask = new Task(WaitForReadUIStops);
+                lock (syncObject)
+                {
+                    SyncDriveDisconnectTask = disconnectTask;
+                    DoDisconnect = true;
+                }
+                await disconnectTask;
            
         }
         private object syncObject = new object();
