@@ -270,7 +270,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
                 {
                     PropertyHandler<object> BindDecelerationTime = new PropertyHandler<object>(() =>
                     {
-                        if (CommissioningServicei500.StopMethod.Equals(LocalisedString.TXT_RAMP_STOP))
+                        if (string.Equals(CommissioningServicei500.StopMethod, LocalisedString.TXT_RAMP_STOP))
                         {
                             return true;
                         }
