@@ -49,8 +49,9 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
         }
         public i500CommissioningSequencer.CurrentStepInfo GetView(byte position)
         {
-            // Subscribes on every call. DisposeProgressDialog removes one subscription per
+            // Keeps a single subscription across calls. DisposeProgressDialog removes it on
             // notification.
+            commissioningSequencer.OnProgressFinished -= DisposeProgressDialog;
             commissioningSequencer.OnProgressFinished += DisposeProgressDialog;
             i500CommissioningSequencer.CurrentStepInfo viewInfo = null;
 
