@@ -55,7 +55,8 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
             {
                 if (DoDisconnect)
                 {
-                    DoDisconnect = false;
+                    if (SyncDriveDisconnectTask != null)
+                        DoDisconnect = false;
                     // Running the waiting task here completes the await in DisconnectDriveSync
                     // only after the current tick has ended, so no read overlaps the disconnect.
                     SyncDriveDisconnectTask?.RunSynchronously();
@@ -75,8 +76,11 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
         /// </summary>
         public async Task DisconnectDriveSync()
         {
-            DoDisconnect = true;
-            SyncDriveDisconnectTask = new Task(WaitForReadUIi900Stops);
+            lock (syncObject)
+            {
+                SyncDriveDisconnectTask = new Task(WaitForReadUIi900Stops);
+                DoDisconnect = true;
+            }
             await SyncDriveDisconnectTask;
         }
     }
