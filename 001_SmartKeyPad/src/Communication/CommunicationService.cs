@@ -108,10 +108,15 @@ namespace SmartKeyPad.Communication
         private bool basicCommDeviceDisconnect;
 
         /// <summary>
-        /// Counts 2-second timer ticks during discovery; reset to 0 only when discovery finishes,
-        /// at broadcastCount.
+        /// Counts 2-second timer ticks during discovery; reset to 0 when discovery finishes or is
+        /// stopped.
         /// </summary>
         private int currentBroadCastCount;
+
+        /// <summary>
+        /// Incremented on each stop so a timer from an earlier discovery ends itself.
+        /// </summary>
+        private int discoveryGeneration;
         
         /// <summary>
         /// Discovery ends after this many ticks, about 12 seconds at a 2-second interval.
@@ -323,9 +328,11 @@ namespace SmartKeyPad.Communication
 
                         lastResponseTime = TimeSpan.Zero;
 
+                        int generation = discoveryGeneration;
+
                         Device.StartTimer(TimeSpan.FromSeconds(2), () =>
 						{
-                            if (StopDriveDiscoveryTimer)
+                            if (StopDriveDiscoveryTimer || generation != discoveryGeneration)
                             {
                                 return false;
                             }
@@ -406,6 +413,9 @@ namespace SmartKeyPad.Communication
         {
             try
             {
+                discoveryGeneration++;
+                currentBroadCastCount = 0;
+
                 if (socketClientUDP != null)
                 {
                     lock (syncObject)
