@@ -21,7 +21,7 @@ namespace SmartKeyPad
             // A null value from the view gives 0.
             if (value != null)
             {
-                double result = (double)value;
+                double result = (double)value * 10;
 
                 int idoubleAsLong;
                 // Rounds to the nearest integer, with ties going to the even value: 2.5 becomes 2
