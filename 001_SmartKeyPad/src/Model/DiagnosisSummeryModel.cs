@@ -1638,7 +1638,10 @@ namespace SmartKeyPad.Model
                             }
                         }
 
-                        diagnosisSummaryModel.SpeedoMeterThirdValue = (float)Convert.ToDouble(speedoFactorUpdated);
+                        if (!string.IsNullOrEmpty(speedoFactorUpdated))
+                        {
+                            diagnosisSummaryModel.SpeedoMeterThirdValue = (float)Convert.ToDouble(speedoFactorUpdated);
+                        }
                         diagnosisSummaryModel.SpeedoMeterThirdValueStr = speedoFactorUpdated;
                     }
                     diagnosisSummaryModel.SpeedoMeterThirdFormat = "{0:F" + DriveService.DriveServiceInstance.ConnectedDrive.DriveDescription.GetDigitsAfterComma(lxdObject) + "}";
@@ -1681,7 +1684,7 @@ namespace SmartKeyPad.Model
                     }
                     else
                     {
-                        errorNumber = indexObject.defaultValue?.ToString();
+                        errorNumber = indexObject.defaultValue?.attrValue?.ToString();
                     }
 
                     if (errorNumber != null)
@@ -1735,8 +1738,8 @@ namespace SmartKeyPad.Model
                                     }
                                     else
                                     {
-                                        code1 = obj1?.defaultValue.ToString();
-                                        code2 = obj2?.defaultValue.ToString();
+                                        code1 = obj1?.defaultValue?.attrValue;
+                                        code2 = obj2?.defaultValue?.attrValue;
                                     }
 
                                     int percentpos = text.IndexOf("%");
@@ -1772,8 +1775,8 @@ namespace SmartKeyPad.Model
                     }
                     else
                     {
-                        value1 = obj1.defaultValue;
-                        value2 = obj2.defaultValue;
+                        value1 = obj1.defaultValue?.attrValue;
+                        value2 = obj2.defaultValue?.attrValue;
                     }
 
                     if (value1 != null && value2 != null)
