@@ -116,9 +116,8 @@ namespace SmartKeyPad.Model
                     case GCIParameterDataType.BOOLEAN:
                         char[] charSpaceZero = { ' ', '0' };
                         // Any run of spaces and zeros, such as "0" or "00", trims to empty and
-                        // never equals "0", so those values fall through to "true". Only a value
-                        // like " 0" with nothing removed reads as false.
-                        if (defaultData.attrValue.ToString().Trim(charSpaceZero).Equals("0"))
+                        // reads as false; every other value reads as true.
+                        if (defaultData.attrValue.ToString().Trim(charSpaceZero).Length == 0)
                         {
                             defaultValue = "false";
                         }
@@ -187,7 +186,7 @@ namespace SmartKeyPad.Model
                         break;
                     case GCIParameterDataType.BOOLEAN:
                         char[] charSpaceZero = { ' ', '0' };
-                        if (value.ToString().Trim(charSpaceZero).Equals("0"))
+                        if (value.ToString().Trim(charSpaceZero).Length == 0)
                         {
                             tempValue = "false";
                         }
@@ -245,7 +244,7 @@ namespace SmartKeyPad.Model
                             break;
                         case GCIParameterDataType.BOOLEAN:
                             char[] charSpaceZero = { ' ', '0' };
-                            if (lxdObject.actualValue.ToString().Trim(charSpaceZero).Equals("0"))
+                            if (lxdObject.actualValue.ToString().Trim(charSpaceZero).Length == 0)
                             {
                                 actualValue = "false";
                             }
@@ -420,9 +419,9 @@ namespace SmartKeyPad.Model
                         case GCIParameterDataType.UNSIGNED_64:
                             if (value.ToString().EndsWith("h", StringComparison.CurrentCultureIgnoreCase))
                             {
-                                // Only the "h" suffix is removed; the digits before it are still
-                                // parsed as decimal by double.Parse.
-                                value = value.ToString().Substring(0, value.ToString().Length - 1);
+                                // The "h" suffix is removed and the digits before it are read as
+                                // hexadecimal, then passed on as decimal text.
+                                value = Convert.ToInt64(value.ToString().Substring(0, value.ToString().Length - 1), 16).ToString(CultureInfo.InvariantCulture);
                             }
                             DisplayFactor displayFactor = lxdObject.displayFactor;
                             if (!string.IsNullOrEmpty(value.ToString()) && displayFactor != null)
