@@ -58,7 +58,7 @@ namespace SmartKeyPad.Model
             // Data always has the declared Length. If the packet is shorter, the missing bytes
             // stay zero.
             esdcpOption.Data = new byte[esdcpOption.Length];
-            for (int i = 0; i < esdcpOption.Length && (((optionStart + 4) + nullLength + i) < datagramPacket.Length); i++)
+            for (int i = 0; i < esdcpOption.Length && (((optionStart + 4) + i) < datagramPacket.Length); i++)
             {
                 esdcpOption.Data[i] = datagramPacket[optionStart + 4 + i];
             }
@@ -79,7 +79,7 @@ namespace SmartKeyPad.Model
             List<ESDCPOption> optionList = new List<ESDCPOption>();
             int optionStart = 56;
 
-            while (optionStart < length)
+            while (optionStart < length && optionStart < datagramPacket.Length)
             {
                 ESDCPOption _obj = createOptionObj(datagramPacket, optionStart);
                 
