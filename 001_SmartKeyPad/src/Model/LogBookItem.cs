@@ -94,7 +94,7 @@ namespace SmartKeyPad.Model
                     severityType = SeverityType.Error;
                     break;
                 case 2:     // Error
-                    severityType = SeverityType.Warning;
+                    severityType = SeverityType.Error;
                     break;
                 case 13:    // Remark
                     severityType = SeverityType.Warning;
