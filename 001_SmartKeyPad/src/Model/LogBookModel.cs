@@ -153,6 +153,10 @@ namespace SmartKeyPad.Model
                     if (newestLoggedMessageNumber > currentMessageAddress)
                     {
                         startMessageAddress = currentMessageAddress + 1;
+                        if (startMessageAddress >= numberOfStoredMessages + 6)
+                        {
+                            startMessageAddress = 6;
+                        }
                         noOfMessagesToPoll = numberOfStoredMessages;
                     }
                     else
@@ -276,14 +280,6 @@ namespace SmartKeyPad.Model
                                             indexOfEmptyMessage = startMessageAddress;
                                             isFirst = false;
                                         }
-                                        // The address only advances for entries of valid length,
-                                        // so a short or blank entry makes the next iteration read
-                                        // the same sub-index again.
-                                        startMessageAddress++;
-                                        if (startMessageAddress >= numberOfStoredMessages + 6)
-                                        {
-                                            startMessageAddress = 6;
-                                        }
                                     }
                                     else
                                     {
@@ -293,6 +289,12 @@ namespace SmartKeyPad.Model
                                 else
                                 {
                                     LogBookModel.NumberOfLogBookMessages--;
+                                }
+                                // The address advances after every slot, whatever its content.
+                                startMessageAddress++;
+                                if (startMessageAddress >= numberOfStoredMessages + 6)
+                                {
+                                    startMessageAddress = 6;
                                 }
                             }
                         }
@@ -327,7 +329,7 @@ namespace SmartKeyPad.Model
                 MessageType messageType;
                 // Only the low three bits select the severity: 0 is info, 1 is warning and 2 is
                 // error. Other values give Unknown, which gets no icon.
-                switch (short.Parse(CommonUtility.ByteArrayToUnSignedIntString(new byte[] { messageString[4], messageString[5] }, false, 16)) & 7)
+                switch (int.Parse(CommonUtility.ByteArrayToUnSignedIntString(new byte[] { messageString[4], messageString[5] }, false, 16)) & 7)
                 {
                     case 2:
                         messageType = MessageType.Error;
