@@ -157,6 +157,7 @@ namespace SmartKeyPad.Model
                         // ExportSuccess.
                         if (fileSize <= 0)
                         {
+                            isReadingInProgress = false;
                             return null;
                         }
 						buffer = new byte[fileSize];
@@ -165,6 +166,7 @@ namespace SmartKeyPad.Model
                                 // A true result from ReadFile ends this pass without parsing.
                                 if (await DriveCommunicationService.SharedInstance.ReadFile(fileName, fileSize, writer1))
                                 {
+									isReadingInProgress = false;
 									return null;
                                 }
                                 // The delete command is sent without awaiting it, and it is issued
@@ -268,6 +270,7 @@ namespace SmartKeyPad.Model
                 catch (Exception e)
                 {
                     CommonUtility.PrintLog(AppConstants.LOG_EXCEPTION, e.Message);
+                    isReadingInProgress = false;
                     return null;
                 }
                 return buffer;
@@ -388,7 +391,7 @@ namespace SmartKeyPad.Model
 				int pos = 0;
 				var sb = new StringBuilder();
 				// search for "%". If found check next character or default back to " "
-				for (int next = text.IndexOf("%", StringComparison.OrdinalIgnoreCase); next >= 0; next = text.IndexOf("%", next + 1, StringComparison.OrdinalIgnoreCase))
+				for (int next = text.IndexOf("%", StringComparison.OrdinalIgnoreCase); next >= 0; next = text.IndexOf("%", Math.Min(pos, text.Length), StringComparison.OrdinalIgnoreCase))
 				{
 					// fetch fix part of string to buffer
 					string parameter = text.Substring(pos, next - pos);
