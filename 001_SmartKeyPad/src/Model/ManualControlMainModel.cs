@@ -559,7 +559,7 @@ namespace SmartKeyPad.Model
                                 }
                                 else
                                 {
-                                    manualControlMainModel.SpeedoMeterSecondValueMax = (float)System.Convert.ToDouble(indexObject.defaultValue.attrValue);
+                                    manualControlMainModel.SpeedoMeterSecondValueMax = (float)System.Convert.ToDouble(indexObject.defaultValue.attrValue, CultureInfo.InvariantCulture);
                                 }
 
                             }
@@ -643,7 +643,7 @@ namespace SmartKeyPad.Model
                                 }
                                 else
                                 {
-                                    manualControlMainModel.SpeedoMeterMainValueMax = (float)System.Convert.ToDouble(indexObject.defaultValue.attrValue);
+                                    manualControlMainModel.SpeedoMeterMainValueMax = (float)System.Convert.ToDouble(indexObject.defaultValue.attrValue, CultureInfo.InvariantCulture);
                                 }
                             }
                         }
@@ -699,9 +699,12 @@ namespace SmartKeyPad.Model
                             }
 
                             lxdObject.actualValue = intValue;
-                            // Unlike the other two gauges, this line is outside the ConnectedDrive
+                            // Like the other two gauges, this line is inside a ConnectedDrive
                             // null check.
-                            manualControlMainModel.SpeedoMeterThirdValueStr = DriveService.DriveServiceInstance.ConnectedDrive.DriveDescription.GetDisplayValueFromType(lxdObject, manualControlMainModel.SpeedoMeterThirdValue);
+                            if (DriveServiceInstance.ConnectedDrive != null && DriveServiceInstance.ConnectedDrive.DriveDescription != null)
+                            {
+                                manualControlMainModel.SpeedoMeterThirdValueStr = DriveService.DriveServiceInstance.ConnectedDrive.DriveDescription.GetDisplayValueFromType(lxdObject, manualControlMainModel.SpeedoMeterThirdValue);
+                            }
 
                             LxdObject displayValueObject = DriveServiceInstance.GetIndexObjectSubObject(speedoMeterThreeUnitParameterIndex, indexObjectList);
                             if (displayValueObject != null)
@@ -722,7 +725,7 @@ namespace SmartKeyPad.Model
                                 }
                                 else
                                 {
-                                    manualControlMainModel.SpeedoMeterThirdValueMax = (float)System.Convert.ToDouble(indexSubObject.defaultValue.attrValue);
+                                    manualControlMainModel.SpeedoMeterThirdValueMax = (float)System.Convert.ToDouble(indexSubObject.defaultValue.attrValue, CultureInfo.InvariantCulture);
                                 }
                             }
                         }
