@@ -1027,7 +1027,7 @@ namespace SmartKeyPad.Model
                     this.MaxProgressBarValueString = val1.ToString("F1", CultureInfo.CurrentCulture);
                 }
                 var valForInt1 = val1 / factor;
-                int.TryParse(valForInt1.ToString(), out int intVal1);
+                int intVal1 = (int)Math.Round(valForInt1);
                 this.MaxProgressBarValue = intVal1;
             }
             else
@@ -1062,6 +1062,10 @@ namespace SmartKeyPad.Model
         /// </summary>
         private async void OnDragCompleted()
         {
+            if (indexObject == null || indexSubObject == null)
+            {
+                return;
+            }
             var parameter = indexObject.AttrIndex.ToString() + ":" + indexSubObject.attrSubIndex.ToString();
             var newVal = Math.Round(this.ProgressBarValue);
             int.TryParse(newVal.ToString(), out int newValue);
@@ -1132,9 +1136,12 @@ namespace SmartKeyPad.Model
         private async void OnReverse()
         {
             unfocusEvent?.Invoke();
+            // Without both index objects there is no set-point to write.
+            if (indexObject == null || indexSubObject == null)
+            {
+                return;
+            }
             this.IsNegative = !IsNegative;
-            // This assumes both index objects were resolved in the constructor. The null check
-            // below only guards the label update.
             var parameter = indexObject.AttrIndex.ToString() + ":" + indexSubObject.attrSubIndex.ToString();
             var newVal = Math.Round(this.ProgressBarValue);
             int.TryParse(newVal.ToString(), out int newValue);
