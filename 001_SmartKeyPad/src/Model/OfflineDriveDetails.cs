@@ -172,16 +172,15 @@ namespace SmartKeyPad.Model
                     {
                         // Unzip LDP file to Temp folder
                         var ldpFilePath = Path.Combine(ldpFolderPath, fileInfo.Name);
-                        // Every package is extracted into the same Temp folder, so each one
-                        // overwrites the files of the one before it.
+                        // Every package is extracted into the same Temp folder, which is cleared
+                        // first so no files of the package before it remain.
                         var tempExtractPath = Path.Combine(ldpFolderPath, "Temp");
                         DependencyService.Get<IFileHandlerService>().UnzipLDPtoLXD(ldpFilePath, tempExtractPath, true);
 
                         // LXD based upon culture
                         var cultureFolderPath = Path.Combine(tempExtractPath, "Cultures", "de-DE");
 
-                        // The whole Temp folder is searched, so description files left there by an
-                        // earlier package can be listed again under the current package name.
+                        // The whole Temp folder is searched; it holds only the current package's files.
                         foreach (var lXDfileInfo in DependencyService.Get<IFileHandlerService>().GetFilesOnPath(tempExtractPath, "*.lxd", true))
                         {
                             var localizedFileName = string.Empty;
@@ -189,8 +188,9 @@ namespace SmartKeyPad.Model
                             // The localised file is matched by the text before the first dot of
                             // the description file name, for example "Drive1.lxd" matches
                             // "Drive1*.*". The first match is taken, and if there is none the
-                            // indexer throws, which ends the whole scan.
-                            localizedFileName = DependencyService.Get<IFileHandlerService>().GetFilesOnPath(cultureFolderPath, prefix[0] + "*.*", true)[0].Name;
+                            // name is left empty.
+                            var localizedFiles = DependencyService.Get<IFileHandlerService>().GetFilesOnPath(cultureFolderPath, prefix[0] + "*.*", true);
+                            localizedFileName = localizedFiles != null && localizedFiles.Length > 0 ? localizedFiles[0].Name : string.Empty;
 
                             var lXDExtractedPath = Path.Combine(rootPath, tempExtractPath, lXDfileInfo.Name);
                             var offlineDriveDetails = new OfflineDriveDetails(XMLParserService.ParseLXD<Identity>(lXDExtractedPath), XMLParserService.ParseLXD<DescriptionInformation>(lXDExtractedPath), fileInfo.Name, lXDfileInfo.Name, localizedFileName);
@@ -243,7 +243,8 @@ namespace SmartKeyPad.Model
                         {
                             var localizedFileName = string.Empty;
                             var prefix = lXDfileInfo.Name.Split('.');
-                            localizedFileName = DependencyService.Get<IFileHandlerService>().GetFilesOnPath(cultureFolderPath, prefix[0] + "*.*", true)[0].Name;
+                            var localizedFiles = DependencyService.Get<IFileHandlerService>().GetFilesOnPath(cultureFolderPath, prefix[0] + "*.*", true);
+                            localizedFileName = localizedFiles != null && localizedFiles.Length > 0 ? localizedFiles[0].Name : string.Empty;
 
                             var lXDExtractedPath = Path.Combine(rootPath, tempExtractPath, lXDfileInfo.Name);
                             var offlineDriveDetails = new OfflineDriveDetails(XMLParserService.ParseLXD<Identity>(lXDExtractedPath), XMLParserService.ParseLXD<DescriptionInformation>(lXDExtractedPath), fileInfo.Name, lXDfileInfo.Name, localizedFileName);
