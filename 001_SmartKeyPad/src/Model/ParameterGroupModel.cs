@@ -606,10 +606,10 @@ namespace SmartKeyPad.Model
                         if (currentLxdObject != null)
                         {
                             AccessProtectionValueSet accessProtectionValuesToSet = getAccesProtectionToSet(currentLxdObject);
-                            // Unlike addToList, arrays are not excluded here, so an array can
-                            // become editable after a protection change.
-                            ParameterGroupList[i].IsEditable = accessProtectionValuesToSet.IsWritable;
-                            ParameterGroupList[i].ImageName = accessProtectionValuesToSet.ImageToSet;
+                            // As in addToList, arrays are never editable and show no image.
+                            bool isArray = ParameterGroupList[i].ParameterType == ParameterTypes.Array;
+                            ParameterGroupList[i].IsEditable = !isArray && accessProtectionValuesToSet.IsWritable;
+                            ParameterGroupList[i].ImageName = isArray ? string.Empty : accessProtectionValuesToSet.ImageToSet;
                             ParameterGroupList[i].EditType = accessProtectionValuesToSet.EditTypeToSet;
                         }
                     }
