@@ -228,9 +228,9 @@ namespace SmartKeyPad.Model
             }
             catch (Exception exception)
             {
-                // If parsing fails, the failure is only logged, and the raw input text is still
-                // written below.
+                // If parsing fails, the failure is logged and nothing is written.
                 CommonUtility.PrintLog(AppConstants.LOG_EXCEPTION, exception.Message, "SetParameterValueToDrive");
+                return false;
             }
 
             return await DriveServiceInstance.WriteParameterValue(this.ParameterAddress, value);
