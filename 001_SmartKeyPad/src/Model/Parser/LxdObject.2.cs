@@ -298,14 +298,13 @@ namespace SmartKeyPad.Model.Parser
                                 // non-negative for the unsigned conversion on the next line.
                                 long int64Value = Convert.ToInt64(actualValue);
                                 int[] intArr = SmartKeyPad.Service.DriveService.DriveServiceInstance.GetActiveBitValues(Convert.ToUInt64(int64Value));
-                                BitTextList bitTextList = GetBitTextList();
-                                // Bits are examined only up to the count of bit texts; the
-                                // returned array must have at least that many entries. intCounter
-                                // is the position in the array, and it is also used as the BitPos
-                                // text to look up.
-                                for (int intCounter = 0; intCounter < bitTextList.bitText.Count; intCounter++)
+                                // Every entry of the returned array is examined; set bits with no
+                                // bit text are skipped. intCounter is the position in the array,
+                                // and it is also used as the BitPos text to look up.
+                                for (int intCounter = 0; intCounter < intArr.Length; intCounter++)
                                 {
-                                    if (intArr[intCounter] == 1)
+                                    string activeBitText = intArr[intCounter] == 1 ? GetBitText(intCounter.ToString(), false) : string.Empty;
+                                    if (!string.IsNullOrEmpty(activeBitText))
                                     {
                                         // Entries are separated by semicolons with no leading
                                         // separator.
@@ -313,7 +312,7 @@ namespace SmartKeyPad.Model.Parser
                                         {
                                             sb.Append(STR_SEMI_COLON);
                                         }
-                                        sb.Append(GetBitText(intCounter.ToString(), false));
+                                        sb.Append(activeBitText);
                                     }
                                 }
 
