@@ -79,10 +79,15 @@ namespace SmartKeyPad.PresentationLayer
         /// <param name="SubmittingTask"></param>
         public void RunContinuous(CallBackSchedulerStatus SubmittingTask)
         {
-            SchedulerTaskList.Add(SubmittingTask);
+            bool isFirstTask;
+            lock (SchedulerTaskList)
+            {
+                SchedulerTaskList.Add(SubmittingTask);
+                isFirstTask = SchedulerTaskList.Count == 1;
+            }
             // When the first task is added, the loop is waiting with an infinite delay (-1).
             // Cancelling the token wakes it up and restores the 500 ms period.
-            if (SchedulerTaskList.Count == 1)
+            if (isFirstTask)
                 schedulerCancellationToken.Cancel();
         }
 
@@ -104,17 +109,38 @@ namespace SmartKeyPad.PresentationLayer
                     Console.WriteLine("Continious Task Running");
                     // The loop iterates over a copy, so removing finished tasks during the pass
                     // does not break the enumeration.
-                    foreach (var schedulertask in SchedulerTaskList.ToArray())
+                    CallBackSchedulerStatus[] taskSnapshot;
+                    lock (SchedulerTaskList)
                     {
-                        if (!schedulertask())
+                        taskSnapshot = SchedulerTaskList.ToArray();
+                    }
+                    foreach (var schedulertask in taskSnapshot)
+                    {
+                        bool keepTask;
+                        try
                         {
-                            SchedulerTaskList.Remove(schedulertask);
+                            keepTask = schedulertask();
+                        }
+                        catch (Exception taskEx)
+                        {
+                            CommonUtility.PrintLog(AppConstants.LOG_EXCEPTION, taskEx.Message);
+                            keepTask = true;
+                        }
+                        if (!keepTask)
+                        {
+                            lock (SchedulerTaskList)
+                            {
+                                SchedulerTaskList.Remove(schedulertask);
+                            }
                         }
                     }
 
                     //Stop the the Task when the Task list is Empty.
-                    if (SchedulerTaskList.Count == 0)
-                        timerDelay = -1;
+                    lock (SchedulerTaskList)
+                    {
+                        if (SchedulerTaskList.Count == 0)
+                            timerDelay = -1;
+                    }
 
                     await Task.Delay(timerDelay, schedulerCancellationToken.Token);
                 }
