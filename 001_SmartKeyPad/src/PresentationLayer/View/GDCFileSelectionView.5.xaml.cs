@@ -12,7 +12,8 @@ namespace SmartKeyPad.PresentationLayer.View
 			// InitializeComponent must run first so the named elements from the XAML exist before
 			// anything looks them up.
 			InitializeComponent();
-            LoadDataTemplate();
+            var listViewLocalFiles = this.FindByName<ListView>("listViewLocalFiles");
+            if (listViewLocalFiles != null) listViewLocalFiles.ItemTemplate = (DataTemplate)LoadDataTemplate();
             // Every instance of this view binds to the same shared view model, so selection state
             // is the same across all of them.
             BindingContext = LocalFileViewModel.Instance;
