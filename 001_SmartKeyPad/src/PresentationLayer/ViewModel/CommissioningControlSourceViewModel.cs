@@ -134,6 +134,7 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
         {
             get
             {
+                controlSourceSelectionData.Clear();
                 foreach (ControlSourceData newContrSrc in controlSourceDataObj)
                     controlSourceSelectionData.Add(newContrSrc.controlSrcItem);
                 return controlSourceSelectionData;
