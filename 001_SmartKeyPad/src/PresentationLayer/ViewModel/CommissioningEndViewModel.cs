@@ -191,7 +191,14 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
                   // screen reports a save failure.
                   if (CommandSaveParameters != null)
                   {
-                      CommandSaveParameters.Execute(result);
+                      try
+                      {
+                          CommandSaveParameters.Execute(result);
+                      }
+                      catch (System.Exception)
+                      {
+                          result.IsSaveParametersSuccessful = false;
+                      }
                   }
                   // These setters run on a pool thread, so property change notifications are
                   // raised off the main thread.
