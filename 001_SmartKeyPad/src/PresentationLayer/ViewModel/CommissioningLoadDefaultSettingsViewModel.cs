@@ -210,6 +210,8 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
                       {
                           PerformLoadDefaultSetting.Execute(result);
                       }
+                      Device.BeginInvokeOnMainThread(() =>
+                      {
                       ShowActivityIndicator = false;
 
                       if (result.IsLoadDefaultSettingSuccessful)
@@ -226,7 +228,20 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
                           IsLoadButtonEnabled = true;
                           StatusImageForLDS = "ic_error_great.png";
                       }
+                      });
                   },loadcancellationToken.Token);
+                try
+                {
+                    await task1;
+                }
+                catch (Exception)
+                {
+                    ShowActivityIndicator = false;
+                    RecommendationLabelTXT = LocalisedString.TXT_LOAD_DEFAULT_SETTING_NOT_SUCCESSFUL;
+                    LDSButtonVisibility = true;
+                    IsLoadButtonEnabled = true;
+                    StatusImageForLDS = "ic_error_great.png";
+                }
                  
             }
             catch(Exception ex)
