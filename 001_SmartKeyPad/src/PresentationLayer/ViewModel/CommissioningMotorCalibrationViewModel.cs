@@ -29,8 +29,8 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
         private string dynamicBackgroundColor;
 
         /// <summary>
-        /// Set once start is tapped and never reset; it ends both the precondition polling loop and
-        /// the animation loop.
+        /// Set once start is tapped or the view model is disposed, and never reset; it ends both the
+        /// precondition polling loop and the animation loop.
         /// </summary>
         private bool isStartTapped;
 
@@ -451,6 +451,8 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
         /// </summary>
         public override void Dispose()
         {
+            isStartTapped = true;
+            calibrationCancellationToken?.Dispose();
             base.Dispose();
         }
     }
