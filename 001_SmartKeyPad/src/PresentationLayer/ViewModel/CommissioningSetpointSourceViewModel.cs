@@ -392,14 +392,14 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
 
         void onItemSelectedCommand(object sender)
         {
-            // A second selection arriving while the first is still running on the background task
+            // A second selection arriving while the first is still pending on the main thread
             // is ignored rather than queued.
             if (isSetPointSourceSelectionStarted)
             {
                 isSetPointSourceSelectionStarted = false;
-                // The work runs off the UI thread; property changes raised from here reach
-                // bindings from a worker thread.
-                Task.Run(() =>
+                // The work is posted to the main thread so property changes reach bindings
+                // on the UI thread.
+                Device.BeginInvokeOnMainThread(() =>
                 {
                     SelectedSetpointSource = (sender as TemplateBaseClass);
                     // Throws if sender is not a TemplateLabelText; the gate flag is then never
