@@ -142,8 +142,14 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
 
 				TemplateUI.TemplateLabelAndInfoText startMethodLabelAndInfo = (TemplateUI.TemplateLabelAndInfoText)startMethodCurrentSelection;
 				// Caching the label here keeps the setter's duplicate check in step with what the
-				// drive reports.
-				currentStartMethodType = startMethodLabelAndInfo.ItemLabelText;
+				// drive reports, unless a pick is still waiting to be written.
+				lock (this)
+				{
+					if (tokenStart == null)
+					{
+						currentStartMethodType = startMethodLabelAndInfo.ItemLabelText;
+					}
+				}
 
 				return startMethodCurrentSelection;
 			}
@@ -179,7 +185,7 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
 					}
 
 					// Skips a re-pick of the value already shown or pending. The getter refreshes
-					// this field from the handler on every read.
+					// this field from the handler on reads made while no pick is pending.
 					if (currentStartMethodType.Equals(currentValue))
 					{
 						return;
@@ -342,7 +348,13 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
 				startAtPowerUpCurrentSelection = propHandlerDictionary["StartAtPowerUpCurrentSelection"]() as TemplateUI.TemplateBaseClass;
 
 				TemplateUI.TemplateLabelAndInfoText startMethodLabelAndInfo = (TemplateUI.TemplateLabelAndInfoText)startAtPowerUpCurrentSelection;
-				currentStartPowerUpMethodType = startMethodLabelAndInfo.ItemLabelText;
+				lock (this)
+				{
+					if (tokenStartAtPowerUp == null)
+					{
+						currentStartPowerUpMethodType = startMethodLabelAndInfo.ItemLabelText;
+					}
+				}
 
 				return startAtPowerUpCurrentSelection;
 			}
@@ -519,7 +531,13 @@ namespace SmartKeyPad.PresentationLayer.ViewModel
 				stopMethodCurrentSelection = propHandlerDictionary["StopMethodCurrentSelection"]() as TemplateUI.TemplateBaseClass;
 
 				TemplateUI.TemplateLabelInfoTextAndImage templateLabelInfoTextAndImage = (TemplateUI.TemplateLabelInfoTextAndImage)stopMethodCurrentSelection;
-				currentStopMethodType = templateLabelInfoTextAndImage.ItemLabelText;
+				lock (this)
+				{
+					if (tokenStop == null)
+					{
+						currentStopMethodType = templateLabelInfoTextAndImage.ItemLabelText;
+					}
+				}
 
 				return stopMethodCurrentSelection;
 			}
