@@ -483,9 +483,9 @@ namespace SmartKeyPad.Service
             int fileHandle = -1;
             try
             {
-                // The file is opened on the connected drive whatever ipAddress is, because an
-                // empty address is passed here.
-                fileHandle = await OpenFile(fileName, "rb", "");
+                // The file is opened on the same drive the chunks are read from and the handle
+                // is closed on.
+                fileHandle = await OpenFile(fileName, "rb", ipAddress);
                 if (fileHandle != -1)
                 {
                     int segmentSize = await GetSegmentSize(ipAddress);
