@@ -565,9 +565,10 @@ namespace SmartKeyPad.Service
             }
             catch (Exception e)
             {
-                // A parse failure is logged and the zero-filled default buffer is returned, so the
-                // request is still built with that value.
+                // A parse failure is logged and passed on to the caller, so no request is built
+                // with that value.
                 CommonUtility.PrintLog(AppConstants.LOG_EXCEPTION, e.Message);
+                throw;
             }
 
             return finalBytes;
