@@ -215,7 +215,7 @@ namespace SmartKeyPad.Service
                 {
                     // File content starts at offset 28, and the reply must be exactly 28 + length
                     // bytes long. For length 100 that is 128 bytes. In every other case, including
-                    // an error reply, the caller gets an all-zero array of the requested length.
+                    // an error reply, the caller gets null.
                     if (responseData.Length == 28 + length)
                     {
                         for (int i = 0; i < length; i++)
@@ -223,6 +223,14 @@ namespace SmartKeyPad.Service
                             result[i] = responseData[28 + i];
                         }
                     }
+                    else
+                    {
+                        result = null;
+                    }
+                }
+                else
+                {
+                    result = null;
                 }
             }
             catch (Exception e)
@@ -374,10 +382,10 @@ namespace SmartKeyPad.Service
                             {
                                 data[i] = responseData[28 + i];
 
-                                // size counts the nonzero bytes, and then the first size bytes are
-                                // copied. For the bytes 'A', 0, 'B' that gives size 2 and the
-                                // copied bytes 'A', 0.
-                                if (data[i] != 0)
+                                // size counts the bytes before the first zero, and then the first
+                                // size bytes are copied. For the bytes 'A', 0, 'B' that gives size 1
+                                // and the copied byte 'A'.
+                                if (data[i] != 0 && size == i)
                                 {
                                     size++;
                                 }
