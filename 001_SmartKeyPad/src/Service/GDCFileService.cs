@@ -442,7 +442,7 @@ namespace SmartKeyPad.Service
 							}
 							else if (gCIParameterDataType == GCIParameterDataType.BOOLEAN)
 							{
-								if (value.Trim(charToTrim).Equals("0"))
+								if (string.IsNullOrEmpty(value.Trim(charToTrim)))
 								{
 									valueToWrite = "False";
 								}
@@ -474,7 +474,7 @@ namespace SmartKeyPad.Service
 						case ParameterTypes.AllowedValueList:
 							if (gCIParameterDataType == GCIParameterDataType.BOOLEAN)
 							{
-								if (value.Trim(charToTrim).Equals("0"))
+								if (string.IsNullOrEmpty(value.Trim(charToTrim)))
 								{
 									valueToWrite = "False";
 								}
