@@ -234,6 +234,11 @@ namespace SmartKeyPad.Service
                     MessagingCenter.Send(this, "PACKAGE_UPDATE_CHECK_COMPLETED", packageUpdateCheckResponse);
                 }
             }
+            else
+            {
+                PackageUpdateCheckResponse packageUpdateCheckResponse = new PackageUpdateCheckResponse(false, LocalisedString.ERROR_TXT_UPDATE_FAILED);
+                MessagingCenter.Send(this, "PACKAGE_UPDATE_CHECK_COMPLETED", packageUpdateCheckResponse);
+            }
         }
 
         #endregion Get App Package Info From Server
@@ -371,8 +376,11 @@ namespace SmartKeyPad.Service
                 if (isUpdateCompleted)
                 {
                     var contentHash = serverRequestType == ServerRequestType.REQUEST_TYPE_PACKAGE_UPDATE ? XMLParserService.SerializeObject<PackageContentHash>(serverPackageContentHash) : XMLParserService.SerializeObject<PackageContentHash>(serverErrorHintHash);
+                    var requestedInfoList = serverRequestType == ServerRequestType.REQUEST_TYPE_PACKAGE_UPDATE ? updatePackageInfoList : updateErrorHintInfoList;
+                    var succeededInfoList = serverRequestType == ServerRequestType.REQUEST_TYPE_PACKAGE_UPDATE ? successfulPackageInfoList : successfulErrorHintInfoList;
+                    bool allPackagesSucceeded = requestedInfoList == null || requestedInfoList.TrueForAll(p => succeededInfoList.Contains(p));
 
-                    if (!string.IsNullOrEmpty(contentHash))
+                    if (!string.IsNullOrEmpty(contentHash) && allPackagesSucceeded)
                     {
                         if (serverRequestType == ServerRequestType.REQUEST_TYPE_PACKAGE_UPDATE)
                         {
