@@ -31,8 +31,6 @@ namespace SmartKeyPad.Service
 
         private bool isPackageUpdateAvailable;
 
-        private ServerRequestType failedRequestType;
-
         private bool isUpdatedSuccessfully;
 
         Dictionary<string, string> errorHints = new Dictionary<string, string>();
@@ -194,6 +192,7 @@ namespace SmartKeyPad.Service
                 }
                 else
                 {
+                    isUpdatedSuccessfully = false;
                     message = LocalisedString.ERROR_TXT_UPDATE_FAILED;
                 }
 
@@ -224,22 +223,23 @@ namespace SmartKeyPad.Service
 
             var shouldUnsubscribe = true;
 
-            // A failed package step does not end the cycle: the error is noted in
-            // failedRequestType and the error-hint download is still tried.
+            // A failed package step does not end the cycle: its error is kept as the message
+            // and the error-hint download is still tried.
             if (lanrovelCommunicationService.ServerRequestType == ServerRequestType.REQUEST_TYPE_PACKAGE_UPDATE && !errorMessage.Equals("UPDATE_CANCEL_CLICKED"))
             {
-                failedRequestType = ServerRequestType.REQUEST_TYPE_PACKAGE_UPDATE;
                 message = errorMessage;
                 lanrovelCommunicationService.ServerRequestType = ServerRequestType.REQUEST_TYPE_ERROR_HINT_UPDATE;
                 if (!lanrovelCommunicationService.IsPackageDowloadingCompleted())
                 {
                     shouldUnsubscribe = false;
+                    Xamarin.Forms.MessagingCenter.Subscribe<HTTPCommunicationService, byte[]>(this, "FILE_DOWNLOAD_COMPLETED", onFileDownloadCompleted);
+                    Xamarin.Forms.MessagingCenter.Subscribe<HTTPCommunicationService, string>(this, "PACKAGE_UPDATE_COMPLETED", onPackageUpdateCompletedWithError);
                     lanrovelCommunicationService.DownloadPackageInfo();
                 }
             }
 
             // && binds tighter than ||, so a cancel always takes this branch, whatever the state.
-            if (shouldUnsubscribe && lanrovelCommunicationService.ServerRequestType == ServerRequestType.REQUEST_TYPE_ERROR_HINT_UPDATE && failedRequestType == ServerRequestType.REQUEST_TYPE_PACKAGE_UPDATE || errorMessage.Equals("UPDATE_CANCEL_CLICKED"))
+            if (shouldUnsubscribe && lanrovelCommunicationService.ServerRequestType == ServerRequestType.REQUEST_TYPE_ERROR_HINT_UPDATE || errorMessage.Equals("UPDATE_CANCEL_CLICKED"))
             {
                 if (!errorMessage.Equals("UPDATE_CANCEL_CLICKED"))
                 {
