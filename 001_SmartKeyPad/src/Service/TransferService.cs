@@ -108,7 +108,7 @@ namespace SmartKeyPad.Service
         /// Sends the collected numeric parameters in chunks of at most GetMaxReadWriteParamCount
         /// entries.
         /// </summary>
-        private async void writeParamsInBlock(List<GCIParameterBase> writeParameters, List<string> failedParameters, int showProgressCount, int totalAttrCount)
+        private async Task writeParamsInBlock(List<GCIParameterBase> writeParameters, List<string> failedParameters, int showProgressCount, int totalAttrCount)
         {
 			if (writeParameters.Count > 0 && !ApplicationUtility.IsSimulationInProgress)
             {
@@ -1127,7 +1127,7 @@ namespace SmartKeyPad.Service
                             // last report can stay below 100% when entries were dropped.
                             if (writeParameters.Count > 0)
                             {
-                                writeParamsInBlock(writeParameters, failedParameters, showProgressCount, writableParamSet.Count);
+                                await writeParamsInBlock(writeParameters, failedParameters, showProgressCount, writableParamSet.Count);
                             }
                             else
                             {
@@ -1137,8 +1137,7 @@ namespace SmartKeyPad.Service
                                 MessagingCenter.Send<TransferService, List<string>>(this, "UI_UPLOAD_DOWNLOAD_PARAMETER_COMPLETED", failedParameters);
                             }
                         }
-                        // The closing writes run right after writeParamsInBlock is started,
-                        // without awaiting it.
+                        // The closing writes run after writeParamsInBlock has completed.
                         if (!ApplicationUtility.IsSimulationInProgress)
                         {
                             var writeState = 1;
