@@ -75,10 +75,9 @@ namespace SmartKeyPad.Service
             {
                 try
                 {
-                    // The reader is not disposed here, so the file handle stays open until it is
-                    // collected.
-                    var reader = XmlReader.Create(filePath);
-
+                    // The reader is disposed at the end of the block, which closes the file handle.
+                    using (var reader = XmlReader.Create(filePath))
+                    {
                     XmlSerializer ser = new XmlSerializer(typeof(T));
 
                     // Skips ahead to the first element with the mapped name so the serializer
@@ -87,6 +86,7 @@ namespace SmartKeyPad.Service
                     reader.ReadToFollowing(attribute);
 
                     lxdFileClass = (T)ser.Deserialize(reader);
+                    }
                 }
                 catch (Exception e)
                 {
