@@ -55,7 +55,7 @@ namespace SmartKeyPad.UI
 
         /// <summary>
         /// Lets the view model drop focus from the entry, which runs handleUnfocused and restores
-        /// the text saved when editing began.
+        /// the text saved when editing began unless a new value was set.
         /// </summary>
         private void ViewModel_unfocusEvent()
         {
@@ -113,10 +113,13 @@ namespace SmartKeyPad.UI
         private void handleUnfocused(object sender, FocusEventArgs e)
         {
             this.valueTextBox.TextChanged -= this.handleTextChanged;
-            valueTextBox.Text = originalSetpointText;
-            // The slider shows only the magnitude, scaled by displayfactor. For example, 12.5 with
-            // a factor of 10 puts the slider at 125.
-            SetpointSlider.Value = Math.Abs(originalSetpointValue * displayfactor);
+            if (!isNewValueSet)
+            {
+                valueTextBox.Text = originalSetpointText;
+                // The slider shows only the magnitude, scaled by displayfactor. For example, 12.5 with
+                // a factor of 10 puts the slider at 125.
+                SetpointSlider.Value = Math.Abs(originalSetpointValue * displayfactor);
+            }
             valueTextBox.BackgroundColor = Color.Black;
             valueTextBox.TextColor = Color.White;
             StackLayoutTrend.IsVisible = true;
@@ -178,6 +181,7 @@ namespace SmartKeyPad.UI
                         originalSetpointValue = Convert.ToDouble(setpointValue);
                         originalSetpointText = value;
                         sliderValueToSet = originalSetpointValue;
+                        invalidString = false;
 
                         break;
                 }
