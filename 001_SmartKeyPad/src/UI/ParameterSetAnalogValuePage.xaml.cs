@@ -1201,9 +1201,12 @@ namespace SmartKeyPad.UI {
                     // This truncates rather than rounds to DigitsAfterComma places. With 2 digits,
                     // 12.349 becomes 12.34.
                     rawVal = (Math.Truncate(rawVal * digits) / digits);
-                    // This step requires a connected drive. The display text is produced by the
-                    // drive description, so its format can differ from the one typed by the user.
-                    string displayVal = DriveService.DriveServiceInstance.ConnectedDrive.DriveDescription.GetDisplayValueFromType(this.viewModel.ParameterSetLinearValueModel.CurrentLxdObj, rawVal);
+                    // Without a connected drive the value is shown in the current culture. With a
+                    // drive, the display text is produced by the drive description, so its format
+                    // can differ from the one typed by the user.
+                    string displayVal = DriveService.DriveServiceInstance.ConnectedDrive != null
+                        ? DriveService.DriveServiceInstance.ConnectedDrive.DriveDescription.GetDisplayValueFromType(this.viewModel.ParameterSetLinearValueModel.CurrentLxdObj, rawVal)
+                        : rawVal.ToString();
                     this.valueTextBox.Text = displayVal;
                     // Slider values can still fall outside the text range after factor scaling, so
                     // the result is validated again and coloured.
