@@ -137,8 +137,8 @@ namespace SmartKeyPad.UI
             }
         }
         /// <summary>
-        /// Returns true only for a non-blank number within 0..255. Text that fails to parse counts
-        /// as 0 and so passes. Above 255 the slider is pinned at 255, and blank text resets it to
+        /// Returns true only for a non-blank number within 0..255. Text that fails to parse does
+        /// not pass. Above 255 the slider is pinned at 255, and blank text resets it to
         /// 0. Both moves are made with SliderValueChanged detached so they do not rewrite any box.
         /// </summary>
         private bool IsEnteredValueValid(string enteredValue)
@@ -147,8 +147,8 @@ namespace SmartKeyPad.UI
             {
                 if (!string.IsNullOrWhiteSpace(enteredValue))
                 {
-                    Double.TryParse(enteredValue, out var inputValue);
-                    if (inputValue >= 0 && inputValue <= 255)
+                    var isParsed = Double.TryParse(enteredValue, out var inputValue);
+                    if (isParsed && inputValue >= 0 && inputValue <= 255)
                     {
                         return true;
                     }
