@@ -56,7 +56,7 @@ namespace SmartKeyPad.UI
             // several are set, the Android direction wins.
             if (_viewModel.IsDownloadToAndroid)
             {
-                // These three chains end with imageNetwork enlarged for Android, imageNetwork for
+                // These three chains end with imageIrDA enlarged for Android, imageNetwork for
                 // eRIDAN and imageLan for Wi-Fi. The direct Scale assignments after each chain run
                 // right away, while the chained animations are still pending.
                 Animate(this.imageNetwork.Animate(i => i.Scale = 0.01, this.fileTransferAnimationSmallDuration)
@@ -64,7 +64,7 @@ namespace SmartKeyPad.UI
                                                            .Animate(i => i.Scale = 1, this.fileTransferAnimationDuration), this.fileTransferAnimationDelay)
                                          .ContinueWith(t => imageLan
                                                            .Animate(i => i.Scale = 0, this.fileTransferAnimationSmallDuration), this.fileTransferAnimationBigDelay));
-                imageNetwork.Animate(i => i.Scale = 1, this.fileTransferAnimationSmallDuration);                   
+                imageNetwork.Scale = 0;
                 imageLan.Scale = 0.01;
                 imageIrDA.Scale = 0.01;
             }
