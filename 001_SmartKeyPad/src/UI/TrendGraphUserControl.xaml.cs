@@ -242,13 +242,13 @@ namespace SmartKeyPad.UI
         }
 
         /// <summary>
-        /// Shifts a sample so -|maxValue| maps to 0 height units. Example: maxValue 100 and sample
+        /// Shifts a sample so minus half of stepCount maps to 0 height units. Example: maxValue 100 and sample
         /// 0 give 100, which is half of stepCount 200, so the point lands on the X axis.
         /// </summary>
         private float getValue(int index)
         {
             float value = data[index];
-            return Math.Abs(maxValue) + value;
+            return (stepCount / 2) + value;
         }
 
         private void OnCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs args)
