@@ -464,7 +464,16 @@ namespace SmartKeyPad.ViewModel
                                 // in place. It is still called when no step was found.
                                 progress?.Dispose();
                             });
-                        });
+                        }).ContinueWith(t =>
+                        {
+                            CommonUtility.PrintLog(AppConstants.LOG_EXCEPTION, t.Exception.GetBaseException().Message);
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                progress?.Dispose();
+                                basicCommissioningContainer.IsNextButtonEnabled = true;
+                                basicCommissioningContainer.IsBackButtonEnabled = basicCommissioningContainer.stepInfo?.currentStep != i500CommissioningSequencer.IsTransitionEnable.FIRST;
+                            });
+                        }, TaskContinuationOptions.OnlyOnFaulted);
                     }
 
                 }
@@ -586,7 +595,16 @@ namespace SmartKeyPad.ViewModel
                                     }
                                 }
                             });
-                        });
+                        }).ContinueWith(t =>
+                        {
+                            CommonUtility.PrintLog(AppConstants.LOG_EXCEPTION, t.Exception.GetBaseException().Message);
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                DisposeProgressDialog(this, EventArgs.Empty);
+                                basicCommissioningContainer.IsNextButtonEnabled = true;
+                                basicCommissioningContainer.IsBackButtonEnabled = basicCommissioningContainer.stepInfo?.currentStep != i500CommissioningSequencer.IsTransitionEnable.FIRST;
+                            });
+                        }, TaskContinuationOptions.OnlyOnFaulted);
                     }
 
                 }
