@@ -77,9 +77,10 @@ namespace SmartKeyPad.ViewModel
                                     }
                                     catch (Exception e)
                                     {
-                                        // A failed page creation is only logged; the selection
-                                        // otherwise continues with no new page.
+                                        // A failed page creation is logged and the selection is
+                                        // dropped, so the current detail page stays shown.
                                         System.Console.WriteLine("Ëxception   " + e.Message);
+                                        return;
                                     }
                                 }
                             }
