@@ -1097,9 +1097,16 @@ namespace SmartKeyPad.ViewModel
                 }
                 else if (!ApplicationUtility.IsGDCFileOptionSelected)
                 {
-                    // In the connected menu, index 4 holds whichever item is fifth in the order
-                    // built by addBurgerMenuOptions.
-                    SelectedBurgerMenu = burgerMenuList[4];
+                    // In the connected menu, the Transfer item's position depends on whether Basic
+                    // commissioning is present, so it is found by its title.
+                    foreach (var item in burgerMenuList)
+                    {
+                        if (item.Title == LocalisedString.TXT_TITLE_TRANSFER)
+                        {
+                            SelectedBurgerMenu = item;
+                            break;
+                        }
+                    }
                 }
 
                 //refresh sd card files on cancel from transfer page - Batch 7 US#579/579
