@@ -42,9 +42,8 @@ namespace SmartKeyPad.ViewModel
                     ListItemImage = false,
                 });
             }
-            // This is a new object, not one held in ListofElements, so IndexOf finds no match and
-            // the first SetSelectionImage call ends in the catch.
-            CurrentSelection = new ListofItems() { ListItemLabel="item1",ListItemImage=false};
+            // The default is the first object held in ListofElements, so IndexOf finds it by reference.
+            CurrentSelection = ListofElements[0];
             SetSelectionImage();
         }      
 
