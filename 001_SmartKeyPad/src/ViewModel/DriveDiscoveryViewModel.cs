@@ -873,6 +873,8 @@ namespace SmartKeyPad.ViewModel
 
                         Task.Run(async () =>
                         {
+                            try
+                            {
                             // The file is read only when the page header is not "found devices";
                             // otherwise the tap does nothing and the progress dialog stays open.
                             if (driveDiscoveryViewModel.connectionPageHeader != LocalisedString.TXT_FOUND_DEVICES)
@@ -982,6 +984,14 @@ namespace SmartKeyPad.ViewModel
 
                                 }
                             }
+                            }
+                            catch (Exception ex)
+                            {
+                                ApplicationUtility.IsGDCFileOptionSelected = false;
+                                driveDiscoveryViewModel.IsNextButtonEnabled = true;
+                                driveDiscoveryViewModel.progress.Dispose();
+                                CommonUtility.PrintLog(AppConstants.LOG_EXCEPTION, ex.Message);
+                            }
                         });
                     }
                 }
@@ -1087,7 +1097,7 @@ namespace SmartKeyPad.ViewModel
                         }
 
                         // Only product names containing "i5" or "i9" add an entry; any other name
-                        // leaves the list empty, and the [0] index below throws.
+                        // leaves the list empty, and the page then shows the description unavailable view.
                         if (DriveDiscoveryViewModel.gdcFileModel.FileHeader.Name.Contains("i5"))
                         {
                             gdcViewModel.DiscoveredDriveList.Add(new DriveModel
@@ -1120,6 +1130,12 @@ namespace SmartKeyPad.ViewModel
                                 DescriptionFileName = DriveDiscoveryViewModel.gdcFileModel.FileHeader.PdbName,
                                 ErrorHintProductStr = AppConstants.ERROR_HINT_PRODUCT_STR_i9xx
                             });
+                        }
+                        if (gdcViewModel.DiscoveredDriveList.Count == 0)
+                        {
+                            driveDiscoveryViewModel.driveConnectionState = new GDCDriveNotFoundState(driveDiscoveryViewModel);
+                            driveDiscoveryViewModel.driveConnectionState.Initialize();
+                            return;
                         }
                         driveDiscoveryViewModel.ButtonConnectText = LocalisedString.TXT_OK;
                         // The first entry is selected because at most one drive is built from a
@@ -1529,12 +1545,13 @@ namespace SmartKeyPad.ViewModel
                 }
             }
             /// <summary>
-            /// This handler does not test IsWifiAvailable, so any connectivity message, including
-            /// one that reports Wi‑Fi as up, moves the page to the disconnected state.
+            /// A connectivity message that reports Wi‑Fi as down moves the page to the
+            /// disconnected state; one that reports Wi‑Fi as up is ignored.
             /// </summary>
             private void OnNetworkConnectivityChanges(NetworkUtility sender, bool IsWifiAvailable)
             {
-                
+                if (IsWifiAvailable)
+                    return;
                 MessagingCenter.Unsubscribe<NetworkUtility, bool>(this, "NETWORK_CONNECTIVITY_TYPE_WIFI");
                 driveDiscoveryViewModel.IsRefreshVisible = false;
                 driveDiscoveryViewModel.driveConnectionState = new WifiDisconnectedState(driveDiscoveryViewModel);
