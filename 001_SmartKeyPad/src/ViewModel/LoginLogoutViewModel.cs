@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using SmartKeyPad.Common;
 using SmartKeyPad.Model;
@@ -155,7 +156,7 @@ namespace SmartKeyPad.ViewModel
             return value;
         }
 
-        private void OnCommandButtonLoginLogoutClicked(object sender)
+        private async void OnCommandButtonLoginLogoutClicked(object sender)
         {
             // An empty entry does nothing and does not consume the single allowed press.
             if (!string.IsNullOrEmpty(EntryTextValue) && isFirst)
@@ -176,10 +177,9 @@ namespace SmartKeyPad.ViewModel
 
                     if (isIncorrect)
                     {
-                        // This call is async void and not awaited, so the protection state read
-                        // next, and isValueWritten, may reflect the state before the write
-                        // completes.
-                        WriteValueToDevice(EntryTextValue);
+                        // The write is awaited so the protection state read next, and
+                        // isValueWritten, reflect the state after the write completes.
+                        await WriteValueToDevice(EntryTextValue);
                         var newWriteaccessProtection = DriveServiceInstance.ReadAccessProtectionFromConnectedDrive();
 
                         // An unchanged protection state is taken as a wrong code.
@@ -225,7 +225,7 @@ namespace SmartKeyPad.ViewModel
         /// Writes the entered code to parameter 203F, subindex 0, and records whether the write
         /// reported success.
         /// </summary>
-        public async void WriteValueToDevice(string writeText)
+        public async Task WriteValueToDevice(string writeText)
         {
             try
             {
