@@ -142,16 +142,15 @@ namespace SmartKeyPad.ViewModel
         /// Handling of Click Event of SetParam Button
         /// </summary>
         /// <param name="obj"></param>
-        private void OnCommandButtonAcceptClicked(object obj)
+        private async void OnCommandButtonAcceptClicked(object obj)
         {
             // Any later tap is ignored until the flag is reset.
             if (!isFirst)
                 return;
             isFirst = false;
-            // This call is not awaited, so the file save and the notification below start before
-            // the drive write has finished and whatever its result.
-            CallSaveParameter();
-            if (ApplicationUtility.IsGDCFileOptionSelected)
+            // The drive write is awaited, and the file is saved only when the write succeeded.
+            var isValueSave = await CallSaveParameter();
+            if (isValueSave && ApplicationUtility.IsGDCFileOptionSelected)
             {
                 TransferService.TransferServiceSharedInstance.SaveParametersinExistingGDCFile();
             }
