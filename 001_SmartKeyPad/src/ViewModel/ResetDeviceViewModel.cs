@@ -708,7 +708,7 @@ namespace SmartKeyPad.ViewModel
                     // The controller is always written to 0 first, under the InhibitController
                     // error, before any selected step. If this write is recorded as failed, every
                     // later step is skipped, because each one checks resetErrorEnum first.
-                    this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.InhibitController);
+                    await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.InhibitController);
 
                     if (this.resetErrorEnum == ResetError.None)
                     {
@@ -718,12 +718,12 @@ namespace SmartKeyPad.ViewModel
                             paramSubAddress = "0";
                             writeValue = 0;
 
-                            this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.RemoveProtection);
+                            await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.RemoveProtection);
                             // Both 203D:0 and 203E:0 are written with 0 under the same
                             // RemoveProtection error. A failure of either one stops the later
                             // steps.
                             paramAddress = "203E";
-                            this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.RemoveProtection);
+                            await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.RemoveProtection);
 
                             if (this.resetErrorEnum == ResetError.None)
                             {
@@ -745,7 +745,7 @@ namespace SmartKeyPad.ViewModel
                                 paramSubAddress = "4";
                                 writeValue = 1;
 
-                                this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadSavedParameterSet);
+                                await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadSavedParameterSet);
 
                                 // Polls 2022:4 until it reads 0. A value above 2 ends the loop and
                                 // is recorded as a LoadSavedParameterSet failure. So does any read
@@ -787,7 +787,7 @@ namespace SmartKeyPad.ViewModel
                                 paramSubAddress = "5";
                                 writeValue = 1;
 
-                                this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadOemParameterSet);
+                                await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadOemParameterSet);
 
                                 // Polls the same way as the saved-set load, on 2022:5. A reading
                                 // of 0 means done. A reading above 2, or an exception, ends the
@@ -833,14 +833,14 @@ namespace SmartKeyPad.ViewModel
                                     paramSubAddress = "1";
                                     writeValue = 0;
 
-                                    this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySetting);
+                                    await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySetting);
                                 }
 
                                 paramAddress = "2022";
                                 paramSubAddress = "1";
                                 writeValue = 1;
 
-                                this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySetting);
+                                await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySetting);
 
                                 // Polls 2022:1 the same way. A reading of 0 means done. A reading
                                 // above 2, or an exception, ends the loop as LoadFactorySetting.
@@ -885,14 +885,14 @@ namespace SmartKeyPad.ViewModel
                                     paramSubAddress = "1";
                                     writeValue = 1;
 
-                                    this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySetting);
+                                    await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySetting);
                                 }
 
                                 paramAddress = "2022";
                                 paramSubAddress = "1";
                                 writeValue = 1;
 
-                                this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySettingWithoutCommParam);
+                                await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySettingWithoutCommParam);
 
                                 // Polls 2022:1 as in the factory branch, but a failure is reported
                                 // as LoadFactorySettingWithoutCommParam.
@@ -927,7 +927,7 @@ namespace SmartKeyPad.ViewModel
                                     paramSubAddress = "1";
                                     writeValue = 0;
 
-                                    this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySetting);
+                                    await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.LoadFactorySetting);
                                 }
 
                                 if (this.resetErrorEnum == ResetError.None)
@@ -948,7 +948,7 @@ namespace SmartKeyPad.ViewModel
                                 paramSubAddress = "3";
                                 writeValue = 1;
 
-                                this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.SaveParameterSet);
+                                await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.SaveParameterSet);
 
                                 // Polls 2022:3 until it reads 0. A reading above 2, or an
                                 // exception, ends the loop as SaveParameterSet.
@@ -991,7 +991,7 @@ namespace SmartKeyPad.ViewModel
                             paramSubAddress = "3";
                             writeValue = 0;
 
-                            this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.DeleteLogbook);
+                            await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.DeleteLogbook);
 
                             if (this.resetErrorEnum == ResetError.None)
                             {
@@ -1009,7 +1009,7 @@ namespace SmartKeyPad.ViewModel
                             paramSubAddress = "1";
                             writeValue = 1;
 
-                            this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.EnableController);
+                            await this.WriteValueForParameter(paramAddress, paramSubAddress, writeValue, ResetError.EnableController);
 
                             if (this.resetErrorEnum == ResetError.None)
                             {
@@ -1065,10 +1065,10 @@ namespace SmartKeyPad.ViewModel
         /// <summary>
         /// Writes one parameter and converts the outcome into resetErrorEnum. A true result from
         /// the write call is recorded as a failure, and an exception is logged and recorded as
-        /// well. The method is async void, so callers continue before the write completes, and
-        /// resetErrorEnum is read as it stands at that moment.
+        /// well. Callers await the returned task, so resetErrorEnum is read after the write
+        /// completes.
         /// </summary>
-        private async void WriteValueForParameter(string paramAddress, string paramSubAddress, int writeValue, ResetError resetError)
+        private async Task WriteValueForParameter(string paramAddress, string paramSubAddress, int writeValue, ResetError resetError)
         {
             try
             {
