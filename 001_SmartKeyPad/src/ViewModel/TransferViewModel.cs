@@ -1493,12 +1493,11 @@ namespace SmartKeyPad.ViewModel
                 }
                 else
                 {
-                    // If the highlighted row was the last one and the list is now one shorter, the
-                    // previous row is selected instead; for example index 3 in a list that now has
-                    // 3 files becomes 2.
-                    if (localFileList.Count == lastSelectedLocalFileIndex)
+                    // If the highlighted row is now past the end of the list, the last row is
+                    // selected instead; for example index 3 in a list that now has 3 files becomes 2.
+                    if (lastSelectedLocalFileIndex >= localFileList.Count)
                     {
-                        lastSelectedLocalFileIndex = lastSelectedLocalFileIndex - 1;
+                        lastSelectedLocalFileIndex = localFileList.Count - 1;
                     }
 
                     if (lastSelectedLocalFileIndex >= 0)
@@ -1521,9 +1520,9 @@ namespace SmartKeyPad.ViewModel
                 }
                 else
                 {
-                    if (downloadedFileList.Count == lastSelectedDownloadedFileIndex)
+                    if (lastSelectedDownloadedFileIndex >= downloadedFileList.Count)
                     {
-                        lastSelectedDownloadedFileIndex = lastSelectedDownloadedFileIndex - 1;
+                        lastSelectedDownloadedFileIndex = downloadedFileList.Count - 1;
 
                     }
 
