@@ -64,6 +64,8 @@ namespace SmartKeyPad.Droid.Adapters
 
             if (viewHolder.ImageView != null)
             {
+                var imageRequest = new object();
+                viewHolder.ImageRequest = imageRequest;
                 if (parameterListItem.IsEditable)
                 {
                     if (!string.IsNullOrWhiteSpace(parameterListItem.ImageName))
@@ -72,10 +74,9 @@ namespace SmartKeyPad.Droid.Adapters
                         // of the captured synchronization context.
                         ResourceManager.GetBitmapAsync(context.Resources, parameterListItem.ImageName).ContinueWith((t) =>
                         {
-                            // If the row was recycled meanwhile, a late result can land on a row
-                            // for another item.
+                            // If the row was recycled meanwhile, a late result is ignored.
                             var bitmap = t.Result;
-                            if (bitmap != null)
+                            if (bitmap != null && viewHolder.ImageRequest == imageRequest)
                             {
                                 viewHolder.ImageView.SetImageBitmap(bitmap);
                                 viewHolder.ImageView.Focusable = false;
@@ -138,6 +139,10 @@ namespace SmartKeyPad.Droid.Adapters
     public class ViewHolder : Java.Lang.Object
     {
         public ImageView ImageView;
+        /// <summary>
+        /// Gets or sets the token of the latest image request for this row
+        /// </summary>
+        public object ImageRequest;
         /// <summary>
         /// Gets or sets parameter name
         /// </summary>
