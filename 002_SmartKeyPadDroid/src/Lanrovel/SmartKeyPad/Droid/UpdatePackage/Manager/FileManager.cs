@@ -122,8 +122,8 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
 
         /// <summary>
         /// Copies the whole stream into the file, creating parent folders first. Both streams are
-        /// closed here, so the caller must not reuse the input stream; copy errors are swallowed
-        /// and can leave a partial file.
+        /// closed here, so the caller must not reuse the input stream; copy errors are rethrown
+        /// to the caller and can leave a partial file.
         /// </summary>
         public void WriteStreamToFile(BufferedInputStream inputStream, string destFilePath)
         {
@@ -146,7 +146,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
             }
             catch (Exception e)
             {
-               
+                throw;
             }
             finally
             {
@@ -162,9 +162,8 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
         }
 
         /// <summary>
-        /// Deletes only one level: files directly inside a directory, then the directory itself. A
-        /// nested subfolder stays and makes the final delete fail silently, since Java's Delete
-        /// only returns false.
+        /// Deletes a file, or a directory together with everything nested inside it, then the
+        /// directory itself.
         /// </summary>
         public void DeleteFileOrDirectory(File directoryOrFile)
         {
@@ -177,7 +176,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
                     {
                         foreach (File file in files)
                         {
-                            file.Delete();
+                            DeleteFileOrDirectory(file);
                         }
                     }
                 }
@@ -217,8 +216,8 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
         }
 
         /// <summary>
-        /// Flat copy of the files directly inside sourceDir; a null argument or a non-directory
-        /// source does nothing. Subdirectories are handed to CopyFile as if they were files.
+        /// Copies the files inside sourceDir; a null argument or a non-directory
+        /// source does nothing. Subdirectories are copied recursively.
         /// </summary>
         public void CopyDirectory(File sourceDir, File destDir)
         {
@@ -233,7 +232,14 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
                         foreach (File sourceFile in sourceFiles)
                         {
                             File destFile = new File(destDir, sourceFile.Name);
-                            CopyFile(sourceFile, destFile);
+                            if (sourceFile.IsDirectory)
+                            {
+                                CopyDirectory(sourceFile, destFile);
+                            }
+                            else
+                            {
+                                CopyFile(sourceFile, destFile);
+                            }
                         }
                     }
                 }
