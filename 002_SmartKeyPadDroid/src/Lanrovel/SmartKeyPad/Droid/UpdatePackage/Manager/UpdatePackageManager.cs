@@ -50,9 +50,12 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
                                 if (AppPreferencesData.IsUpdateInProgress)
                                 {
                                     updatePackageManager.downloadCount = 0;
+                                    updatePackageManager.isStepFailed = false;
                                     updatePackageManager.Step3MoveLpkFilesFromDownloadsToTempDir();
-                                    updatePackageManager.Step4UnzipLpkFilesAndDeleteLpksAfterUnzip();
-                                    updatePackageManager.Step5MoveManifestAndContentFilesFromTempDirToInternalDir();
+                                    if (!updatePackageManager.isStepFailed)
+                                        updatePackageManager.Step4UnzipLpkFilesAndDeleteLpksAfterUnzip();
+                                    if (!updatePackageManager.isStepFailed)
+                                        updatePackageManager.Step5MoveManifestAndContentFilesFromTempDirToInternalDir();
                                 }
                                
 
@@ -112,6 +115,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
         private FileManager manager;
         private UpdatePackageExecuter updatePackageHelper;
         private Dictionary<long, PackageInfoWithType> activeDownloads = new Dictionary<long, PackageInfoWithType>();
+        private bool isStepFailed;
 
 		public UpdatePackageManager(Context context, string packageServerAddress)
         {
@@ -302,6 +306,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
 
                 // The dictionary check files are committed only when every enqueued download
                 // succeeded, so a partial batch leaves the previous check files in place.
+                bool isCheckFileCopied = true;
                 if (activeDownloads.Count == successfulDownloads.Count)
                 {
                     try
@@ -311,8 +316,8 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
                     }
                     catch (System.Exception Exception)
                     {
-                        DeleteTempDictionaryNdDictionaryCheckFiles();
-                        ShowUpdateFailedNotification();
+                        isCheckFileCopied = false;
+                        OnUpdatePackageFailedException();
                         AppPreferencesData.IsUpdateInProgress = false;
                     }
                 }
@@ -333,11 +338,14 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
                 }
 
                
-                ApplicationUtility.IsPackageUpdateComplete = true;
-                ShowNotificationWithSuccessfulDownloads(updatedPackages);
+                if (isCheckFileCopied)
+                {
+                    ApplicationUtility.IsPackageUpdateComplete = true;
+                    ShowNotificationWithSuccessfulDownloads(updatedPackages);
+                }
 
                 // Success is reported only if the flag is still set; the inner failure handler
-                // above clears it, so the callback is then skipped after the notification.
+                // above clears it, so the callback is then skipped.
                 if (callback != null && AppPreferencesData.IsUpdateInProgress)
                 {
                     Intent intent = new Intent("PACKAGE_UPDATE_STARTED");
@@ -443,6 +451,7 @@ namespace Lanrovel.SmartKeyPad.Droid.UpdatePackage.Manager
         /// </summary>
         private void OnUpdatePackageFailedException()
         {
+            isStepFailed = true;
             DeleteTempDictionaryNdDictionaryCheckFiles();
             ShowUpdateFailedNotification();
 			if (callback != null)
