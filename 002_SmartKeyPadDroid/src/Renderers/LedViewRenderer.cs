@@ -41,10 +41,11 @@ namespace SmartKeyPad.Droid.Renderers
                         led = (ledView.BindingContext as ProcessControlSubModel).ProcessControlInfoLED;
                     }
 
+                    Control.ShapeView.IsVisible = true;
                     switch (led)
                     {
                         case LED.NONE:
-                            // NONE hides the lamp; no case sets IsVisible back to true.
+                            // NONE hides the lamp; every other state shows it again (above).
                             Control.ShapeView.IsVisible = false;
                             break;
 
