@@ -20,7 +20,7 @@ namespace SmartKeyPad.Droid.Renderers
             base.OnElementChanged(e);
 
             var customButton = e.NewElement as LongPressedButton;
-            // Down and Up are forwarded; other actions such as Cancel send no release.
+            // Down is forwarded as a press; Up and Cancel are forwarded as a release.
             Control.Touch += (object sender, Android.Views.View.TouchEventArgs args) =>
             {
                 if (args.Event.Action == MotionEventActions.Down)
@@ -28,7 +28,7 @@ namespace SmartKeyPad.Droid.Renderers
                     customButton.OnPressed();
                 }
 
-                else if (args.Event.Action == MotionEventActions.Up)
+                else if (args.Event.Action == MotionEventActions.Up || args.Event.Action == MotionEventActions.Cancel)
                 {
                     customButton.OnReleased();
                 }

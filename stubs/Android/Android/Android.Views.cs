@@ -38,7 +38,8 @@ namespace Android.Views
     public enum MotionEventActions
     {
         Down = 0,
-        Up = 1
+        Up = 1,
+        Cancel = 3
     }
 
     [Flags]
