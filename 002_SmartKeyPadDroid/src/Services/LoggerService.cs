@@ -104,9 +104,9 @@ namespace SmartKeyPad.Droid.Services
         {
             try
             {
-                string logFilePath = Path.Combine(NativeAppUtility.ActivityContext.GetExternalFilesDir(null).AbsolutePath, "LanrovelSmartKeypad", LOG_FOLDER_NAME);
+                string logFilePath = Path.Combine(NativeAppUtility.ActivityContext.GetExternalFilesDir(null).AbsolutePath, "LanrovelSmartKeypad", LOG_FOLDER_NAME, "logs.txt");
                 string readExternalStorageState = Environment.ExternalStorageState;
-                // The check is on the log folder path itself, as a file.
+                // The check is on the logs.txt file inside the log folder.
                 if (!Append && File.Exists(logFilePath) && readExternalStorageState.Equals(Environment.MediaMounted))
                 {
                     File.Delete(logFilePath);
