@@ -103,7 +103,6 @@ namespace SocketLibrary
 							{
 								response = new byte[readBlockSize];
 								int totalBytesread = 0;
-								int offsetBytesRead = 0;
 								int readBytesCount = readBlockSize;
 								clientStream.ReadTimeout = READ_TIMEOUT_MS;
 								// Reads go in chunks of at most 1024 bytes, e.g. readBlockSize
@@ -120,13 +119,10 @@ namespace SocketLibrary
 									if (clientStream.CanRead)
 									{
 										int readBytes = clientStream.Read(buffer, 0, buffer.Length);
-										Array.Resize<byte>(ref buffer, readBytes);
+										// Each chunk lands right after the bytes already received.
+										Array.Copy(buffer, 0, response, totalBytesread, readBytes);
 										totalBytesread += readBytes;
-										// The offset assumes every earlier chunk was full, so
-										// chunk n lands at n * readBytesCount.
-										buffer.CopyTo(response, offsetBytesRead * readBytesCount);
 									}
-									++offsetBytesRead;
 								}
 								while (clientStream.DataAvailable);
 								// Trims the reply to the bytes actually received.
@@ -385,6 +381,7 @@ namespace SocketLibrary
 					Dispose();
 					// Restarts with a fresh client after socket errors, so listening resumes by
 					// itself.
+					await Task.Delay(1000);
 					StartListening();
 					Console.WriteLine(s.Message);
 				}
@@ -397,6 +394,7 @@ namespace SocketLibrary
 				{
 					isListening = false;
 					Dispose();
+					await Task.Delay(1000);
 					StartListening();
 					Console.WriteLine(e.Message);
 				}
