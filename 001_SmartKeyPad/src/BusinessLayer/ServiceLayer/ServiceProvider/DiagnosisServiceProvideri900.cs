@@ -16,10 +16,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer.ServiceProvider
         #region public
         public Task<bool> CloseService()
         {
-            return new Task<bool>(() =>
-            {
-                return false;
-            });
+            return Task.FromResult(false);
         }
 
         /// <summary>

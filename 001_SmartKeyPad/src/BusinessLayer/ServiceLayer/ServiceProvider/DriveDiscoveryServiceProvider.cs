@@ -12,10 +12,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer.ServiceProvider
     {
         public Task<bool> CloseService()
         {
-            return new Task<bool>(() =>
-            {
-                return false;
-            });
+            return Task.FromResult(false);
         }
 
         public NavigationPage CreateNavigationPage(Color barBackgroundColor, Color barTextColor)
