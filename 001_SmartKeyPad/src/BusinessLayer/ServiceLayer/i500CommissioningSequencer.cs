@@ -1331,9 +1331,8 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
                         {
                             PropertyHandler<object> DeceTimeVisibility = new PropertyHandler<object>(() =>
                            {
-                               // A null StopMethod throws here. Unlike the image getter, this one
-                               // has no null check.
-                               return CommissioningServicei500.StopMethod.Equals(LocalisedString.TXT_RAMP_STOP) ? true : false;
+                               // A stop method not read yet (null) hides the deceleration time.
+                               return string.Equals(CommissioningServicei500.StopMethod, LocalisedString.TXT_RAMP_STOP) ? true : false;
                            });
                             PropertyHandlersDict.Add("DecelerationTimeVisibility", DeceTimeVisibility);
                         }
