@@ -1238,7 +1238,7 @@ namespace SmartKeyPad.Model
                                 }
                                 else
                                 {
-                                    diagnosisSummaryModel.SpeedoMeterSecondValueMax = (float)Convert.ToDouble(indexObject.defaultValue.attrValue);
+                                    diagnosisSummaryModel.SpeedoMeterSecondValueMax = (float)Convert.ToDouble(indexObject.defaultValue.attrValue, CultureInfo.InvariantCulture);
                                 }
                             }
                         }
@@ -1316,7 +1316,7 @@ namespace SmartKeyPad.Model
                                 }
                                 else
                                 {
-                                    diagnosisSummaryModel.SpeedoMeterMainValueMax = (float)Convert.ToDouble(indexObject.defaultValue.attrValue);
+                                    diagnosisSummaryModel.SpeedoMeterMainValueMax = (float)Convert.ToDouble(indexObject.defaultValue.attrValue, CultureInfo.InvariantCulture);
                                 }
                             }
                         }
@@ -1388,7 +1388,7 @@ namespace SmartKeyPad.Model
                                 }
                                 else
                                 {
-                                    diagnosisSummaryModel.SpeedoMeterThirdValueMax = (float)Convert.ToDouble(subIndexObject.defaultValue.attrValue);
+                                    diagnosisSummaryModel.SpeedoMeterThirdValueMax = (float)Convert.ToDouble(subIndexObject.defaultValue.attrValue, CultureInfo.InvariantCulture);
                                 }
                             }
                         }
