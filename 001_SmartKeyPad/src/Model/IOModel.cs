@@ -745,9 +745,7 @@ namespace SmartKeyPad.Model
                 }
                 else
                 {
-                    // defaultValue is turned into text directly, not through attrValue. If that
-                    // text does not parse, TryParse leaves 0 and the LED stays white.
-                    outputXString = (outputValue.defaultValue?.ToString());
+                    outputXString = (outputValue.defaultValue?.attrValue);
                 }
 
                 if (outputXString != null)
@@ -802,7 +800,7 @@ namespace SmartKeyPad.Model
                     else
                     {
                         if (activeInputSensor.defaultValue != null)
-                            sensorValueString = (activeInputSensor.defaultValue.ToString());
+                            sensorValueString = (activeInputSensor.defaultValue.attrValue);
 
                     }
 
@@ -933,7 +931,7 @@ namespace SmartKeyPad.Model
                         // Simulation also reads actualValue for the config, so its text follows
                         // the live value, not the default.
                         ioModel.IoInfo = ioOutputConfigObject?.GetSelectedText(((long)Convert.ToDouble(ioOutputConfigObject.actualValue)).ToString());
-                        outputValueString = ioOutputStateObject?.defaultValue?.ToString();
+                        outputValueString = ioOutputStateObject?.defaultValue?.attrValue;
                     }
 
                     // The LED is green only when the state text is exactly "1".
@@ -976,7 +974,7 @@ namespace SmartKeyPad.Model
                 }
                 else
                 {
-                    ioOutputStateObjectValueString = ioOutputStateObject?.defaultValue?.ToString();
+                    ioOutputStateObjectValueString = ioOutputStateObject?.defaultValue?.attrValue;
                 }
                 if (ioOutputStateObjectValueString != null)
                 {
@@ -1020,7 +1018,7 @@ namespace SmartKeyPad.Model
                             }
                             else
                             {
-                                defaultValue = attrValue.defaultValue?.ToString();
+                                defaultValue = attrValue.defaultValue?.attrValue;
                             }
 
                             if (!string.IsNullOrEmpty(defaultValue))
@@ -1074,7 +1072,7 @@ namespace SmartKeyPad.Model
                             }
                             else
                             {
-                                defaultValue = attrValue.defaultValue?.ToString();
+                                defaultValue = attrValue.defaultValue?.attrValue;
                             }
 
                             if (!string.IsNullOrEmpty(defaultValue))

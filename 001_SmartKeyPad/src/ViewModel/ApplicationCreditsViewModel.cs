@@ -46,8 +46,8 @@ namespace SmartKeyPad.ViewModel
                 }
                 else
                 {
-                    LxdObj1Value = LxdObj1?.defaultValue.ToString();
-                    LxdObj2Value = LxdObj2?.defaultValue.ToString();
+                    LxdObj1Value = LxdObj1?.defaultValue?.attrValue;
+                    LxdObj2Value = LxdObj2?.defaultValue?.attrValue;
                 }
                 this.PageTitle = LocalisedString.TXT_APPLICATION_CREDIT;
                 Cause = LocalisedString.TXT_CREDIT_CAUSE1 + Environment.NewLine + LocalisedString.TXT_CREDIT_CAUSE2 + LxdObj1Value + Environment.NewLine + LocalisedString.TXT_CREDIT_CAUSE3 + LxdObj2Value;
