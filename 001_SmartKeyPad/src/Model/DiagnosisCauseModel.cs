@@ -99,21 +99,22 @@ namespace SmartKeyPad.Model
             indexSubObject = DriveService.DriveServiceInstance.GetIndexSubObject(subObjectIndex, indexSubObjectRecord);
             if (indexSubObject != null)
             {
-                // Position i in the active-bit array is matched to entry i of the bit text list,
-                // so both must follow the same bit order.
+                // Each set bit is shown with the bit text of its position; set bits with no bit
+                // text are skipped.
                 actualBitValues = DriveService.DriveServiceInstance.GetActiveBitValues(Convert.ToUInt64(indexSubObject.actualValue));
                 bitTextList = indexSubObject.GetBitTextList();
                 if (actualBitValues != null && bitTextList != null)
                 {
                     for (int i = 0; i < actualBitValues.Length; i++)
                     {
-                        if (actualBitValues[i] == 1)
+                        string activeBitText = actualBitValues[i] == 1 ? indexSubObject.GetBitText(i.ToString(), false) : string.Empty;
+                        if (!string.IsNullOrEmpty(activeBitText))
                         {
                             if(!isCauseFieldVisible)
                                 isCauseFieldVisible = true;
                             // Each active cause ends with a newline, so two set bits give two
                             // lines and a trailing line break.
-                            cause = cause + bitTextList.bitText[i].InnerValue + Environment.NewLine;
+                            cause = cause + activeBitText + Environment.NewLine;
                         }
                     }
                 }
