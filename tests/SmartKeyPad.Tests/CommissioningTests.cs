@@ -127,8 +127,11 @@ namespace SmartKeyPad.Tests
                 Run(step, "ItemSelectedCommand", Item(step, "MotorControlModeSelectionData", LocalisedString.TXT_HIGH));
                 step = Next(wizard, LocalisedString.TXT_STARTING_STOPPING);
                 Assert.Equal(7000, AppFixture.Read(drive, 0x2B09, 1));
+                // A refresh of the shown selections while the picks wait to be written keeps them.
                 Run(step, "ItemSelectedCommand", Item(step, "StartMethodData", LocalisedString.TXT_FLYING_RESTART));
+                Get(step, "StartMethodCurrentSelection");
                 Run(step, "ItemSelectedCommand", Item(step, "StopMethodData", LocalisedString.TXT_COAST_STOP));
+                Get(step, "StopMethodCurrentSelection");
                 step = Next(wizard, LocalisedString.TXT_LIMITS_AND_TIMES);
                 Assert.Equal(2, AppFixture.Read(drive, 0x2838, 1));
                 Assert.Equal(0, AppFixture.Read(drive, 0x2838, 3));
@@ -143,6 +146,10 @@ namespace SmartKeyPad.Tests
                 app.WaitUntil(() => (string)Get(step, "MaxfreqValue") == "60.0 Hz" && app.CurrentPage() is BasicCommissioningContainerPage);
                 Assert.Equal(600, AppFixture.Read(drive, 0x2916, 0));
                 step = Next(wizard, LocalisedString.TXT_CONTROL_SOURCE, false);
+                // A view refresh reads the list again; each control source is offered once.
+                Get(step, "ControlSourceSelectionData");
+                var sources = ((System.Collections.IEnumerable)Get(step, "ControlSourceSelectionData")).Cast<TemplateBaseClass>().Select(item => (string)Get(item, "ItemLabelText")).ToList();
+                Assert.Equal(sources.Distinct().Count(), sources.Count);
                 Run(step, "ItemSelectedCommand", Item(step, "ControlSourceSelectionData", LocalisedString.TXT_TWO_WIRE_CONTROL));
                 // Digital output 1 offers its seven functions; the one picked reaches the drive.
                 Run(step, "EditImageCommand", "DigitalInput1Button");

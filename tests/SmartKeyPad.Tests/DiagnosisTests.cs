@@ -166,6 +166,14 @@ namespace SmartKeyPad.Tests
             }
             app.WaitUntil(() => logbook.LogBookCollection.Count == 4);
             Assert.Equal(new[] { "4:5:6:7 Parameter error", "3:2:2:5 Mains phase failure", "2:2:0:0 Heatsink temperature high", "1:2:3:4 Continuous overcurrent" }, logbook.LogBookCollection.Select(entry => entry.FailureSource + " " + entry.FailureReason));
+            // A fifth message in slot 10 whose type word has its high bit set (0x8002).
+            lock (drive)
+            {
+                drive.Write(0x2006, 10, Convert.FromHexString("000020630280000000B6BEAB074B0100"));
+                Array.ForEach(new[] { 0, 2 }, sub => drive.Write(0x2006, sub, new byte[] { 10 }));
+                drive.Write(0x2006, 1, new byte[] { 5 });
+            }
+            app.WaitUntil(() => logbook.LogBookCollection.Count == 5);
             AppFixture.Write(drive, 0x603F, 0, 8784);
             app.OnMain(() => logbook.CommandResetError.Execute(null));
             app.WaitUntil(() => AppFixture.Read(drive, 0x603F, 0) == 0);
@@ -174,6 +182,7 @@ namespace SmartKeyPad.Tests
             logbook = Show<LogBookViewModel>(diagnosis);
             app.WaitUntil(() => logbook.IsLogbookVisible && logbook.LogBookCollection.Count == 3);
             Assert.Equal(new[] { "Motor temperature high", "DC bus undervoltage", "Device switched on" }, logbook.LogBookCollection.Select(entry => entry.FailureReason));
+            Assert.Equal(new[] { "ic_error.png", "ic_error.png", "ic_info.png" }, logbook.LogBookCollection.Select(entry => entry.FailureIcon));
 
             // Once the app has deleted the export it read, the next one has a byte changed: shown
             // again, the page refuses it.

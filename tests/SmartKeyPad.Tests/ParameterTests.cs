@@ -102,6 +102,8 @@ namespace SmartKeyPad.Tests
             Page page = Edit(network, "2381:3");
             Type(page, "valueTextBox4", "300");
             Assert.Same(page, app.OnMain(() => app.CurrentPage()));
+            Type(page, "valueTextBox4", "abc");
+            Assert.Same(page, app.OnMain(() => app.CurrentPage()));
             Type(page, "valueTextBox4", "254");
             Assert.Equal("192.168.0.254", Shown(network, "2381:3", "192.168.0.254"));
             Assert.Equal(0xFE00A8C0L, AppFixture.Read(drive, 0x2381, 3));

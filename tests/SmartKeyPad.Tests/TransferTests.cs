@@ -171,6 +171,19 @@ namespace SmartKeyPad.Tests
             app.Answer(LocalisedString.TXT_ARE_YOU_SURE, 0);
             app.WaitUntil(() => !page.LocalFileList.Contains(file));
             Assert.False(File.Exists(Path.Combine(Folder("LanrovelSmartKeypad"), "List 32.gdc")));
+
+            // Two files removed while the app was away: on its return the last file left is selected.
+            Array.ForEach(new[] { "List 32a", "List 32b", "List 32c" }, name => Store(name, "PDBI500DEMO0001", "2001;0;List"));
+            TransferUIModel last = null;
+            app.WaitUntil(() =>
+            {
+                App.RefreshTransferList();
+                return page.LocalFileList.Count(f => f.FileName.StartsWith("List 32")) == 3 && (last = page.LocalFileList.Last()) != null;
+            });
+            app.OnMain(() => page.SelectLocalItemCommand.Execute(last));
+            Array.ForEach(new[] { "List 32a", "List 32b" }, name => File.Delete(Path.Combine(Folder("LanrovelSmartKeypad"), name + ".gdc")));
+            app.OnMain(() => App.RefreshTransferList());
+            app.WaitUntil(() => page.SelectedLocalFile != null && page.SelectedLocalFile == page.LocalFileList.LastOrDefault());
         }
 
         [Fact]
@@ -230,6 +243,11 @@ namespace SmartKeyPad.Tests
             Assert.Equal("425", app.OnMain(() => DriveService.DriveServiceInstance.ConnectedDrive.DriveDescription.GetReadParamValues<object>(ReadValueParams.VALUE_TYPE_ACTUAL, "2911", "1")?.ToString()));
 
             Assert.IsType<DriveDescriptionUnavailableView>(OpenOffline("Unknown 34").ContainedView.Content);
+
+            // A file whose drive name names no family has no description either.
+            File.WriteAllText(Path.Combine(Folder("LanrovelSmartKeypad"), "Nameless 34.gdc"), Gdc("Nameless 34", "PDBI500DEMO0001", "2001;0;Nameless 34").Replace("Name=i500 demo inverter", "Name=Demo inverter"));
+            app.OnMain(() => App.RefreshTransferList());
+            Assert.IsType<DriveDescriptionUnavailableView>(OpenOffline("Nameless 34").ContainedView.Content);
         }
 
         [Fact]
