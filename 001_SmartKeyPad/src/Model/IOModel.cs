@@ -808,10 +808,10 @@ namespace SmartKeyPad.Model
                     {
                         try
                         {
-                            int expα = int.Parse(sensorValueString);
+                            int sensorValue = int.Parse(sensorValueString);
                             // Only a sensor value of 2 adds the 5020:2 name to the info text. Any
                             // other value, or one that does not parse, leaves the info empty.
-                            if (expα == 2)
+                            if (sensorValue == 2)
                             {
                                 string inString = activeInputSensor.GetName();
                                 if (inString.Contains(":"))
@@ -1025,8 +1025,8 @@ namespace SmartKeyPad.Model
                             {
                                 try
                                 {
-                                    int expα = int.Parse(defaultValue);
-                                    if (expα == inputValue + 1)
+                                    int entryValue = int.Parse(defaultValue);
+                                    if (entryValue == inputValue + 1)
                                     {
                                         string inString = attrValue.GetName(false);
                                         if (inString.Contains(":"))
