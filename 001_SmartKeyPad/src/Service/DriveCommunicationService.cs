@@ -41,7 +41,7 @@ namespace SmartKeyPad.Service
                 {
                    
                     // The drive is always addressed on port 9410.
-                    byte[] receivedData = await communicationService.SendGCIRequest(ipAddress, 9410,
+                    byte[] receivedData = await communicationService.SendGCIRequest(ipAddress, AppConstants.TCP_CLIENT_PORT,
                                                                                      readData.RequestData, readData.ReadBlockData, isOpticalTracking);
 
 
@@ -91,7 +91,7 @@ namespace SmartKeyPad.Service
 
                 if (readData.RequestData != null && communicationService != null && !string.IsNullOrEmpty(ipAddress))
                 {
-                    byte[] receivedData = await communicationService.SendGCIRequest(ipAddress, 9410,
+                    byte[] receivedData = await communicationService.SendGCIRequest(ipAddress, AppConstants.TCP_CLIENT_PORT,
                                                                                        readData.RequestData, readData.ReadBlockData, isOpticalTracking);
 
                     if (requestType == GCIRequestType.ReadFile)

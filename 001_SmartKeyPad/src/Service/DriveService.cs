@@ -259,7 +259,7 @@ namespace SmartKeyPad.Service
 
                     // The broadcast uses ports 3678 and 3677 with the ESDCP broadcast message. If
                     // it cannot start, an empty result is sent at once so the UI does not wait.
-                    if (communicationService.StartDriveDiscovery(3678, 3677, esdcpService.BroadCastMessage))
+                    if (communicationService.StartDriveDiscovery(AppConstants.UDP_SERVER_PORT, AppConstants.UDP_CLIENT_PORT, esdcpService.BroadCastMessage))
                     {
                         isDriveDiscoveryInProgress = true;
                     }
@@ -477,7 +477,7 @@ namespace SmartKeyPad.Service
                 {
                     // A failed TCP connect is only logged. The description is still loaded and the
                     // parameter reads below still run.
-                    await CommunicationService.CommunicationServiceInstance.ConnectToDrive(connectedDrive.IpAddress, 9410);
+                    await CommunicationService.CommunicationServiceInstance.ConnectToDrive(connectedDrive.IpAddress, AppConstants.TCP_CLIENT_PORT);
                 }
                 catch (Exception ex)
                 {
