@@ -79,7 +79,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
         /// </summary>
         public static void StartCalibration()
         {
-            string pAddress1 = "2822".ToString();
+            string pAddress1 = "2822";
             string pSubAddress1 = 4.ToString();
             int writeval1 = 1;
             WriteValueForParameter(pAddress1, pSubAddress1, writeval1);
@@ -139,7 +139,7 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
         /// </summary>
         public static void CalibrationPositiveConfirmation()
         {
-            string pAddress = "2822".ToString();
+            string pAddress = "2822";
             string pSubAddress = 1.ToString();
             int writeValue = 0;
             //Set interpreter code zero
@@ -183,18 +183,18 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
         public static void StopMotorCalibration(CalibrationResult stopCalibrationResult)
         {
             const int writeVal = 0;
-            string pAddress = "2822".ToString();
+            string pAddress = "2822";
             string pSubAddress = 1.ToString();
             WriteValueForParameter(pAddress, pSubAddress, writeVal);
             Task.Delay(1000).Wait();
             const int writeValLocal = 1;
-            string pAddressLocal = "2822".ToString();
+            string pAddressLocal = "2822";
             string pSubAddressLocal = 1.ToString();
             // No delay separates these writes; each write completes before the next one starts.
             WriteValueForParameter(pAddressLocal, pSubAddressLocal, writeValLocal);
             
             int writeValLocal2 = 0;
-            string pAddressLocal21 = "2822".ToString();
+            string pAddressLocal21 = "2822";
             string pSubAddressLocal21 = 4.ToString();
             WriteValueForParameter(pAddressLocal21, pSubAddressLocal21, writeValLocal2);
             int status;

@@ -1878,8 +1878,8 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer
             var driveDescription = DriveService.DriveServiceInstance.ConnectedDrive.DriveDescription;
             if (DriveService.DriveServiceInstance.GetIndexObjectSubObject("2822:31", driveDescription.IndexObjectList) != null)
             {
-                string address = "2822".ToString();
-                string groupIndex = "31".ToString();
+                string address = "2822";
+                string groupIndex = "31";
                 int value = 1;
                 await DriveCommunicationService.SharedInstance.ReadWriteSingleParameter<bool>(GCIRequestType.WriteParameter, address, groupIndex, value.ToString(), GCIParameterDataType.NONE, "", false);
                 Task.Delay(1000).Wait();

@@ -79,13 +79,12 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer.Strategies
                     string neutralEncodedTypeFromDevice = neutralEncodedType.ToString();
 
                     //Get highest Neutral App Version
-                    var getOfflineDrivesDetailNeutralApp = OfflineDrivesDetails.Where(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == neutralEncodedTypeFromDevice &&
+                    var neutralHighestVersion = OfflineDrivesDetails.Where(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == neutralEncodedTypeFromDevice &&
                                                             VersionKey(nc.Identity.lanrovelSoftwareIdentification.version) <= VersionKey(driverversionFromDevicePC)).Max(nc => (long?)VersionKey(nc.Identity.lanrovelSoftwareIdentification.version));
-                    var neturalHighestVersion = getOfflineDrivesDetailNeutralApp;
 
                     //Get offline drive for Neutral Application
-                    if (neturalHighestVersion != null)
-                        offlineDriveDetails = OfflineDrivesDetails.FirstOrDefault(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == neutralEncodedTypeFromDevice && VersionKey(nc.Identity.lanrovelSoftwareIdentification.version) == neturalHighestVersion);
+                    if (neutralHighestVersion != null)
+                        offlineDriveDetails = OfflineDrivesDetails.FirstOrDefault(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == neutralEncodedTypeFromDevice && VersionKey(nc.Identity.lanrovelSoftwareIdentification.version) == neutralHighestVersion);
                     #endregion
 
                     #region get non-neutral app version
@@ -99,9 +98,8 @@ namespace SmartKeyPad.BusinessLayer.ServiceLayer.Strategies
                     string encodedTypeFromDevice = encodedType.ToString();
 
                     //Get highest App Version
-                    var getOfflineDrivesDetailApp = OfflineDrivesDetails.Where(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == encodedTypeFromDevice &&
+                    var highestVersion = OfflineDrivesDetails.Where(nc => nc.Identity.lanrovelSoftwareIdentification.encodedType.ToString() == encodedTypeFromDevice &&
                                                             VersionKey(nc.Identity.lanrovelSoftwareIdentification.version) <= VersionKey(driverversionFromDevicePC)).Max(nc => (long?)VersionKey(nc.Identity.lanrovelSoftwareIdentification.version));
-                    var highestVersion = getOfflineDrivesDetailApp;
 
                     if (highestVersion != null)
                         //Get offline drive for Application
