@@ -230,9 +230,9 @@ namespace SmartKeyPad.Model
             {
                 // Written with data type NONE and an empty extra argument, without the final
                 // option.
-                var isSuccess = await DriveCommunicationService.SharedInstance.ReadWriteSingleParameter<bool>(GCIRequestType.WriteParameter, paramAddress, paramSubAddress, writeValue.ToString(), GCIParameterDataType.NONE, "", false);
+                var isWriteFailed = await DriveCommunicationService.SharedInstance.ReadWriteSingleParameter<bool>(GCIRequestType.WriteParameter, paramAddress, paramSubAddress, writeValue.ToString(), GCIParameterDataType.NONE, "", false);
                 // An error is reported when the call returns true.
-                if (isSuccess)
+                if (isWriteFailed)
                 {
                     SetError(resetError, LocalisedString.ERROR_TXT_UNABLE_TO_WRITE + resetError.ToString());
                 }
