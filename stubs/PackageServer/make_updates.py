@@ -1,14 +1,14 @@
 #!/usr/bin/env python3
 # Stand-in for the package update server's files (notes/jobs.md §5): writes updates/LanrovelEngineering
 # and updates/Help with their app.packages.dictionary, .chk and packages, made from the texts the app's
-# own packages are made from (002_SmartKeyPadDroid/Assets: Descriptions/NAME folders, ErrorHints/*.xml),
+# own packages are made from (SmartKeyPad.Droid/Assets: Descriptions/NAME folders, ErrorHints/*.xml),
 # each package as the 002 build makes it (NAME.lpk = NAME.ldp or NAME.xml + NAME.manifest). One
 # description package is one version newer than the app's (version 1.1, document version 1.1).
 # Usage: make_updates.py [OUTPUT_FOLDER [NEWER_PACKAGE]]  (defaults: this folder, i500demo)
 import base64, datetime, hashlib, io, os, sys, zipfile
 
 here = os.path.dirname(os.path.abspath(__file__))
-assets = os.path.join(here, "..", "..", "002_SmartKeyPadDroid", "Assets")
+assets = os.path.join(here, "..", "..", "SmartKeyPad.Droid", "Assets")
 out = sys.argv[1] if len(sys.argv) > 1 else here
 newer = sys.argv[2] if len(sys.argv) > 2 else "i500demo"
 simulation = "i500sim"  # the simulated drive's description, shipped apart from the packages

@@ -250,7 +250,7 @@ namespace SmartKeyPad.Tests
             {
                 if (!drives.TryGetValue(address, out var running))
                 {
-                    string file = Path.Combine(RepositoryFolder, "002_SmartKeyPadDroid", "Assets", "Descriptions", description, description + ".lxd");
+                    string file = Path.Combine(RepositoryFolder, "SmartKeyPad.Droid", "Assets", "Descriptions", description, description + ".lxd");
                     IPAddress ip = IPAddress.Parse(address);
                     Drive drive = new Drive(isI900, file, ip, name, productCode);
                     var responder = new DiscoveryResponder(drive, ip);
