@@ -10,6 +10,7 @@ using SmartKeyPad.Droid.UpdatePackage.UpdatePackageWorker;
 using SmartKeyPad.Model;
 using SmartKeyPad.Service;
 using SmartKeyPad.UI;
+using SmartKeyPad.UpdatePackageModels;
 using SmartKeyPad.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -91,6 +92,12 @@ namespace SmartKeyPad.Tests
                 app.OnMain(() => update.BackCommand.Execute(null));
                 Close(settings);
             }
+
+            // A whole-number version counts by its major: 2 is newer than an installed 1.1, and an
+            // installed 2 is newer than 1.1.
+            Func<float, PackageInfoClass> package = version => new PackageInfoClass { Identification = new PackageDictionaryIdentification { Id = "i500demo", Version = version } };
+            Assert.False(new PackageDictionary { PackageInfo = new List<PackageInfoClass> { package(1.1f) } }.IsInPackageInfoList(package(2f)));
+            Assert.True(new PackageDictionary { PackageInfo = new List<PackageInfoClass> { package(2f) } }.IsInPackageInfoList(package(1.1f)));
         }
 
         [Fact]

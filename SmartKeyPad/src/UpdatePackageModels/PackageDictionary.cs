@@ -146,13 +146,13 @@ namespace SmartKeyPad.UpdatePackageModels
                             int comparetoMinor = 0;
                             // Invariant culture keeps '.' as the separator whatever the device
                             // locale. A whole number such as 3 prints as "3" with no dot, so the
-                            // split has one part and major and minor both stay 0.
+                            // split has one part and the minor stays 0.
                             var compareTo = packageInfo.Identification.Version.ToString(System.Globalization.CultureInfo.InvariantCulture)
                                 .Split('.');
+                            // Failed parses leave the value at 0 and do not throw.
+                            int.TryParse(compareTo[0], out comparetoMajor);
                             if (compareTo.Length >= 2)
                             {
-                                // Failed parses leave the value at 0 and do not throw.
-                                int.TryParse(compareTo[0], out comparetoMajor);
                                 int.TryParse(compareTo[1], out comparetoMinor);
                             }
                             int major = 0;
@@ -161,9 +161,9 @@ namespace SmartKeyPad.UpdatePackageModels
                             // way.
                             var currentVersion = item.Identification.Version.ToString(System.Globalization.CultureInfo.InvariantCulture)
                                 .Split('.');
+                            int.TryParse(currentVersion[0], out major);
                             if (currentVersion.Length >= 2)
                             {
-                                int.TryParse(currentVersion[0], out major);
                                 int.TryParse(currentVersion[1], out minor);
                             }
                             // A newer major is enough, whatever the minor numbers are.
