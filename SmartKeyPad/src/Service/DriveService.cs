@@ -1190,7 +1190,7 @@ namespace SmartKeyPad.Service
                 // Only version strings of at least 10 characters are inspected. Character 6 is a
                 // class marker (c or C suppresses the supply text) and character 9 selects the
                 // supply: '0' gives EU/50Hz, '1' gives US/60Hz, anything else adds nothing.
-                if (version.Length >= 10)
+                if (version != null && version.Length >= 10)
                 {
 
                     char deviceClaass = version[6];
