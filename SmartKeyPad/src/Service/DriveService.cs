@@ -2083,6 +2083,12 @@ namespace SmartKeyPad.Service
                         {
                             parsedData.AddRange(strData);
                         }
+                        else
+                        {
+                            // A failed batch keeps its places, so the later batches still pair
+                            // with their own parameters and these are flagged below.
+                            parsedData.AddRange(new string[readArray.Length]);
+                        }
                     }
                     catch (Exception e)
                     {
