@@ -674,9 +674,9 @@ namespace SmartKeyPad.Service
 		{
 			try
 			{
-				// Imported data always goes to the "Downloaded" folder, not through the platform
-				// mapping in GetGDCFileNameWithExtension.
-				fileName = System.IO.Path.Combine("Downloaded", fileName);                
+				// Imported data goes to the downloaded storage's folder of the platform, as
+				// GetGDCFileNameWithExtension maps it: "Imported" on Android, "Downloaded" on iOS.
+				fileName = GetGDCFileNameWithExtension(FileStorageType.Download, fileName);                
 				if (!fileName.Contains(".gdc"))
 				{
 					fileName += ".gdc";
