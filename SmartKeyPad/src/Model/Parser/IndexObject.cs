@@ -11,7 +11,7 @@ namespace SmartKeyPad.Model.Parser
     public class IndexObject : LxdObject
     {
         /// <summary>
-        /// Typed as object, so callers must convert the index themselves.
+        /// The index as written in the file, as text.
         /// </summary>
         [XmlAttribute("Index")]
         public string AttrIndex { get; set; }
@@ -83,7 +83,7 @@ namespace SmartKeyPad.Model.Parser
     public class IndexSubObject : LxdObject
     {
         /// <summary>
-        /// Like AttrIndex, kept as object, so comparisons need an explicit conversion.
+        /// Like AttrIndex, kept as text.
         /// </summary>
         [XmlAttribute("SubIndex")]
         public string attrSubIndex { get; set; }
