@@ -169,6 +169,17 @@ namespace SmartKeyPad.Tests
                 step = Next(wizard, LocalisedString.TXT_END_OF_COMMISSIONING);
                 Assert.Equal(2, AppFixture.Read(drive, 0x2860, 1));
 
+                // A save the drive refuses (access protection) does not hold back the next one.
+                AppFixture.Write(drive, 0x203D, 0, 1234);
+                Run(step, "SaveCommand");
+                app.WaitUntil(() => (string)Get(step, "EndOfCommissioningInfoText") == LocalisedString.TXT_PARAMETERS_SAVE_FAILURE);
+                AppFixture.Write(drive, 0x203D, 0, 0);
+                Run(wizard, "BackCommand", wizard);
+                app.WaitUntil(() => (string)Get(wizard, "HeaderLabelTXT") == LocalisedString.TXT_SETPOINT_SOURCE, 30);
+                step = Step(wizard);
+                Run(step, "ItemSelectedCommand", Item(step, "SetpointSourceSelectionData", LocalisedString.TXT_ANALOG_INPUT_1));
+                app.WaitUntil(() => (bool)Get(wizard, "IsNextButtonEnabled"));
+                step = Next(wizard, LocalisedString.TXT_END_OF_COMMISSIONING);
                 Run(step, "SaveCommand");
                 app.WaitUntil(() => (string)Get(step, "EndOfCommissioningInfoText") == LocalisedString.TXT_PARAMETERS_SAVE_SUCCESSFUL);
                 // The drive saved the set: loading the saved set brings the wizard's voltage back.

@@ -16,7 +16,7 @@ namespace SmartKeyPad.Model
     {
         /// <summary>
         /// Shared static state: once resetErrorEnum leaves None, EnableController and FunctionSave
-        /// skip their writes, until the next load of the default settings starts.
+        /// skip their writes, until the next load of the default settings starts or a save ends.
         /// </summary>
         static ResetDeviceViewModel.ResetError resetErrorEnum = ResetDeviceViewModel.ResetError.None;
         static string errorMessage = null;
@@ -102,6 +102,9 @@ namespace SmartKeyPad.Model
                 }
 
             }
+            // The save is the last step, so an error it met or skipped for does not hold back
+            // the next commissioning's save.
+            resetErrorEnum = ResetDeviceViewModel.ResetError.None;
             return isSaveSuccessful;
         }
 
