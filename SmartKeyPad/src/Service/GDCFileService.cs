@@ -676,11 +676,8 @@ namespace SmartKeyPad.Service
 			{
 				// Imported data goes to the downloaded storage's folder of the platform, as
 				// GetGDCFileNameWithExtension maps it: "Imported" on Android, "Downloaded" on iOS.
+				// The mapping also appends ".gdc" when the name holds none.
 				fileName = GetGDCFileNameWithExtension(FileStorageType.Download, fileName);                
-				if (!fileName.Contains(".gdc"))
-				{
-					fileName += ".gdc";
-				}               
 				
 			}
 			catch (Exception ex)
